@@ -1,0 +1,16 @@
+using System;
+using VelleLia.Common.Configuration.Signals;
+
+namespace VelleLia.Common.Communication.Snmp.Mib
+{
+    /// <summary>
+    /// Accepts uint, and also DateTime and TimeSpan, as program values for this type.
+    /// </summary>
+    public class Unsigned32 : NumericType<uint>,  ISignalDataType
+    {
+        public bool IsCompatible(System.Type type)
+        {
+            return type == typeof(uint) || type == typeof(DateTime) || type == typeof(TimeSpan);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VelleLia.Common.Model.Files.Recordings {
+    /// <summary>
+    /// Adds nothing to Recording; the type alone tells it apart.
+    /// </summary>
+    public class ScheduledRecording : Recording {
+    }
+}

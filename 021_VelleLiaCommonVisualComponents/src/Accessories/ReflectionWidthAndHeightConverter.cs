@@ -1,0 +1,9 @@
+namespace VelleLia.Common.VisualComponents.Accessories
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    internal class ReflectionWidthAndHeightConverter
+    {
+    }
+}

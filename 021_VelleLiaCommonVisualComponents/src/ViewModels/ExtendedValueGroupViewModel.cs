@@ -1,0 +1,25 @@
+using VelleLia.AdsDiagnostics.Core.Sessions;
+using VelleLia.Common.VisualComponents.ViewModels.SignalValues;
+
+namespace VelleLia.Common.VisualComponents.ViewModels
+{
+    /// <summary>
+    /// Value group that also exposes Min, Max and Mean; the constructor sets all three to null and
+    /// they have private setters.
+    /// </summary>
+    public class ExtendedValueGroupViewModel<T> : DefaultValueGroupViewModel<T>
+    {
+        public ExtendedValueGroupViewModel(OfflineValueGroup<T> v) : base(v)
+        {
+            Min = null;
+            Max = null;
+            Mean = null;
+        }
+
+        public SignalValueViewModel<T> Min { get; private set; }
+
+        public SignalValueViewModel<T> Max { get; private set; }
+
+        public SignalValueViewModel<T> Mean { get; private set; }
+    }
+}

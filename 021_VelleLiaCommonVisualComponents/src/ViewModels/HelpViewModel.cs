@@ -1,0 +1,312 @@
+using System;
+using System.Diagnostics;
+using System.Timers;
+using System.Windows;
+using System.Windows.Input;
+using VelleLia.AdsDiagnostics.Core;
+using VelleLia.AdsDiagnostics.Core.Communication;
+using VelleLia.AdsDiagnostics.Core.Files;
+using VelleLia.AdsDiagnostics.Language;
+using VelleLia.AdsDiagnostics.States;
+using VelleLia.AdsDiagnostics.Zipper;
+using VelleLia.Common.Configuration.Paths;
+using VelleLia.Common.ErrorHandling;
+using Microsoft.Win32;
+using Quavono.MvvmLibrary.Behaviors.WpfWebBrowsers;
+using Quavono.MvvmLibrary.Commands;
+using Quavono.MvvmLibrary.ViewModels;
+
+namespace VelleLia.Common.VisualComponents.ViewModels
+{
+    /// <summary>
+    /// View model for the help screen. It exposes the installed help page paths and the commands
+    /// for links, manuals and the error-report archive.
+    /// </summary>
+    public class HelpViewModel : ViewModelBase, INavigationHandler
+    {
+        private Timer _reportGenerationTimeoutTimer;
+        private Timer _reportFileRequestTimeoutTimer;
+        private DateTime _reportRequestedTime;
+
+        #region Public Properties
+
+        public string GeneralHelpDocumentSource
+        {
+            get
+            {
+                var path = PathSettings.GetFile(AdsFile.HelpComPathInstalled);
+                return path;
+            }
+        }
+
+        public string ConnectionHelpDocumentSource
+        {
+            get
+            {
+                string destinationPath = PathSettings.GetFile(AdsFile.HelpCommunicationPath);
+                return destinationPath;
+            }
+        }
+
+        public string ContactHelpDocumentSource
+        {
+            get
+            {
+                string destinationPath = PathSettings.GetFile(AdsFile.HelpContactPath);
+                return destinationPath;
+            }
+        }
+
+        #endregion
+
+        #region Commands
+
+        /// <summary>
+        /// When connected, the archive is built only after the device has produced and sent its
+        /// system log, or after a timeout. Offline it is built at once, without the log. The flag
+        /// disables the command until one of those paths clears it.
+        /// </summary>
+        public void CreateErrorReportZip()
+        {
+            _creatingErrorReport = true;
+            if (ApplicationState.IsConnected)
+            {                              
+                AsyncDeviceCommunicator.EnableWriting(OnWritingEnabled);
+            }
+            else
+            {
+                Zipper.CreateErrorReportZip(ApplicationState.DisplayDevice.SerialNumber);
+                _creatingErrorReport = false;
+            }
+        }
+
+        private void OnWritingEnabled()
+        {
+            // Writing 1 starts report generation on the device. Completion is detected by polling
+            // this signal until it reads ModifyFile.NONE.
+            AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.SystemReportExecute, 1);
+            AsyncDeviceCommunicator.SendEditedSignals(OnReportSignalSent);
+        }
+
+        private void OnReportSignalSent(bool result)
+        {
+            if (result)
+            {
+                // Poll every 500 ms. With the 5 s limit below, that allows about ten checks.
+                _reportGenerationTimeoutTimer = new Timer(500);
+                _reportGenerationTimeoutTimer.Elapsed += OnReportCompleteCheck;
+                _reportGenerationTimeoutTimer.Start();
+                _reportRequestedTime = DateTime.Now;
+            }
+            else
+            {
+                ErrorHandler.HandleError("SystemReport", "Failed to create the system report", showMessage: true, triggerCommunicationError: true, immediate: false);
+            }
+        }
+
+        private static readonly TimeSpan GENERATE_REPORT_REQUEST_TIMEOUT = TimeSpan.FromSeconds(5);
+        private void OnReportCompleteCheck(object state, ElapsedEventArgs e)
+        {
+            // System.Timers.Timer repeats by default. Stopping here keeps only one signal read in
+            // flight, and the timer is restarted only after that read returns.
+            _reportGenerationTimeoutTimer.Stop();
+
+            AsyncDeviceCommunicator.UpdateSignal(ApplicationState.Device.ManufacturerParameters.SystemReportExecute, OnReportSignalUpdated);
+        }
+
+        private void OnReportSignalUpdated()
+        {
+            if(ApplicationState.Device.ManufacturerParameters.SystemReportExecute.Value == (int) ModifyFile.NONE)
+            {
+                // The report is ready on the device, so request the file and wait up to 20 s for
+                // it to arrive.
+                OnlineApplication.RequestSystemReport();
+
+                _reportFileRequestTimeoutTimer = new Timer(REQUEST_REPORT_FILE_TIMEOUT_MS);
+                _reportFileRequestTimeoutTimer.Elapsed += OnReportFileRequestTimeout;
+                _reportFileRequestTimeoutTimer.Start();
+
+                FileHandler.Instance.FileReceived += OnFileReceived;
+            }
+            else
+            {
+                var timeSinceRequest = DateTime.Now - _reportRequestedTime;
+                // Polling continues only within 5 s of the request.
+                if (timeSinceRequest < GENERATE_REPORT_REQUEST_TIMEOUT)
+                    _reportGenerationTimeoutTimer.Start();
+            }
+        }
+
+        private void OnFileReceived(object sender, DeviceFileReceivedEventArgs e)
+        {
+            // FileType and LOGFILE are different enum types, so both are compared as int. Any
+            // other received file leaves this handler subscribed.
+            if ((int) e.FileType == (int) DeviceFiles.LOGFILE)
+            {
+                FileHandler.Instance.FileReceived -= OnFileReceived;
+                _reportFileRequestTimeoutTimer.Stop();
+                Zipper.CreateErrorReportZip(ApplicationState.DisplayDevice.SerialNumber);
+                _creatingErrorReport = false;
+            }
+        }
+
+        private static readonly double REQUEST_REPORT_FILE_TIMEOUT_MS = 20000;
+        private void OnReportFileRequestTimeout(object sender, ElapsedEventArgs e)
+        {
+            _reportFileRequestTimeoutTimer.Stop();
+            // Timer events run on a thread-pool thread, so the archive is built through the UI
+            // dispatcher. Invoke waits for the zip to finish before the flag is cleared.
+            ApplicationState.UIThreadDispatcher.Invoke(new Action<uint>(CreateErrorReportZip), ApplicationState.DisplayDevice.SerialNumber);
+            _creatingErrorReport = false;
+        }
+
+        /// <summary>
+        /// This overload matches Action&lt;uint&gt; for the dispatcher call above.
+        /// </summary>
+        private void CreateErrorReportZip(uint serialNumber)
+        {
+            Zipper.CreateErrorReportZip(serialNumber);
+        }
+
+        private bool _creatingErrorReport = false;
+
+        private static string GetDefaultBrowserPath()
+        {
+            string urlAssociation = @"htmlfile\shell\open\command";
+            RegistryKey browserKey = Registry.ClassesRoot.OpenSubKey(urlAssociation, false);
+            // Takes the text between the first pair of double quotes. For example, "C:\B\b.exe" --
+            // "%1" splits to C:\B\b.exe at index 1.
+            string browserPath = ((string)browserKey.GetValue(null, null)).Split('"')[1];
+
+            return browserPath;
+        }
+
+        private DelegateCommand _openLinkCommand;
+
+        public ICommand OpenLinkCommand
+        {
+            get
+            {
+                if (_openLinkCommand == null)
+                {
+                    _openLinkCommand = new DelegateCommand(OpenLink, CanOpenLink);
+                }
+                return _openLinkCommand;
+            }
+        }
+
+        public void OpenLink(object url)
+        {
+            var browserPath = GetDefaultBrowserPath();
+           
+            try
+            {
+                // The URL goes to the browser as its command-line argument. A non-string parameter
+                // passes null.
+                Process.Start(browserPath, url as string);
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.Message);
+            }
+        }
+
+        public bool CanOpenLink()
+        {
+            return true;
+        }
+
+        private DelegateCommand _openPdfCommandEn;
+
+        public ICommand OpenPdfCommandEn
+        {
+            get
+            {
+                if (_openPdfCommandEn == null)
+                {
+                    _openPdfCommandEn = new DelegateCommand(OpenPdfEn, CanOpenPdf);
+                }
+                return _openPdfCommandEn;
+            }
+        }
+
+        public void OpenPdfEn(object url)
+        {
+            try
+            {
+                Process.Start(PathSettings.GetFile(AdsFile.ElektronischeBetriebsanleitungEn));
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.Message);
+            }
+        }
+
+        private DelegateCommand _openPdfCommandDe;
+
+        public ICommand OpenPdfCommandDe
+        {
+            get
+            {
+                if (_openPdfCommandDe == null)
+                {
+                    _openPdfCommandDe = new DelegateCommand(OpenPdfDe, CanOpenPdf);
+                }
+                return _openPdfCommandDe;
+            }
+        }
+
+        public void OpenPdfDe(object url)
+        {
+            try
+            {
+                Process.Start(PathSettings.GetFile(AdsFile.ElektronischeBetriebsanleitungDe));
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.Message);
+            }
+        }
+
+        public bool CanOpenPdf()
+        {
+            return true;
+        }
+
+        private DelegateCommand _zippidyCommand;
+
+        public ICommand ZippidyCommand
+        {
+            get
+            {
+                if (_zippidyCommand == null)
+                {
+                    _zippidyCommand = new DelegateCommand(Zippidy, CanZippidy);
+                }
+                return _zippidyCommand;
+            }
+        }
+
+        public void Zippidy(object url)
+        {
+            try
+            {
+                CreateErrorReportZip();
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show(exc.Message);
+            }
+        }
+
+        public bool CanZippidy()
+        {
+            // Returns false while a report is in progress, so the command reports itself as
+            // disabled.
+            return !_creatingErrorReport;
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace VelleLia.Common.VisualComponents.XAML.AnalysisViews
+{
+    // PATH: .\xaml\AnalysisViews\RecordingSlotsView.xaml.cs
+    /// <summary>
+    /// Interaction logic for RecordingSlotsView.xaml
+    /// </summary>
+    public partial class RecordingSlotsView : UserControl
+    {
+        public RecordingSlotsView()
+        {
+            // Loads the layout declared in RecordingSlotsView.xaml; no other logic here.
+            InitializeComponent();
+        }
+    }
+}
