@@ -64,7 +64,7 @@ namespace VelleLia.AdsDiagnostics.Core
 
 		private FileHandler()
 		{
-			_ftpServer = FtpServerFactory.CreateServer(PathSettings.GetFolder(AdsFolder.Base), Config.Instance.FtpServerPort);
+			_ftpServer = FtpServerFactory.CreateServer(PathSettings.GetFolder(AdsFolder.FTP), Config.Instance.FtpServerPort);
 			_ftpServer.FileReceived += OnFileReceived;
 		}
 
@@ -196,16 +196,16 @@ namespace VelleLia.AdsDiagnostics.Core
 				// Encoder serial number will be ignored here, assume that only a single encoder will be connected at any time.
 				switch (fileType)
 				{
-					case FileType.DefaultRecordingLowRes:
-					case FileType.DefaultRecordingMediumres:
-					case FileType.DefaultRecordingHighRes:
-					case FileType.DefaultRecordingHighestRes:
+					case FileType.HistoryLastHour:
+					case FileType.HistoryLast24Hours:
+					case FileType.HistoryLifetime:
+					case FileType.HistoryLastMonth:
 						fi = HandleDefaultRecordingFile(serialNumber, stateObj.File);
 						RaiseFileReceived(fileType, fi);
 						RaiseHistoryFileReceived(fi);
 						break;
-					case FileType.DefaultAlarmLowRes:
-					case FileType.DefaultAlarmHighRes:
+					case FileType.LogWarning:
+					case FileType.LogError:
 						// Alarms are parsed from the received file before it is moved, so the
 						// parse reads the original location.
 						List<Alarm> alarms = HandleAlarmRecording(serialNumber, stateObj.File, out fi);
@@ -218,23 +218,23 @@ namespace VelleLia.AdsDiagnostics.Core
 						RaiseFileReceived(fileType, fi);
 						RaiseAlarmFileReceived(fi);
 						break;
-					case FileType.Log:
+					case FileType.LogfileFlash:
 						// Log files keep raising events with the received FileInfo, not the moved
 						// target, so listeners get the original path.
 						HandleLogFileFlash(serialNumber, stateObj.File);
 						RaiseFileReceived(fileType, stateObj.File);
 						RaiseLogFileReceived(stateObj.File);
 						break;
-					case FileType.LogNRT:
+					case FileType.LogfileRAM:
 						HandleLogFileRAM(serialNumber, stateObj.File);
 						RaiseFileReceived(fileType, stateObj.File);
 						RaiseLogFileReceived(stateObj.File);
 						break;
-					case FileType.ErrorLog:
+					case FileType.ErrorLogfile:
 						fi = HandleErrorLogFile(serialNumber, stateObj.File);
 						RaiseFileReceived(fileType, fi);
 						break;
-					case FileType.SystemError:
+					case FileType.SystemErrorFile:
 						List<Alarm> systemErrors = HandleSystemErrorFile(serialNumber, stateObj.File, out fi);
 						if (systemErrors.Count > 0)
 							RaiseSystemErrorsReceived(systemErrors);
@@ -243,10 +243,7 @@ namespace VelleLia.AdsDiagnostics.Core
 						RaiseFileReceived(fileType, fi);
 						RaiseAlarmFileReceived(fi);
 						break;
-					case FileType.ManualRecordingLowRes:
-					case FileType.ManualRecordingMediumres:
-					case FileType.ManualRecordingHighRes:
-					case FileType.ManualRecordingHighestRes:
+					case FileType.ManualRecording:
 						fi = HandleManualRecording(serialNumber, stateObj.File);
 						RaiseFileReceived(fileType, fi);
 						RaiseRecordingFileReceived(fi);
@@ -268,7 +265,7 @@ namespace VelleLia.AdsDiagnostics.Core
 				// The error is reported and the UI notified before rethrowing, so the failure
 				// still ends the thread-pool work item.
 				ErrorHandler.HandleError("FileHandler.HandleFile", string.Format("Unexpected error while receiving {0} {1}. {2}", fileType, stateObj.File.Name, ex.Message));
-				FileTransferErrorOccurred(ErrorCode.FileReceiveError);
+				FileTransferErrorOccurred(ErrorCode.UnknownError);
 				throw ex;
 			}
 		}
@@ -376,7 +373,7 @@ namespace VelleLia.AdsDiagnostics.Core
 		{
 			// Error logs go to the per-serial session folder rather than the location
 			// FileDefinitions would derive from the name.
-			FileInfo target = new FileInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.Base)+Path.DirectorySeparatorChar+source.Name);
+			FileInfo target = new FileInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.Root)+Path.DirectorySeparatorChar+source.Name);
 
 			FileProvider.MoveFileWhenAvailable(source, target);
 
@@ -577,7 +574,7 @@ namespace VelleLia.AdsDiagnostics.Core
 		private static void AcknowledgeLocalOnlyFiles(uint serialNumber, DeviceLog dl)
 		{
 			// Find files that are not present on the encoder.
-			DirectoryInfo localDir = new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.ACK));
+			DirectoryInfo localDir = new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.AlarmRecordings));
 			if (localDir.Exists)
 			{
 				List<FileInfo> localFiles = localDir.GetFiles().ToList();
@@ -589,7 +586,7 @@ namespace VelleLia.AdsDiagnostics.Core
 				{
 					// Files already in the acknowledged state are skipped, so repeated logs do not
 					// re-stamp them.
-					if (f.ReadFileState() != RecordingFileState.OnEncoderAndAdsAcknowledged)
+					if (f.ReadFileState() != RecordingFileState.Acknowledged)
 					{
 						Debug.WriteLine("[" + DateTime.Now + "] " + "File not present on encoder, setting as acknowledged: " + f.Name);
 
@@ -604,7 +601,7 @@ namespace VelleLia.AdsDiagnostics.Core
 						foreach (Alarm a in ApplicationState.Alarms.Where(x => x.IdentificationNumberFile == id))
 						{
 							a.AcknowledgeAlarm(Resources.OtherUser, DateTime.UtcNow);
-							a.RecordingFileState = RecordingFileState.OnEncoderAndAdsAcknowledged;
+							a.RecordingFileState = RecordingFileState.Acknowledged;
 						}
 					}
 				}

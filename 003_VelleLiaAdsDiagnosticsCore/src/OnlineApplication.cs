@@ -5,8 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Timers;
 using System.Windows.Threading;
-using Quavono.General.Extensions;
-using Quavono.MVVM;
 
 using VelleLia.AdsDiagnostics.Core.Communication;
 using VelleLia.AdsDiagnostics.Core.Files;
@@ -88,7 +86,7 @@ namespace VelleLia.AdsDiagnostics.Core
         private void OnFileTransferErrorOccurred(object sender, System.EventArgs e)
         {
             _trapTimeoutTimer.Enabled = false;
-            ConnectionErrorState.ClearError(ConnectionError.TrapTimeout);
+            ConnectionErrorState.ClearError(ConnectionError.SnmpTrapMessagesNotWorking);
         }
 
         private void OnAlarmsReceived(object sender, AlarmReceivedEventArgs e)
@@ -102,7 +100,7 @@ namespace VelleLia.AdsDiagnostics.Core
         private void OnFileReceived(object sender, DeviceFileReceivedEventArgs e)
         {
             _fileTimeoutTimer.Enabled = false;
-            ConnectionErrorState.ClearError(ConnectionError.FileTimeout);
+            ConnectionErrorState.ClearError(ConnectionError.FileTransfersNotWorking);
         }
 
         /// <summary>
@@ -111,12 +109,12 @@ namespace VelleLia.AdsDiagnostics.Core
         /// </summary>
         private void OnFileTimeoutTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.FileTimeout));
+            ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.FileTransfersNotWorking));
         }
 
         private void OnTrapTimeoutTimerElapsed(object sender, ElapsedEventArgs e)
         {
-            ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.TrapTimeout));
+            ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.SnmpTrapMessagesNotWorking));
         }
 
         /// <summary>
@@ -136,7 +134,7 @@ namespace VelleLia.AdsDiagnostics.Core
                     Alarm alarm = a;
                     // Acknowledgement data is copied only once the recording is deleted; other
                     // states change just the recording state.
-                    if (newAlarm.RecordingFileState == RecordingFileState.Deleted)
+                    if (newAlarm.RecordingFileState == RecordingFileState.Acknowledged)
                     {
                         alarm.AcknowledgeSignature = newAlarm.AcknowledgeSignature;
                         alarm.AcknowledgeTime = newAlarm.AcknowledgeTime;
@@ -235,7 +233,7 @@ namespace VelleLia.AdsDiagnostics.Core
         /// </summary>
         private void ValidateMibFileVersion(string deviceMibFileVersion)
         {
-            string mibFileName = PathSettings.GetFile(AdsFile.MibFile);
+            string mibFileName = PathSettings.GetFile(AdsFile.MibDefinitions);
             int mibNameStart = mibFileName.IndexOf('-');
             string localMibFileVersion = mibFileName.Substring(mibNameStart + 1, mibFileName.IndexOf(".mib") - mibNameStart - 1);
 
@@ -244,11 +242,11 @@ namespace VelleLia.AdsDiagnostics.Core
                 Debug.WriteLine("-------Mib-version mismatch-------");
                 // A device reporting "1.5.7" is not flagged even when the local file differs.
                 if (deviceMibFileVersion != "1.5.7")
-                    ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.MibVersionError));
+                    ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.MibFileMismatch));
             }
             else
             {
-                ConnectionErrorState.ClearError(ConnectionError.MibVersionError);
+                ConnectionErrorState.ClearError(ConnectionError.MibFileMismatch);
             }
         }
 
@@ -276,14 +274,14 @@ namespace VelleLia.AdsDiagnostics.Core
                 if (local1PartNumber[0] != devicePartNumber[0] && local2PartNumber[0] != devicePartNumber[0] && showMessage)
                 {
                     ErrorHandler.HandleError("AlarmParser.Recording.Parse()", VelleLia.AdsDiagnostics.Language.Properties.Resources.PartNumberMismatch, true, true, false);
-                    ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.FirmwareError));
+                    ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.VersionMismatch));
                     ApplicationState.Device.VersionErrors.Add("firmwarePartNumber");
                     return false;
                 }
 
                 if (local1PartNumber[0] == devicePartNumber[0] || local2PartNumber[0] == devicePartNumber[0])
                 {
-                    ConnectionErrorState.ClearError(ConnectionError.FirmwareError);
+                    ConnectionErrorState.ClearError(ConnectionError.VersionMismatch);
                     return true;
                 }
                 return false;
@@ -321,9 +319,9 @@ namespace VelleLia.AdsDiagnostics.Core
             if (ConnectionErrorState.HasConnectionErrors)
                 return;
 
-            DeviceCommunicator.Instance.RequestFile(FileType.Status);
+            DeviceCommunicator.Instance.RequestFile(FileType.LogfileFlash);
 
-            DeviceCommunicator.Instance.RequestFile(FileType.Chart);
+            DeviceCommunicator.Instance.RequestFile(FileType.LogfileRAM);
         }
 
         private static void ReadAlarms(uint serialNumber)
@@ -419,7 +417,7 @@ namespace VelleLia.AdsDiagnostics.Core
             if (ConnectionErrorState.HasConnectionErrors)
                 return;
 
-            DeviceCommunicator.Instance.RequestFile(FileType.AlarmHistoryFileName, true);
+            DeviceCommunicator.Instance.RequestFile(FileType.LogfileFlash, true);
         }
 
         public static void RequestSystemReport()

@@ -95,7 +95,7 @@ namespace VelleLia.Common.Communication.Snmp
             catch(SocketException ex)
             {
                 ErrorHandler.HandleError(ex, "SnmpCommunicator constructor", "Limited connectivity due to SNMP port settings. For problem description go to Help and sub tab Connection. Error message:" + ex.Message, true, true, false);
-                ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.UsedPortRange));
+                ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.SnmpTrapPortUnavailable));
             }
         }
 

@@ -19,7 +19,7 @@ namespace Quavono.Logging
         {
             return new LoggerConfiguration()
             {
-                FileName = PathSettings.GetFolder(AdsFolder.Log) + Path.DirectorySeparatorChar + name + ".log"
+                FileName = PathSettings.GetFolder(AdsFolder.Logs) + Path.DirectorySeparatorChar + name + ".log"
             };
         }
 

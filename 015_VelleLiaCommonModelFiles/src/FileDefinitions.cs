@@ -92,15 +92,15 @@ namespace VelleLia.Common.Model.Files
                 case FileType.HistoryLast24Hours:
                 case FileType.HistoryLifetime:
                 case FileType.HistoryLastMonth:
-                    return new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.History));
+                    return new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.HistoryRecordings));
             
                 case FileType.LogWarning:
                 case FileType.LogError:
                 case FileType.SystemErrorFile:
-                    return new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.ErrorLog));
+                    return new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.AlarmRecordings));
             
                 case FileType.ManualRecording:
-                    return new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.Recording));
+                    return new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.ManualRecordings));
 
                 case FileType.GeneralRecording:
                 case FileType.LogfileFlash:

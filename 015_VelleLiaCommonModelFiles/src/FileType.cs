@@ -21,6 +21,10 @@ namespace VelleLia.Common.Model.Files
 		ErrorLogfile = 100001,
 		SystemLogfile = 100003,
 		LogfileRAM = 100002,
-		SystemReport = 100004
+		SystemReport = 100004,
+
+		// Log files that are requested with the log suffix
+		LOG_ALARMS,
+		LOG_IO_STATUS
 	}
 }

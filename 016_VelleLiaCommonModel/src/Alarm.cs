@@ -4,7 +4,6 @@ using System.Text;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.ConfigurationObjects;
 using VelleLia.Common.Model.Helpers;
-using VelleLia.Common.SharedClasses;
 using System.Xml.Serialization;
 using VelleLia.Common.Configuration.Helpers;
 using VelleLia.Common.Model.SignalValues;

@@ -9,7 +9,8 @@ namespace VelleLia.Common.Model
     {
         Acknowledged = 0,
         NotAcknowledged = 1,
-        NotReadyForAcknowledge = 2
+        NotReadyForAcknowledge = 2,
+        NotAnalyzed = 3
     }
 
     public enum AlarmStatus

@@ -193,7 +193,7 @@ namespace VelleLia.Common.Model
         {
             // The unsigned frequency is cast to int, so a raw value above int.MaxValue becomes
             // negative before the direction is computed.
-            RotationDirection.Value = CalculationHelper.CalculateRotationDirection((int)Frequency.Actual.Value);
+            RotationDirection.Value = CalculationHelper.CalculateRotationDirection((uint)Frequency.Actual.Value);
         }
 
         private void UpdateShaftSpeed()

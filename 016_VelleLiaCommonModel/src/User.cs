@@ -1,4 +1,3 @@
-using VelleLia.Common.SharedClasses;
 
 namespace VelleLia.Common.Model
 {

@@ -21,8 +21,8 @@ namespace VelleLia.AdsDiagnostics.Zipper
             // Disposing the ZipFile releases the added entries whether or not anything is saved.
             using (var zip = new ZipFile())
             {
-                zip.AddDirectory(PathSettings.GetSessionFolder(SerialNumber, AdsSessionFolder.Ads50LogFiles));
-                zip.AddItem(PathSettings.GetFolder(AdsFolder.PmsInterfaceDll));
+                zip.AddDirectory(PathSettings.GetSessionFolder(SerialNumber, AdsSessionFolder.Log));
+                zip.AddItem(PathSettings.GetFolder(AdsFolder.Logs));
 
                 var saveFileDialog = new SaveFileDialog
                 {

@@ -68,7 +68,7 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
       DeviceState.UpdateFromDevice(device);
       // The folder is chosen by the serial number just copied from the device, so a device with
       // another serial number writes into its own folder.
-      DirectoryInfo dir = new DirectoryInfo(PathSettings.GetSessionFolder(DeviceState.SerialNumber, AdsSessionFolder.Session));
+      DirectoryInfo dir = new DirectoryInfo(PathSettings.GetSessionFolder(DeviceState.SerialNumber, AdsSessionFolder.Root));
 
       if (dir.Exists)
         FileTools.SerializeObject<Session>(PathSettings.GetSessionStateFile(DeviceState.SerialNumber), this);

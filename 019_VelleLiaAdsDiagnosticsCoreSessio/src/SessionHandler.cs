@@ -54,7 +54,7 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     public static event EventHandler<SessionEventArgs> SessionCreated;
     public static void DeleteSession(uint serialNumber)
     {
-      DirectoryInfo sessionDir = new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.Session));
+      DirectoryInfo sessionDir = new DirectoryInfo(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.Root));
       DeleteDirectory(sessionDir);
 
     }

@@ -122,9 +122,16 @@ namespace VelleLia.Common.Configuration.Paths
                     return GetSessionRecordingsManualFolder(serialNumber);
                 case AdsSessionFolder.Recordings:
                     return GetSessionRecordingsFolder(serialNumber);
+                case AdsSessionFolder.Log:
+                case AdsSessionFolder.Communiction:
+                case AdsSessionFolder.Diagnostics:
+                case AdsSessionFolder.Exports:
+                case AdsSessionFolder.Reports:
+                    // These folders lie directly in the session folder and carry the member's name.
+                    return Path.Combine(GetSessionFolder(serialNumber), folder.ToString());
                 default:
-                    // An undefined AdsSessionFolder value ends up here. All five defined values
-                    // are handled above.
+                    // An undefined AdsSessionFolder value ends up here. All defined values are
+                    // handled above.
                     throw new DirectoryNotFoundException("The specified ADS directory was not found: " + folder);
             }
         }
@@ -523,6 +530,14 @@ namespace VelleLia.Common.Configuration.Paths
         /// <summary>
         /// The session folder's alarm recordings folder.
         /// </summary>
-        AlarmRecordings
+        AlarmRecordings,
+        /// <summary>
+        /// The session folder's log files folder (device logs, general recordings, system reports).
+        /// </summary>
+        Log,
+        Communiction,
+        Diagnostics,
+        Exports,
+        Reports
     }
 }

@@ -321,9 +321,9 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
         {
             //We add the log suffix here, after the alarm identification number is picked up from file
             if (file == FileType.LOG_ALARMS || file == FileType.LOG_IO_STATUS)
-                RequestFile(ApplicationState.Device.SerialNumber + FileDefinitions.SEPARATOR + (useSuffix ? (int)file + FileDefinitions.LOGFILE_SUFFIX : ((int)file).ToString()));
+                RequestFile(ApplicationState.Device.SerialNumber.ToString() + FileDefinitions.SEPARATOR + (useSuffix ? (int)file + FileDefinitions.LOGFILE_SUFFIX : ((int)file).ToString()));
             else
-                RequestFile(ApplicationState.Device.SerialNumber + FileDefinitions.SEPARATOR + (useSuffix ? (int)file + FileDefinitions.SUFFIX : ((int)file).ToString()));
+                RequestFile(ApplicationState.Device.SerialNumber.ToString() + FileDefinitions.SEPARATOR + (useSuffix ? (int)file + FileDefinitions.SUFFIX : ((int)file).ToString()));
         }
 
         public void RequestFiles(List<string> files)

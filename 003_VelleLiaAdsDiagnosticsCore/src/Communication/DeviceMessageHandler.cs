@@ -161,14 +161,14 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                 {
                     // A transfer error with no configured error code is passed on as
                     // AccessViolationFailed.
-                    case FunctionCode.Transfer:
+                    case FunctionCode.FileRequest:
                         if (errorCode != null)
                         {
-                            FileHandler.Instance.FileTransferErrorOccurred(errorCode != null ? errorCode.Err : ErrorCode.AccessViolationFailed);                            
+                            FileHandler.Instance.FileTransferErrorOccurred(errorCode != null ? errorCode.Err : ErrorCode.UnknownError);                            
                         }
                         else
                         {
-                            FileHandler.Instance.FileTransferErrorOccurred(ErrorCode.AccessViolationFailed);
+                            FileHandler.Instance.FileTransferErrorOccurred(ErrorCode.UnknownError);
                         }
                         break;
                     // Resets the update progress before reporting, so the update state no longer
@@ -178,10 +178,10 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                         DeviceUpdateState.IsUpdating = false;
                         ErrorHandler.HandleError("Remote update", errorCode == null ? "Unknown error during remote update" : "Device error during remote update: " + errorCode.Description, true, true, false);
                         break;
-                    case FunctionCode.AcknowledgeAlarm:
+                    case FunctionCode.AlarmAcknowledgement:
                         ErrorHandler.HandleError("Alarm acknowledgement", "Error when acknowledging alarm: " + errorDesc, true, true, false);
                         break;
-                    case FunctionCode.CustomRecording:
+                    case FunctionCode.CustomerRecording:
                         ErrorHandler.HandleError("Customer recording", "Error when setting up a custom recording: " + errorDesc, true, true, false);
                         break;
                     default:

@@ -163,7 +163,7 @@ namespace VelleLia.Common.Model.Files.Parsing
             List<Alarm> deviceAlarms = new List<Alarm>();
 
             DirectoryInfo deviceErrorLogDirectory =
-                new DirectoryInfo(PathSettings.GetSessionFolder(context.SerialNumber, AdsSessionFolder.ErrorLog));
+                new DirectoryInfo(PathSettings.GetSessionFolder(context.SerialNumber, AdsSessionFolder.AlarmRecordings));
 
             // A missing error log folder still raises the callback, with an empty list.
             if (!deviceErrorLogDirectory.Exists)

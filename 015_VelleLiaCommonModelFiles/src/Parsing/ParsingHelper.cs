@@ -70,7 +70,7 @@ namespace VelleLia.Common.Model.Files.Parsing
 
 			// A single light unit current sample takes its mean as minimum; Mean here is still the
 			// value from before this call, since it is recomputed below.
-			if(parameter.ParameterType == SignalValues.Parameter.LightUnitCurrent && parameter.Samples.Count == 1)
+			if(parameter.ParameterType == Parameter.LightUnitCurrent && parameter.Samples.Count == 1)
 				//special case for LU current as read error gives a 0 state as min
 				parameter.Min = parameter.Mean;
 			else
@@ -100,7 +100,7 @@ namespace VelleLia.Common.Model.Files.Parsing
 		/// <summary>
 		/// Reads the state of the specified file.
 		/// </summary>
-		public static RecordingFileState ReadFileState(FileInfo file)
+		public static RecordingFileState ReadFileState(this FileInfo file)
 		{
 			using(var br = FileProvider.OpenBinaryFileForReadingOrWait(file))
 			{
@@ -117,7 +117,7 @@ namespace VelleLia.Common.Model.Files.Parsing
 		/// <param name="file">file to set acknowledge on</param>
 		/// <param name="time">time of confirm</param>
 		/// <param name="name">name of technican who confirmed</param>
-		public static void AcknowledgeFile(FileInfo file, DateTime time, string name)
+		public static void AcknowledgeFile(this FileInfo file, DateTime time, string name)
 		{
 			try
 			{
@@ -125,8 +125,8 @@ namespace VelleLia.Common.Model.Files.Parsing
 				{
 					bw.Seek(FILE_STATE_OFFSET, SeekOrigin.Begin);
 
-					// set acknowledged
-					bw.Write((ushort) RecordingFileState.Acknowledged);
+					// set acknowledged (bit 1 of the state, as UintToFileStatus reads it)
+					bw.Write((ushort) 2);
 
 					// Acknowledgement time and name are appended at the end of the file, so each
 					// acknowledgement adds 24 bytes: 4 for the seconds and 20 for the name.

@@ -6,7 +6,6 @@ using VelleLia.Common.Model.SignalValues;
 using System.Reflection;
 using VelleLia.Common.ErrorHandling;
 using VelleLia.Common.Model.SignalValues.Groups;
-using VelleLia.Common.Communication.ARACommunication;
 
 namespace VelleLia.Common.Model.Helpers
 {

@@ -139,7 +139,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                     recording.FileName = file.Name;
 
                     // The acknowledge time and signature are present only in closed files.
-                    if (alarm.RecordingFileState == RecordingFileState.Closed)
+                    if (alarm.RecordingFileState == RecordingFileState.Acknowledged)
                     {
                         uint alarmAcknowledgeTime = binaryReader.ReadUInt32();
                         if (alarmAcknowledgeTime != System.Int16.MaxValue)
@@ -212,7 +212,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                     {
                         ApplicationState.Device.VersionErrors.Add("alarm");
                         ErrorHandler.HandleError("AlarmParser.Recording.Parse() - " + file.Name, Resources.AlarmVersionMismatch, true, true, false);
-                        ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.VersionMismatchAlarm));
+                        ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.VersionMismatch));
                     }
                     return null;
                 }
@@ -320,7 +320,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                 alarm.TimePowered = ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32());
                 binaryReader.BaseStream.Seek((4*6) + (2*6) + (2*6) + (4*8), SeekOrigin.Current);
 
-                if (alarm.RecordingFileState == RecordingFileState.Closed)
+                if (alarm.RecordingFileState == RecordingFileState.Acknowledged)
                 {
                     // Jumps over all sample records to reach the acknowledge block, at 24 bytes
                     // per sample.

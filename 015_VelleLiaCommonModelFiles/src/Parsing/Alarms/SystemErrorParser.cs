@@ -89,9 +89,9 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                     alarm.TimePowered = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
 
                     // The acknowledge timestamp and the 20-byte signature are present only for
-                    // UNACKNOWLEDGED files, so this branch decides how much of the file is
+                    // acknowledged files, so this branch decides how much of the file is
                     // consumed.
-                    if (alarm.RecordingFileState == RecordingFileState.UNACKNOWLEDGED) {
+                    if (alarm.RecordingFileState == RecordingFileState.Acknowledged) {
                         uint ack_samepleTime = binaryReader.ReadUInt32();
 
                         if (ack_samepleTime == Int16.MaxValue) {
@@ -181,7 +181,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                 alarm.TimeInMotion = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
                 alarm.TimePowered = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
 
-                if (alarm.RecordingFileState == RecordingFileState.UNACKNOWLEDGED) {
+                if (alarm.RecordingFileState == RecordingFileState.Acknowledged) {
                     uint ack_samepleTime = binaryReader.ReadUInt32();
 
                     if (ack_samepleTime == Int16.MaxValue) {

@@ -149,7 +149,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
                             false);
 
                         ConnectionErrorState.ConnectionErrors.Add(
-                            new ConnectionErrorDescription(ConnectionError.RecordingVersionMismatch)
+                            new ConnectionErrorDescription(ConnectionError.VersionMismatch)
                             );
                     }
 

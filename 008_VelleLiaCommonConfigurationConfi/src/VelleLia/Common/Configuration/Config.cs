@@ -285,7 +285,7 @@ namespace VelleLia.Common.Configuration
                     throw new Exception("Failed to find file " + xmlPath);
 
                 Config configuration = FileTools.DeserializeFile<Config>(xmlPath);
-                MibParser mibParser = new MibParser(PathSettings.GetFile(AdsFile.Mib));
+                MibParser mibParser = new MibParser(PathSettings.GetFile(AdsFile.MibDefinitions));
                 AssignSignals(configuration.DeviceConfiguration, mibParser.MibDefinitions);
                 return configuration;
             }

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+
+namespace AdsDiagnostics.Tests
+{
+    /// <summary>
+    /// The data root of the whole test run: a temporary current directory whose path has no '-'
+    /// (the MIB version is read after the first '-' of the MIB path), holding the shipped
+    /// configuration.xml with test ports, and the MIB. On Linux the data root is a folder literally
+    /// named after the Windows path, below the current directory.
+    /// </summary>
+    public static class TestEnvironment
+    {
+        public const int DevicePort = 16161, TrapPort = 16162, TftpPort = 16969;
+
+        private static readonly object _lock = new object();
+        private static string _dataRoot;
+
+        public static string DataRoot
+        {
+            get
+            {
+                lock (_lock)
+                {
+                    if (_dataRoot == null)
+                    {
+                        string dir = Path.Combine(Path.GetTempPath(), "adstests" + Guid.NewGuid().ToString("N"));
+                        Directory.CreateDirectory(dir);
+                        Environment.CurrentDirectory = dir;
+                        string root = Path.Combine(dir, @"C:\Users\Public\Documents\Dorbetec & Draravo\ADS Online");
+                        string config = Path.Combine(root, "Configuration");
+                        Directory.CreateDirectory(config);
+                        string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Configuration");
+                        File.Copy(Path.Combine(source, "ADS-1.5.8.1.mib"), Path.Combine(config, "ADS-1.5.8.1.mib"));
+                        string xml = File.ReadAllText(Path.Combine(source, "configuration.xml"));
+                        xml = Regex.Replace(xml, "<DevicePort>\\d+</DevicePort>", "<DevicePort>" + DevicePort + "</DevicePort>");
+                        xml = Regex.Replace(xml, "<ServerPort>\\d+</ServerPort>", "<ServerPort>" + TrapPort + "</ServerPort>");
+                        xml = Regex.Replace(xml, "<FtpServerPort>\\d+</FtpServerPort>", "<FtpServerPort>" + TftpPort + "</FtpServerPort>");
+                        File.WriteAllText(Path.Combine(config, "configuration.xml"), xml);
+                        _dataRoot = root;
+                    }
+                    return _dataRoot;
+                }
+            }
+        }
+    }
+}
