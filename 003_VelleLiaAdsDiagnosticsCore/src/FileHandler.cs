@@ -432,7 +432,8 @@ namespace VelleLia.AdsDiagnostics.Core
 
 			// The received file counts as already present when any file in the target folder has
 			// the same MD5 sum, whatever its name; in that case nothing is moved and the existing
-			// target path is returned.
+			// target path is returned. The folder is created on first use.
+			target.Directory.Create();
 			foreach (string f in Directory.GetFiles(target.DirectoryName))
 			{
 				localfile = FileDefinitions.GetFileInfoFromFileName(f);

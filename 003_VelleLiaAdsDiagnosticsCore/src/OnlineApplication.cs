@@ -228,12 +228,12 @@ namespace VelleLia.AdsDiagnostics.Core
         }
 
         /// <summary>
-        /// Compares the version in the local MIB file name, taken between the first '-' and ".mib",
+        /// Compares the version in the local MIB file's name, taken between its first '-' and ".mib",
         /// with the device's; "x-1.5.7.mib" gives "1.5.7".
         /// </summary>
         private void ValidateMibFileVersion(string deviceMibFileVersion)
         {
-            string mibFileName = PathSettings.GetFile(AdsFile.MibDefinitions);
+            string mibFileName = System.IO.Path.GetFileName(PathSettings.GetFile(AdsFile.MibDefinitions));
             int mibNameStart = mibFileName.IndexOf('-');
             string localMibFileVersion = mibFileName.Substring(mibNameStart + 1, mibFileName.IndexOf(".mib") - mibNameStart - 1);
 

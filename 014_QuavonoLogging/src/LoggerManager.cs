@@ -115,6 +115,8 @@ namespace Quavono.Logging
                 // reach it between writes.
                 using (var sw = FileProvider.OpenTextFileForWritingOrWait(this._file, TimeSpan.FromSeconds(10)))
                 {
+                    // Messages are appended to the end of the log.
+                    sw.BaseStream.Seek(0, SeekOrigin.End);
                     sw.WriteLine(String.Format(_format, DateTime.Now, level, message));
                     sw.Flush();
                 }

@@ -115,7 +115,7 @@ namespace SnmpSharpNet
     }
 
     /// <summary>
-    /// OCTET STRING; text goes on the wire as UTF-8 and is read back the same way.
+    /// OCTET STRING; text goes on the wire as UTF-8 and is read back the same way (null as empty).
     /// </summary>
     public class OctetString : AsnType
     {
@@ -123,7 +123,7 @@ namespace SnmpSharpNet
 
         public OctetString(string value)
         {
-            _data = Encoding.UTF8.GetBytes(value);
+            _data = Encoding.UTF8.GetBytes(value ?? string.Empty);
         }
 
         internal OctetString(byte[] data)

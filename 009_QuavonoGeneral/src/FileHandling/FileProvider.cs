@@ -255,6 +255,8 @@ namespace Quavono.General.FileHandling
 			// The time out applies to each stage separately. The delete below runs its own time
 			// out, so the whole move can take about twice the limit.
 			var start = DateTime.Now;
+			// The destination folder (e.g. a session folder) is created on first use.
+			destination.Directory.Create();
 			while (true)
 			{
 				try
