@@ -25,6 +25,14 @@ namespace VelleLia.Common.Model.Files
 
 		// Log files that are requested with the log suffix
 		LOG_ALARMS,
-		LOG_IO_STATUS
+		LOG_IO_STATUS,
+
+		// Used by the visual components; GetFileTypeFromID never returns these
+		RecordingDay,
+		MinMax,
+		RecordingHour,
+		Recording,
+		STATIC_DATA,
+		AmbientTemperatureAndHumidity
 	}
 }

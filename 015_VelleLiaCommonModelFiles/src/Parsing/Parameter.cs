@@ -12,6 +12,13 @@ namespace VelleLia.Common.Model.Files.Parsing
 		SupplyVoltage,
 		Frequency,
 		LightUnitCurrent,
-		ShaftSpeed
+		ShaftSpeed,
+
+		// Used by the visual components' value converter; no recording holds these
+		PRODUCT_EXTRUDER_ACTUAL,
+		PRODUCT_EXTRUDER_SPEED_ACTUAL,
+		PRODUCT_ADDITION_SPEED_ACTUAL,
+		PIPE_COOLING_1_IN,
+		AMBIENT
 	}
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 
-using Quavono.MvvmLibrary.Command;
 using Quavono.MvvmLibrary.ViewModels;
 
 using VelleLia.AdsDiagnostics.States;
@@ -281,13 +280,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 if (unacknowledgedCount >= MAX_UNACKNOWLEDGED)
                 {
                     // Alarm files (type 20000) take precedence over error files (type 60000),
-                    // taken in list order, and only files whose recording is COMPLETE qualify.
+                    // taken in list order, and only files whose recording is complete (NotAcknowledged) qualify.
                     foreach (AlarmViewModel alarm in Alarms)
                     {
                         if (!alarm.IsAcknowledged)
                         {
                             if ((int)FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == 20000
-                             && alarm.Alarm.RecordingFileState == RecordingFileState.COMPLETE)
+                             && alarm.Alarm.RecordingFileState == RecordingFileState.NotAcknowledged)
                             {
                                 AsyncDeviceCommunicator.AcknowledgeAlarm(alarm.Alarm, "Auto", null, null);
                                 // Returning here keeps it to one acknowledgement per call.
@@ -300,7 +299,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                         if (!alarm.IsAcknowledged)
                         {
                             if ((int)FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == 60000
-                             && alarm.Alarm.RecordingFileState == RecordingFileState.COMPLETE)
+                             && alarm.Alarm.RecordingFileState == RecordingFileState.NotAcknowledged)
                             {
                                 AsyncDeviceCommunicator.AcknowledgeAlarm(alarm.Alarm, "Auto", null, null);
                                 return;

@@ -27,9 +27,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                // Any other state, including Acknowledged and TriggeredByUser, shows the recording
+                // Any other state, including Acknowledged and NotReadyForAcknowledge, shows the recording
                 // text.
-                if (Alarm.RecordingFileState == RecordingFileState.TriggeredByCondition)
+                if (Alarm.RecordingFileState == RecordingFileState.NotAcknowledged)
                 {
                     if (IsAcking())
                         return Resources.Acknowledging;
@@ -99,7 +99,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                if (Alarm.RecordingFileState == RecordingFileState.TriggeredByUser)
+                if (Alarm.RecordingFileState == RecordingFileState.NotReadyForAcknowledge)
                     return Resources.RecordingAlarmData;
                 
                 return Resources.ToReadDiagnostics;
@@ -275,12 +275,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         private bool CanAcknowledgeCommand()
         {
             // Requires a logged-in user with a non-empty name, a connection, no acknowledge in
-            // progress and an alarm still TriggeredByCondition. The user, connection and recording
+            // progress and an alarm still NotAcknowledged. The user, connection and recording
             // state handlers re-query this when those inputs change.
             return ApplicationState.LoggedInUser != null && !String.IsNullOrEmpty(ApplicationState.LoggedInUser.Name) 
                 && ApplicationState.IsConnected
                 && !_acknowledgeInProgress
-                && Alarm.RecordingFileState == RecordingFileState.TriggeredByCondition;
+                && Alarm.RecordingFileState == RecordingFileState.NotAcknowledged;
         }
     }
 }

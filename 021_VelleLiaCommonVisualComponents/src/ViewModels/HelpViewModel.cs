@@ -34,7 +34,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                var path = PathSettings.GetFile(AdsFile.HelpComPathInstalled);
+                var path = PathSettings.GetFile(AdsFile.GeneralHelp);
                 return path;
             }
         }
@@ -43,7 +43,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                string destinationPath = PathSettings.GetFile(AdsFile.HelpCommunicationPath);
+                string destinationPath = PathSettings.GetFile(AdsFile.ConnectionHelp);
                 return destinationPath;
             }
         }
@@ -52,7 +52,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                string destinationPath = PathSettings.GetFile(AdsFile.HelpContactPath);
+                string destinationPath = PathSettings.GetFile(AdsFile.ContactHelp);
                 return destinationPath;
             }
         }
@@ -100,7 +100,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
             else
             {
-                ErrorHandler.HandleError("SystemReport", "Failed to create the system report", showMessage: true, triggerCommunicationError: true, immediate: false);
+                ErrorHandler.HandleError("SystemReport", "Failed to create the system report", printToLog: true, showInUI: true, terminate: false);
             }
         }
 
@@ -116,7 +116,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
 
         private void OnReportSignalUpdated()
         {
-            if(ApplicationState.Device.ManufacturerParameters.SystemReportExecute.Value == (int) ModifyFile.NONE)
+            if(ApplicationState.Device.ManufacturerParameters.SystemReportExecute.Value == VelleLia.Common.Model.SignalValues.DefinedValues.WAIT)
             {
                 // The report is ready on the device, so request the file and wait up to 20 s for
                 // it to arrive.
@@ -139,9 +139,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
 
         private void OnFileReceived(object sender, DeviceFileReceivedEventArgs e)
         {
-            // FileType and LOGFILE are different enum types, so both are compared as int. Any
+            // Only the system report ends the wait. Any
             // other received file leaves this handler subscribed.
-            if ((int) e.FileType == (int) DeviceFiles.LOGFILE)
+            if (e.FileType == VelleLia.Common.Model.Files.FileType.SystemReport)
             {
                 FileHandler.Instance.FileReceived -= OnFileReceived;
                 _reportFileRequestTimeoutTimer.Stop();
@@ -234,7 +234,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             try
             {
-                Process.Start(PathSettings.GetFile(AdsFile.ElektronischeBetriebsanleitungEn));
+                Process.Start(PathSettings.GetFile(AdsFile.PDFHelpFileEn));
             }
             catch (Exception exc)
             {
@@ -260,7 +260,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             try
             {
-                Process.Start(PathSettings.GetFile(AdsFile.ElektronischeBetriebsanleitungDe));
+                Process.Start(PathSettings.GetFile(AdsFile.PDFHelpFileDe));
             }
             catch (Exception exc)
             {

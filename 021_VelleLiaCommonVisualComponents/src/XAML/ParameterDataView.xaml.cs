@@ -1,6 +1,3 @@
-using VelleLia.Common.VisualComponents.StateViews.AnalysisStates;
-using VelleLia.Common.VisualComponents.StateViews.AnalysisStates.EventArgs;
-using VelleLia.Common.VisualComponents.ViewModels.AnalysisViewModels;
 using System.Windows.Controls;
 
 namespace VelleLia.Common.VisualComponents.XAML

@@ -7,7 +7,6 @@ using VelleLia.Common.Model.Conversion;
 using VelleLia.Common.Model.Files;
 using VelleLia.Common.Model.Files.Parsing;
 using VelleLia.Common.Model.Files.Recordings;
-using VelleLia.Common.Model.Files.Tracings;
 using VelleLia.AdsDiagnostics.States;
 
 #endregion
@@ -30,7 +29,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
       _friendlyName = RecordingFileNameConverter.GetFriendlyNameFromFileName(File.Name);
       FriendlyName = _friendlyName;
       ID = FileDefinitions.GetIDFromFileName(file.Name);
-      // Recording starts unset; the ERROR_LOG_FILE branches use this to decide whether to parse.
+      // Recording starts unset; the ManualRecording branches use this to decide whether to parse.
       Recording = null;
     }
 
@@ -86,7 +85,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
       switch (FileType)
       {
-        case FileType.ERROR_LOG_FILE:
+        case FileType.ManualRecording:
           // A parsed recording is kept in Recording, so it is parsed only once. A failed parse
           // leaves Recording null, so a later call parses again.
           if (Recording == null)
@@ -96,9 +95,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
           }
           break;
 
-        case FileType.WARNING:
-        case FileType.ALARM:
-        case FileType.ALARM_LOG:
+        case FileType.LogWarning:
+        case FileType.LogError:
+        case FileType.SystemErrorFile:
           // Alarm times are not cached and are read again on every call.
           AsyncDeviceFileParser.ReadTimeOfAlarm(File, OnAlarmTimeRead, ApplicationState.UIThreadDispatcher);
           break;
@@ -121,7 +120,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
       switch (FileType)
       {
-        case FileType.ERROR_LOG_FILE:
+        case FileType.ManualRecording:
           if (Recording == null)
           {
             // Runs on the calling thread and blocks until the file is parsed.
@@ -129,9 +128,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
           }
           break;
 
-        case FileType.WARNING:
-        case FileType.ALARM:
-        case FileType.ALARM_LOG:
+        case FileType.LogWarning:
+        case FileType.LogError:
+        case FileType.SystemErrorFile:
           OnAlarmTimeRead(DeviceFileParser.ReadTimeOfAlarm(File));
           break;
 

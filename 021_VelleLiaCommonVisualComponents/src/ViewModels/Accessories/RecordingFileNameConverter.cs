@@ -21,31 +21,31 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
       switch (fileType)
       {
-        case FileType.LAST_24H:
+        case FileType.HistoryLast24Hours:
           fileDescription = LAST_24H_FRIENDLY_NAME;
           break;
 
-        case FileType.LAST_MONTH:
+        case FileType.HistoryLastMonth:
           fileDescription = LAST_MONTH_FRIENDLY_NAME;
           break;
 
-        case FileType.LAST_HOUR:
+        case FileType.HistoryLastHour:
           fileDescription = LAST_HOUR_FRIENDLY_NAME;
           break;
 
-        case FileType.MEASUREMENT_FILE_LIFETIME:
+        case FileType.HistoryLifetime:
           fileDescription = LIFETIME_FRIENDLY_NAME;
           break;
 
-        case FileType.ERROR_LOG_FILE:
+        case FileType.ManualRecording:
           fileDescription = MANUAL_RECORDING_FRIENDLY_NAME;
           break;
  
-        case FileType.LOG_FILE:
+        case FileType.ErrorLogfile:
           fileDescription = ERROR_LOGFILE_FRIENDLY_NAME;
           break;
 
-        case FileType.WARNING:
+        case FileType.LogWarning:
           // If no ID number can be taken from the name, the bare file name is shown, so listing
           // does not fail.
           try
@@ -59,7 +59,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
           }
           break;
 
-        case FileType.ALARM:
+        case FileType.LogError:
           try
           {
             fileDescription = string.Format(ALARM_FRIENDLY_NAME, FileDefinitions.GetIDNoFromFileName(fileName));

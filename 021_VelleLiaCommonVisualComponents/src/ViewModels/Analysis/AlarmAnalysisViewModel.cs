@@ -18,7 +18,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         private DateTime _timeOfSelectedAlarm;
         private string _lineText;
 
-        public AlarmAnalysisViewModel() : base(AdsSessionFolder.AlarmsFromDevice)
+        public AlarmAnalysisViewModel() : base(AdsSessionFolder.AlarmRecordings)
         {
             if (!IsInDesignMode)
             {

@@ -189,7 +189,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             foreach (FileInfo file in directory.GetFiles())
             {
                 FileDefinitions.GetFileTypeFromFileName(file.Name, out fileId, out fileType);
-                if (fileType == FileType.NotSet)
+                if (fileType == FileType.Unknown)
                     continue;
 
                 // Check if file already exists in the recording file list.
@@ -197,16 +197,16 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                 if (existingRecordingFile == null)
                 {
                     // Ensure files are sorted when inserted
-                    if ((fileType == FileType.ThermicLog) || (fileType == FileType.ThermicLogAbsolute))
+                    if ((fileType == FileType.HistoryLastHour) || (fileType == FileType.HistoryLast24Hours))
                         RecordingFiles.Add(new RecordingFile(file));
-                    else if (fileType == FileType.ExternalReferenceLog)
+                    else if (fileType == FileType.HistoryLifetime)
                     { 
                         RecordingFiles.Add(new RecordingFile(file));
                         systemLogReached = true;
                     }
-                    else if (fileType == FileType.ThermicLogLongTerm)
+                    else if (fileType == FileType.HistoryLastMonth)
                     {
-                        // Insert before the external reference log, which was added at the end in
+                        // Insert before the lifetime file, which was added at the end in
                         // this pass.
                         if(systemLogReached)
                             RecordingFiles.Insert(RecordingFiles.Count - 1, new RecordingFile(file));
@@ -474,9 +474,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             else
             {
                 // These log types show the unit instead of the recording period and stop time.
-                if (_selectedRecordingFile.FileType == FileType.RefrigerantLog ||
-                    _selectedRecordingFile.FileType == FileType.EnergySavingLog ||
-                    _selectedRecordingFile.FileType == FileType.StateLog)
+                if (_selectedRecordingFile.FileType == FileType.LogError ||
+                    _selectedRecordingFile.FileType == FileType.LogWarning ||
+                    _selectedRecordingFile.FileType == FileType.SystemErrorFile)
                     ParameterCaption = string.Format("{0} ({1})", _selectedParameter.FriendlyName, _selectedParameter.Unit);
                 else
                 {
@@ -611,24 +611,24 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             {
                 // Each of these log types has a minimum total width, so the start is moved back to
                 // keep at least that span before the stop time.
-                case FileType.ThermicLogAbsolute:
+                case FileType.HistoryLast24Hours:
                     minRange = new TimeSpan(23, 0, 0);
                     if (totalStart > totalStop - minRange)
                         totalStart = totalStop - minRange;
                     break;
-                case FileType.ThermicLogLongTerm:
+                case FileType.HistoryLastMonth:
                     minRange = new TimeSpan(719, 0, 0);
                     if (totalStart > totalStop - minRange)
                         totalStart = totalStop - minRange;
                     break;
-                case FileType.ThermicLog:
+                case FileType.HistoryLastHour:
                     // No real recordings smaller than one hour for TL.
                     minRange = new TimeSpan(0, 59, 59);
                     if (totalStart > totalStop - minRange)
                         totalStart = totalStop - minRange;
                     break;
-                case FileType.EnergySavingLog:
-                case FileType.RefrigerantLog:
+                case FileType.LogWarning:
+                case FileType.LogError:
                     {
                         // Hardcoded max range for state log
                         DateTime time = AlarmParser.ReadLocalTimeOfAlarmFromFile(FileDefinitions.GetFileInfoFromFileName(SelectedRecordingFile.File.Name));
@@ -636,7 +636,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                         totalStart = time - TimeSpan.FromSeconds(300);
                     }
                     break;
-                case FileType.ExternalReferenceLog:
+                case FileType.HistoryLifetime:
                 default:
                     break;
             }
@@ -701,10 +701,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             #region Set minimum range for parameter
             TimeSpan minRange;
             FileType fileType = this.SelectedRecordingFile.FileType;
-            if (fileType != FileType.ExternalReferenceLog)
+            if (fileType != FileType.HistoryLifetime)
             {
-                // The view may not be narrower than ten data periods, or one period for external
-                // reference logs, so a zoomed view always shows several points. Worked example:
+                // The view may not be narrower than ten data periods, or one period for the
+                // lifetime file, so a zoomed view always shows several points. Worked example:
                 // with a 1 minute period and a requested span of 4 minutes, the correction is (10
                 // - 4) / 2 = 3 minutes on each side, which gives a 10 minute view around the same
                 // centre.

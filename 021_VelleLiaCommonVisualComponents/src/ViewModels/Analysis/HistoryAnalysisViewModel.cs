@@ -28,7 +28,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 		/// Constructor.
 		/// </summary>
 		public HistoryAnalysisViewModel()
-			: base(Common.Configuration.Paths.AdsSessionFolder.History)
+			: base(Common.Configuration.Paths.AdsSessionFolder.HistoryRecordings)
 		{
 			// Subscriptions are skipped in the designer so the design surface never touches live
 			// device state.
@@ -163,7 +163,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 		protected override void UpdateUpdateVisibility()
 		{
 			// The update button is offered only for ambient temperature and humidity recordings.
-			if (Model.Files.FileNames.FileType.AmbientTemperatureAndHumidity == SelectedRecordingFile.FileType)
+			if (Model.Files.FileType.AmbientTemperatureAndHumidity == SelectedRecordingFile.FileType)
 				UpdateVisibility = Visibility.Visible;
 			else
 				UpdateVisibility = Visibility.Hidden;

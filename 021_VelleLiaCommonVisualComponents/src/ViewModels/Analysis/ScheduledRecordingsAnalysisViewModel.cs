@@ -55,7 +55,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         /// designer.
         /// </summary>
         public ScheduledRecordingsAnalysisViewModel()
-            : base(AdsSessionFolder.RemoteRecording)
+            : base(AdsSessionFolder.ManualRecordings)
         {
             if (!ViewModelBase.IsInDesignMode)
             {

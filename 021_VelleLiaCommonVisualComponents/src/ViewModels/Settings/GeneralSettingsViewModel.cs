@@ -125,7 +125,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
             CommunicationHelper.RefreshIPCollection(LocalIPs);
             // After a subnet mismatch, picks the local IP closest to the configured device IP and
             // saves at once, so a reconnect follows a network change.
-            if (ConnectionErrorState.HasError(ConnectionError.CANNOT_CONNECT_TO_LOCAL_IP))
+            if (ConnectionErrorState.HasError(ConnectionError.SubnetMismatch))
             {
                 SelectedLocalIP = CommunicationHelper.GetClosestMatchingIP(LocalIPs, IPAddress.Parse(Config.Instance.DeviceIP));
                 if (SelectedLocalIP != null)
@@ -396,11 +396,11 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
             // A mismatch adds CANNOT_CONNECT_TO_LOCAL_IP, which the next network refresh reacts to
             // by choosing a closer IP.
             if(!CommunicationHelper.AreInSameSubnet(_encoderEndpoint.Address, _selectedLocalIP, localSubnetMask))
-                ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.CANNOT_CONNECT_TO_LOCAL_IP));
+                ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.SubnetMismatch));
             else
             {
-                if (ConnectionErrorState.HasError(ConnectionError.CANNOT_CONNECT_TO_LOCAL_IP))
-                    ConnectionErrorState.ClearError(ConnectionError.CANNOT_CONNECT_TO_LOCAL_IP);
+                if (ConnectionErrorState.HasError(ConnectionError.SubnetMismatch))
+                    ConnectionErrorState.ClearError(ConnectionError.SubnetMismatch);
             }
         }
 
@@ -438,7 +438,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 
         private void LoadSessionStates()
         {
-            string path = PathSettings.GetFolder(AdsFolder.ST_TmpDiagnosticsPath);
+            string path = PathSettings.GetFolder(AdsFolder.Sessions);
             // Session folders are named by numeric id; other folder names are skipped.
             string[] folders = System.IO.Directory.GetDirectories(path);
             ArrayList sessionsId = new ArrayList();
@@ -505,9 +505,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         {
             // Port fields are shown only when a connection error points to a port or address
             // problem.
-            bool t = ConnectionErrorState.HasError(ConnectionError.DEVICE_DOES_NOT_RESPOND) ||
-                ConnectionErrorState.HasError(ConnectionError.DEVICE_RESPONSE_ON_WRONG_PORT) ||
-                ConnectionErrorState.HasError(ConnectionError.DEVICE_RESPONSE_FROM_WRONG_IP);
+            bool t = ConnectionErrorState.HasError(ConnectionError.SnmpPortUnavailable) ||
+                ConnectionErrorState.HasError(ConnectionError.SnmpTrapPortUnavailable) ||
+                ConnectionErrorState.HasError(ConnectionError.TFTPPortUnavailable);
             if(t)
                 PortVisibility = Visibility.Visible;
             else
@@ -581,8 +581,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 if (ApplicationState.IsConnected)
                 {
                     VelleLia.AdsDiagnostics.Core.FileHandler.Instance.Restart();
-                    AsyncDeviceCommunicator.RequestFile(VelleLia.Common.Model.Files.FileType.DIAG_A1, null, null);
-                    AsyncDeviceCommunicator.RequestFile(VelleLia.Common.Model.Files.FileType.DIAG_A3, null, null);
+                    AsyncDeviceCommunicator.RequestFile(VelleLia.Common.Model.Files.FileType.LogfileFlash, null, null);
+                    AsyncDeviceCommunicator.RequestFile(VelleLia.Common.Model.Files.FileType.LogfileRAM, null, null);
                     AsyncDeviceCommunicator.RequestFile(VelleLia.Common.Model.Files.FileType.STATIC_DATA, true, null, null);
                 }
             }

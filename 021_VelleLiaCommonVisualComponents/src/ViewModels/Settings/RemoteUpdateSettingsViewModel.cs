@@ -229,7 +229,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
             // The destination is the control folder plus the source's file name. Only that name is
             // passed to SendRemoteUpdate, not the full path.
             var source = new FileInfo(_path);
-            var destination = new FileInfo(PathSettings.GetFolder(AdsFolder.Control) +
+            var destination = new FileInfo(PathSettings.GetFolder(AdsFolder.FTP) +
                                            Path.DirectorySeparatorChar +
                                            source.Name);
             // If the copy throws an IOException, the state reset and the send are skipped, so no

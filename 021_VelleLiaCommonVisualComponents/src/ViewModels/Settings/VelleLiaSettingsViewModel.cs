@@ -233,7 +233,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 
 		private void GetErrorLogfile(object notUsed)
 		{
-			DirectoryInfo sessionFolder = new DirectoryInfo(PathSettings.GetSessionFolder(ApplicationState.DisplayDevice.SerialNumber, AdsSessionFolder.Online));
+			DirectoryInfo sessionFolder = new DirectoryInfo(PathSettings.GetSessionFolder(ApplicationState.DisplayDevice.SerialNumber, AdsSessionFolder.Root));
 			// The error log is expected in the online session folder as <serial>_100001.bin.
 			FileInfo logFile = new FileInfo(Path.Combine(sessionFolder.FullName, ApplicationState.DisplayDevice.SerialNumber + "_100001.bin"));
 			if (!logFile.Exists)

@@ -6,12 +6,7 @@ using VelleLia.AdsDiagnostics.Core.Sessions;
 
 using VelleLia.Common.ErrorHandling;
 using VelleLia.Common.Model.Communication;
-using VelleLia.Common.Model.Events;
-using VelleLia.Common.Model.Measurements.Alarms;
 using VelleLia.Common.Model.SignalValues;
-using VelleLia.Common.Model.SignalValues.Commands;
-using VelleLia.Common.Model.SignalValues.SignalValidators;
-using VelleLia.Common.VisualComponents.Views.AlarmListView;
 
 
 namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues

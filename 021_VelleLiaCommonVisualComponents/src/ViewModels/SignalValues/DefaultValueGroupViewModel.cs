@@ -1,4 +1,5 @@
 using VelleLia.AdsDiagnostics.Core.Sessions;
+using VelleLia.Common.Model.SignalValues.Groups;
 
 namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 {
@@ -7,6 +8,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
     /// </summary>
     public class DefaultValueGroupViewModel<T> : BasicValueGroupViewModel<T, T>
     {
+        public DefaultValueGroupViewModel(DefaultValueGroup<T> valueGroup) : base(valueGroup)
+        {
+        }
+
         public DefaultValueGroupViewModel(OfflineValueGroup<T> v) : base(v)
         {
         }
