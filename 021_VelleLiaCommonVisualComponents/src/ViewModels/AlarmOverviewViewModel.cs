@@ -176,9 +176,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                     {
                         // The index counts back from the end by the previous system error's ID.
                         // Example: with 10 items, the first error lands at 10 - 0 - 1 = 9; a next
-                        // error with a larger ID, after ID 3, lands at 11 - 3 - 1 = 7.
+                        // error with a larger ID, after ID 3, lands at 11 - 3 - 1 = 7. An index
+                        // before the start inserts at the top.
                         if (alarm.ID > id)
-                            Alarms.Insert(Alarms.Count - (int)id - 1, newAlarm);
+                            Alarms.Insert(Math.Max(Alarms.Count - (int)id - 1, 0), newAlarm);
                         else
                             Alarms.Add(newAlarm);
 
@@ -198,7 +199,6 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                         {
                             SelectedAlarm = newAlarm;
                             vm = newAlarm;
-                            RaisePropertyChanged("SelectedRecordingFile");
                         }
                     }
                 }

@@ -107,9 +107,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                // Reads ApplicationState.Device directly, without the null check used for
-                // DisplayDevice.
-                if (ApplicationState.Device.Data.SerialNumberChild1.Value == 0)
+                // The displayed device, which may be a saved session's, decides.
+                if (Device == null || Device.SerialNumberChild1 == 0)
                     return Visibility.Collapsed;
                 else
                     return Visibility.Visible;

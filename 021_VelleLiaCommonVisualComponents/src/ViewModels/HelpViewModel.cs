@@ -101,6 +101,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             else
             {
                 ErrorHandler.HandleError("SystemReport", "Failed to create the system report", printToLog: true, showInUI: true, terminate: false);
+                _creatingErrorReport = false;
+                AsyncDeviceCommunicator.DisableWriting();
             }
         }
 
@@ -131,9 +133,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             else
             {
                 var timeSinceRequest = DateTime.Now - _reportRequestedTime;
-                // Polling continues only within 5 s of the request.
+                // Polling continues only within 5 s of the request; after that the archive is
+                // built without the system report.
                 if (timeSinceRequest < GENERATE_REPORT_REQUEST_TIMEOUT)
                     _reportGenerationTimeoutTimer.Start();
+                else
+                    CreateErrorReportZipWithoutReport();
             }
         }
 
@@ -147,6 +152,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 _reportFileRequestTimeoutTimer.Stop();
                 Zipper.CreateErrorReportZip(ApplicationState.DisplayDevice.SerialNumber);
                 _creatingErrorReport = false;
+                AsyncDeviceCommunicator.DisableWriting();
             }
         }
 
@@ -154,10 +160,17 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         private void OnReportFileRequestTimeout(object sender, ElapsedEventArgs e)
         {
             _reportFileRequestTimeoutTimer.Stop();
+            FileHandler.Instance.FileReceived -= OnFileReceived;
+            CreateErrorReportZipWithoutReport();
+        }
+
+        private void CreateErrorReportZipWithoutReport()
+        {
             // Timer events run on a thread-pool thread, so the archive is built through the UI
             // dispatcher. Invoke waits for the zip to finish before the flag is cleared.
             ApplicationState.UIThreadDispatcher.Invoke(new Action<uint>(CreateErrorReportZip), ApplicationState.DisplayDevice.SerialNumber);
             _creatingErrorReport = false;
+            AsyncDeviceCommunicator.DisableWriting();
         }
 
         /// <summary>

@@ -68,6 +68,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 ExpanderNotExpandedHeader = Resources.ShowDeviceList;
                 _deviceListExpanderHeader = ExpanderExpandedHeader;
                 _isExpandedCheck = true;
+
+                if (ApplicationState.LocalEndpoint != null)
+                    IP = ApplicationState.LocalEndpoint.Address;
             }
         }
 
@@ -239,7 +242,6 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             if (e.NewValue != null)
                 e.NewValue.Updated += OnDeviceUpdated;
 
-            RaisePropertyChanged("Alarm");
             RaisePropertyChanged("CurrentTime");
         }
 
@@ -266,6 +268,17 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             RaisePropertyChanged("IsConnected");
         }
         #endregion
+        /// <summary>
+        /// Whether the application is connected to the device
+        /// </summary>
+        public bool IsConnected
+        {
+            get
+            {
+                return ApplicationState.IsConnected;
+            }
+        }
+
         /// <summary>
         /// The local IP address used for the connection
         /// </summary>
@@ -366,7 +379,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
         }
 
-        public Brush ProgressBarColor
+        public System.Windows.Media.Brush ProgressBarColor
         {
             get
             {
@@ -374,9 +387,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 // while no file request error has been counted, and switches as soon as Errors is
                 // nonzero.
                 if (FileRequestState.Errors == 0)
-                    return new SolidBrush(Color.FromArgb(255, 255, 128, 0));
+                    return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 255, 128, 0));
                 else
-                    return new SolidBrush(Color.FromArgb(0x1D328));
+                    return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 0x01, 0xD3, 0x28));
             }
         }
 

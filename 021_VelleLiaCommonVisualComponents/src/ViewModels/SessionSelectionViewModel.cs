@@ -75,7 +75,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
 
             if (!deviceFound)
-                ApplicationState.UIThreadDispatcher.Invoke(new Action<SessionViewModel>(AvailableDevices.Add), new SessionViewModel(e.Session.DeviceState,null));
+                ApplicationState.UIThreadDispatcher.Invoke(new Action<SessionViewModel>(AvailableDevices.Add), new SessionViewModel(e.Session.DeviceState,SnmpCommunicator.Instance));
         }
 
         #endregion
@@ -105,7 +105,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
             set
             {
-                if (ApplicationState.DisplayDevice != value)
+                if (SelectedDevice != value)
                 {
                     // Before switching, the current entry takes over the last endpoint of the
                     // displayed device, so it keeps the address it was last reached at.
@@ -160,8 +160,6 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         private void OnDisplayDeviceChanged(object sender, Quavono.General.Events.ValueChangedEventArgs<IDetailedDeviceDescription> e)
         {
             RaisePropertyChanged("SelectedDevice");
-            RaisePropertyChanged("DisplayDevice");
-            RaisePropertyChanged("CustomerLabel");
 
             // The Updated handler moves from the old device to the new one. Only the displayed
             // device is watched, and the previous one no longer calls back here.
@@ -193,7 +191,6 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             {
                 RefreshStates();
                 RaisePropertyChanged("SelectedDevice");
-                RaisePropertyChanged("DisplayDevice");
             }
         }
 

@@ -91,8 +91,8 @@ namespace VelleLia.Common.VisualComponents.XAML
         {
             if ((bool)e.NewValue)
             {
-                (d as AlarmConfigurationView)._tbCustomerAlarmLevelLow.Visibility = Visibility.Visible;
-                (d as AlarmConfigurationView)._txtCustomerAlarmLevelLow.Visibility = Visibility.Visible;
+                (d as AlarmConfigurationView)._tbCustomerAlarmLevelLow.Visibility = (d as AlarmConfigurationView).EditMode ? Visibility.Hidden : Visibility.Visible;
+                (d as AlarmConfigurationView)._txtCustomerAlarmLevelLow.Visibility = (d as AlarmConfigurationView).EditMode ? Visibility.Visible : Visibility.Hidden;
             }
             else
             {
@@ -137,8 +137,8 @@ namespace VelleLia.Common.VisualComponents.XAML
         {
             if ((bool)e.NewValue)
             {
-                (d as AlarmConfigurationView)._tbCustomerAlarmLevelHigh.Visibility = Visibility.Visible;
-                (d as AlarmConfigurationView)._txtCustomerAlarmLevelHigh.Visibility = Visibility.Visible;
+                (d as AlarmConfigurationView)._tbCustomerAlarmLevelHigh.Visibility = (d as AlarmConfigurationView).EditMode ? Visibility.Hidden : Visibility.Visible;
+                (d as AlarmConfigurationView)._txtCustomerAlarmLevelHigh.Visibility = (d as AlarmConfigurationView).EditMode ? Visibility.Visible : Visibility.Hidden;
             }
             else
             {

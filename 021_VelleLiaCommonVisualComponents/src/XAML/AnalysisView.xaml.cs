@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Quavono.MvvmLibrary.Behaviors.TabControls;
 using VelleLia.Common.VisualComponents.XAML.AnalysisViews;
 
 namespace VelleLia.Common.VisualComponents.XAML
@@ -16,8 +17,8 @@ namespace VelleLia.Common.VisualComponents.XAML
         /// </summary>
         public AnalysisView()
         {
-            // Builds the control from XAML. Its only content is the history analysis view,
-            // reachable through the historyAnalysisView field.
+            // Builds the control from XAML: the history, alarm and recordings analysis tabs. The
+            // history analysis view is reachable through the historyAnalysisView field.
             InitializeComponent();
         }
 
@@ -30,7 +31,15 @@ namespace VelleLia.Common.VisualComponents.XAML
         /// </summary>
         private void TabControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // The view model of the selected tab's view is activated, if it wants to be. Selection
+            // changes of lists inside the tabs bubble up here too and are skipped.
+            if (e.OriginalSource != sender)
+                return;
 
+            TabItem selectedTab = (sender as TabControl).SelectedItem as TabItem;
+            IActive active = (selectedTab.Content as FrameworkElement).DataContext as IActive;
+            if (active != null)
+                active.Activate(sender);
         }
 
         #endregion            

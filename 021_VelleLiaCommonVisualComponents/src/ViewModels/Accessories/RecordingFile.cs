@@ -1,6 +1,7 @@
 #region Using directives
 
 using System;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using VelleLia.Common.Model.Conversion;
@@ -15,12 +16,15 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 {
   /// <summary>
   /// Wraps a recorded device file with its display name, type and ID. FriendlyInfo stays null until
-  /// one of the Update methods sets it.
+  /// one of the Update methods sets it, which raises PropertyChanged.
   /// </summary>
-  public class RecordingFile
+  public class RecordingFile : INotifyPropertyChanged
   {
     private Recording _recording;
     private string _friendlyName;
+    private string _friendlyInfo;
+
+    public event PropertyChangedEventHandler PropertyChanged;
 
     public RecordingFile(FileInfo file)
     {
@@ -47,8 +51,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
     public string FriendlyInfo
     {
-      get;
-      private set;
+      get { return _friendlyInfo; }
+      private set
+      {
+        _friendlyInfo = value;
+        if (PropertyChanged != null)
+          PropertyChanged(this, new PropertyChangedEventArgs("FriendlyInfo"));
+      }
     }
 
     public FileType FileType

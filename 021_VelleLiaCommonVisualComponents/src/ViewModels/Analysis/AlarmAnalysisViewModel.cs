@@ -66,9 +66,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 
         protected override void UpdateAlarmList()
         {
-            // Selection is cleared before refreshing so it cannot point at a file no longer in the
-            // list.
-            SelectedRecordingFile = null;
+            // The selection is kept; refreshing only adds the files that are new.
             RefreshAvailableFiles();
         }
 

@@ -232,6 +232,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                 }
                 else if(string.IsNullOrEmpty(recordingFile.FriendlyInfo))
                 {
+                    recordingFile.PropertyChanged -= RecordingFriendlyInfoChanged;
+                    recordingFile.PropertyChanged += RecordingFriendlyInfoChanged;
                     recordingFile.UpdateFriendlyInfoAsync();
                 }
             }

@@ -69,6 +69,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 
                 ApplicationState.ConnectionStatusChanged += OnConnectionStatusChanged;
                 ApplicationState.DeviceChanged += OnDeviceChanged;
+                UpdateRecordingSlots();
 
                 ScheduledRecordingsHeader = VelleLia.AdsDiagnostics.Language.Properties.Resources.HideScheduledRecordings;
 
@@ -100,6 +101,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                 RecordingSlots.Add(new RecordingSlotViewModel(4, ApplicationState.Device.Recording.Slot4));
                 RecordingSlots.Add(new RecordingSlotViewModel(5, ApplicationState.Device.Recording.Slot5));
 
+                // Removed first, so rebuilding on every connection change subscribes each once.
+                ApplicationState.Device.Recording.Slot1.Active.ValueChanged -= OnActiveChanged;
+                ApplicationState.Device.Recording.Slot2.Active.ValueChanged -= OnActiveChanged;
+                ApplicationState.Device.Recording.Slot3.Active.ValueChanged -= OnActiveChanged;
+                ApplicationState.Device.Recording.Slot4.Active.ValueChanged -= OnActiveChanged;
+                ApplicationState.Device.Recording.Slot5.Active.ValueChanged -= OnActiveChanged;
                 ApplicationState.Device.Recording.Slot1.Active.ValueChanged += OnActiveChanged;
                 ApplicationState.Device.Recording.Slot2.Active.ValueChanged += OnActiveChanged;
                 ApplicationState.Device.Recording.Slot3.Active.ValueChanged += OnActiveChanged;

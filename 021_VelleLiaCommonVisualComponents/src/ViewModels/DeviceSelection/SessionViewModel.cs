@@ -32,6 +32,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.DeviceSelection
         {
             _device = device;
             device.LastEndPointChanged += OnLastEndPointChanged;
+            // A session created again for this serial number (it is then not listed anew) updates this entry.
+            AdsDiagnostics.Core.Sessions.SessionHandler.SessionCreated += OnSessionUpdated;
 
             _communicator = communicator;
             if (_communicator != null)
@@ -53,7 +55,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.DeviceSelection
         private void OnSessionUpdated(object sender, AdsDiagnostics.Core.Sessions.SessionEventArgs e)
         {
             if (e.Session.DeviceState.SerialNumber == SerialNumber)
-                _editedCustomerLabel = e.Session.DeviceState.CustomerLabel;
+                CustomerLabel = e.Session.DeviceState.CustomerLabel;
         }
 
         private void OnStatusUpdateTimerElapsed(object sender, EventArgs e)
@@ -176,6 +178,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.DeviceSelection
 
         public void Dispose()
         {
+            AdsDiagnostics.Core.Sessions.SessionHandler.SessionCreated -= OnSessionUpdated;
             // The timer exists only when a communicator was passed in.
             if (_statusUpdateTimer != null)
             {

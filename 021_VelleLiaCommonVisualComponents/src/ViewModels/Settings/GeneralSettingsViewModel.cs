@@ -59,7 +59,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
             // subscribed.
             if (!IsInDesignMode)
             {
-                DeviceIP = Config.Instance.DeviceIP;
+                DeviceIP = EndPointFormatter.FormatEndPoint(Config.Instance.DeviceIP, Config.Instance.DevicePort);
                 LocalIPs = new ObservableCollection<IPAddress>();
                 // Subscribed before the first refresh so LocalIPSelectionIsEnabled is raised as
                 // the list fills.
@@ -88,8 +88,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                         // Assigned to the field, not the property, so no session reload,
                         // save-state update or subnet check runs here.
                         _selectedLocalIP = IPAddress.Parse(Config.Instance.PreferredLocalIP);
-                        RaisePropertyChanged("SelectedIPText");
-                        RaisePropertyChanged("IP");
+                        RaisePropertyChanged("SelectedLocalIP");
                     }
                     else
                         _selectedLocalIP = ApplicationState.LocalEndpoint.Address;
@@ -173,7 +172,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                     (SnmpPort != Config.Instance.DevicePort
                      || SnmpTrapPort != Config.Instance.ServerPort
                      || TftpPort != Config.Instance.FtpServerPort
-                     || DeviceIP != Config.Instance.DeviceIP)
+                     || DeviceIP != EndPointFormatter.FormatEndPoint(Config.Instance.DeviceIP, Config.Instance.DevicePort))
                     ||
                     (ApplicationState.LocalEndpoint != null && SelectedLocalIP != null && !SelectedLocalIP.Equals(ApplicationState.LocalEndpoint.Address))
                 );
@@ -365,6 +364,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                         return;
                     _encoderEndpoint = new IPEndPoint(ipTest, port);
                     _encoderIP = EndPointFormatter.FormatEndPoint(_encoderEndpoint);
+                    SnmpPort = port;
                     RaisePropertyChanged("DeviceIP");
                     ConnectionSettingsChanged();
                 }
@@ -485,8 +485,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 _selectedLocalIP = LocalIPs.Where(ip => ip.Equals(value)).FirstOrDefault();
                 // The session list is reloaded because the selected interface changed.
                 LoadSessionStates();
-                RaisePropertyChanged("SelectedIP");
-                RaisePropertyChanged("SelectedIPText");
+                RaisePropertyChanged("SelectedLocalIP");
                 ConnectionSettingsChanged();
                 VerifyIPSelection();
             }
@@ -547,6 +546,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         /// </summary>
         public void SaveConnectionSettings(object notUsed)
         {
+            // A changed SNMP port field applies to the device endpoint.
+            if (SnmpPort != _encoderEndpoint.Port)
+                DeviceIP = EndPointFormatter.FormatEndPoint(_encoderEndpoint.Address.ToString(), SnmpPort);
             // Changing the interface disconnects, listens again on the new address with the trap
             // port, and saves the configuration.
             if (!_selectedLocalIP.Equals(ApplicationState.LocalEndpoint.Address))
@@ -562,6 +564,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 {
                     Config.Instance.FtpServerPort = TftpPort;
                 }
+            }
+            // A changed trap port is saved, and traps are listened for on it.
+            if (Config.Instance.ServerPort != SnmpTrapPort)
+            {
+                Config.Instance.ServerPort = SnmpTrapPort;
+                AsyncDeviceCommunicator.ListenForMessages(new IPEndPoint(_selectedLocalIP, _snmpTrapPort));
+                _lastSaveSucceeded = Config.Instance.SaveConfiguration();
             }
             // Reconnects when the device address or port differs from the configuration.
             if (!Config.Instance.DeviceIP.Equals(_encoderEndpoint.Address.ToString()) || Config.Instance.DevicePort != _encoderEndpoint.Port)
@@ -592,7 +601,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         public bool CanSaveEncoderNameSettings()
         {
             // Renaming needs a connection and the displayed device to be the one connected.
-            return EncoderNameSettingsHaveChanged() && !HasEncoderNameError && IsConnected && ApplicationState.DisplayDevice.LastEndPointStr == ApplicationState.Device.IP;
+            return EncoderNameSettingsHaveChanged() && !HasEncoderNameError && IsConnected && ApplicationState.DisplayDevice.LastEndPointStr == EndPointFormatter.FormatEndPoint(ApplicationState.Device.IP, ApplicationState.Device.Port);
         }
 
         public bool CanSaveConnectionSettings()
@@ -615,7 +624,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 
         private void ResetConnectionSettings(object notUsed)
         {
-            DeviceIP = Config.Instance.DeviceIP.ToString();
+            DeviceIP = EndPointFormatter.FormatEndPoint(Config.Instance.DeviceIP, Config.Instance.DevicePort);
             SelectedLocalIP = ApplicationState.LocalEndpoint.Address;
             SnmpPort = Config.Instance.DevicePort;
             SnmpTrapPort = Config.Instance.ServerPort;
@@ -672,7 +681,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 
         private bool CanResetEncoderNameSettings()
         {
-            return EncoderNameSettingsHaveChanged() && IsConnected && ApplicationState.DisplayDevice.LastEndPointStr == ApplicationState.Device.IP;
+            return EncoderNameSettingsHaveChanged() && IsConnected && ApplicationState.DisplayDevice.LastEndPointStr == EndPointFormatter.FormatEndPoint(ApplicationState.Device.IP, ApplicationState.Device.Port);
         }
 
         public ICommand ResetEncoderNameSettingsCommand

@@ -129,10 +129,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 		private void OnResetCompleteCheck(object state)
 		{
 			// The timer is paused during each check so checks never overlap; the update callback
-			// restarts it if needed.
+			// restarts it if needed. While disconnected the check is retried, so the reset still
+			// completes once the device is connected again.
 			_resetCompleteCheckTimer.Change(-1, -1);
 			if (ApplicationState.IsConnected)
 				AsyncDeviceCommunicator.UpdateSignal(ApplicationState.Device.ManufacturerParameters.Reset, OnResetSignalUpdated);
+			else
+				_resetCompleteCheckTimer.Change(500, 500);
 		}
 
 		private void OnResetSignalUpdated()
@@ -195,9 +198,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 			// UTC time as yyMMddHHmmss.
 			string timeString = DateTime.Now.ToUniversalTime().ToString("yyMMddHHmmss");
 			// A two-digit weekday (Sunday = 01 to Saturday = 07) goes after the month, e.g.
-			// 240315... becomes 2403060315... on a Friday; it uses the local weekday, not the UTC
-			// one.
-			timeString = timeString.Substring(0, 4) + ((int)DateTime.Now.DayOfWeek + 1).ToString("00") + timeString.Substring(4);
+			// 240315... becomes 2403060315... on a Friday; like the rest it is the UTC one.
+			timeString = timeString.Substring(0, 4) + ((int)DateTime.Now.ToUniversalTime().DayOfWeek + 1).ToString("00") + timeString.Substring(4);
 			AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.ActualTimeSet,
 													timeString);
 			AsyncDeviceCommunicator.SendEditedSignals(OnTimeSignalSent);

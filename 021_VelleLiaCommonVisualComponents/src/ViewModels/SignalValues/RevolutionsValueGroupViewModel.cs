@@ -76,9 +76,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 		{
 			if (String.Compare(e.PropertyName, "EditedValue", StringComparison.Ordinal) == 0)
 			{
-				// A combined value exists only when both halves hold an edit. A null half makes
-				// the whole edit null.
-				if (CustomerAlarmLevelLow.EditedValue == null || CustomerAlarmLevelHigh.EditedValue == null)
+				// A combined value exists only when both halves hold a valid edit. A null or
+				// rejected half makes the whole edit null.
+				if (!(CustomerAlarmLevelLow.EditedValue is uint) || !(CustomerAlarmLevelHigh.EditedValue is uint))
 				{
 					_customerAlarmLevelEditedValue = null;
 				}
@@ -107,14 +107,14 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 		{
 			if (String.Compare(e.PropertyName, "EditedValue", StringComparison.Ordinal) == 0)
 			{
-				if (ManufacturerAlarmLevelLow.EditedValue == null || ManufacturerAlarmLevelHigh.EditedValue == null)
+				if (!(ManufacturerAlarmLevelLow.EditedValue is uint) || !(ManufacturerAlarmLevelHigh.EditedValue is uint))
 				{
 					_manufacturerAlarmLevelEditedValue = null;
 				}
 				else
 				{
 					// Same composition as the customer limit, with high << 32 plus low.
-					_manufacturerAlarmLevelEditedValue = ((ulong)ManufacturerAlarmLevelHigh.EditedValue << 32) + (ulong)ManufacturerAlarmLevelLow.EditedValue;
+					_manufacturerAlarmLevelEditedValue = ((ulong)(uint)ManufacturerAlarmLevelHigh.EditedValue << 32) + (uint)ManufacturerAlarmLevelLow.EditedValue;
 				}
 				RaisePropertyChanged("ManufacturerAlarmLevelEditedValue");
 			}
@@ -158,6 +158,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 			set
 			{
 				ClearError("CustomerAlarmLevelEditedValue");
+				// Text holding a 64-bit number is split like a ulong.
+				ulong number;
+				if (value is string && ulong.TryParse(((string)value).Trim(), out number))
+					value = number;
 				if (value is ulong || value is uint)
 				{
 					// A ulong or uint input is split into its two 32-bit halves. For example,
@@ -167,8 +171,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 				}
 				else
 				{
-					// Any other input, such as text or null, goes to both halves as it is. Each
-					// half then reports its own parse error, and a null clears both.
+					// Any other input, such as other text or null, goes to both halves as it is.
+					// Each half then reports its own parse error, and a null clears both.
 					CustomerAlarmLevelHigh.EditedValue = value;
 					CustomerAlarmLevelLow.EditedValue = value;
 				}
@@ -202,6 +206,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 			set
 			{
 				ClearError("ManufacturerAlarmLevelEditedValue");
+				ulong number;
+				if (value is string && ulong.TryParse(((string)value).Trim(), out number))
+					value = number;
 				if (value is ulong || value is uint)
 				{
 					// Same split as the customer setter, with the upper 32 bits going to the high
