@@ -156,11 +156,11 @@ namespace VelleLia.AdsDiagnostics.States
                     var oipend = _localEndpoint;
 
                     // Once an endpoint exists and a preferred address is configured, the given
-                    // value is ignored: the configured address is used with the previous port, not
-                    // the new one. Example: old port 48898 with a configured address gives that
-                    // address on 48898.
+                    // address is ignored: the configured address is used with the new port, the
+                    // one just listened on. Example: new port 48898 with a configured address
+                    // gives that address on 48898.
                     if (Config.Instance.SetComputerIP && oipend != null)
-                        _localEndpoint = new IPEndPoint(IPAddress.Parse(Config.Instance.PreferredLocalIP), oipend.Port);
+                        _localEndpoint = new IPEndPoint(IPAddress.Parse(Config.Instance.PreferredLocalIP), value.Port);
                     else
                         _localEndpoint = value;
 

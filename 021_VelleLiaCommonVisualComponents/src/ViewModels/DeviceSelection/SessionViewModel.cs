@@ -32,7 +32,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.DeviceSelection
         {
             _device = device;
             device.LastEndPointChanged += OnLastEndPointChanged;
-            // A session created again for this serial number (it is then not listed anew) updates this entry.
+            // A session created again for this serial number is not listed anew; it updates this
+            // entry.
             AdsDiagnostics.Core.Sessions.SessionHandler.SessionCreated += OnSessionUpdated;
 
             _communicator = communicator;

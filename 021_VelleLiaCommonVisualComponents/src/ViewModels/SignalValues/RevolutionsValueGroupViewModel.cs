@@ -86,7 +86,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
 				{
 					// Worked example: high 1 and low 5 give (1 << 32) + 5 = 4294967301. The high
 					// half must be widened to ulong before the shift, or it would be lost.
-					_customerAlarmLevelEditedValue = ((ulong)CustomerAlarmLevelHigh.EditedValue << 32) + (ulong)CustomerAlarmLevelLow.EditedValue;
+					_customerAlarmLevelEditedValue = ((ulong)(uint)CustomerAlarmLevelHigh.EditedValue << 32) + (uint)CustomerAlarmLevelLow.EditedValue;
 				}
 				RaisePropertyChanged("CustomerAlarmLevelEditedValue");
 			}

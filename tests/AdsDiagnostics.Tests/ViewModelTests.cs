@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using VelleLia.AdsDiagnostics.Core.Sessions;
+using VelleLia.AdsDiagnostics.States;
+using VelleLia.Common.Model;
+using VelleLia.Common.VisualComponents.Accessories;
+using VelleLia.Common.VisualComponents.ViewModels;
+using VelleLia.Common.VisualComponents.ViewModels.Accessories;
+using VelleLia.Common.VisualComponents.ViewModels.DeviceSelection;
+using VelleLia.Common.VisualComponents.ViewModels.Settings;
+using Xunit;
+
+namespace AdsDiagnostics.Tests
+{
+    /// <summary>
+    /// The screen jobs of the view models that load under Mono, driven as their views drive them.
+    /// Tests that change ApplicationState run in the "ApplicationState" collection and restore it.
+    /// Jobs that end in a device call (saving levels, acknowledging, error report) need the device
+    /// stand-in and are left to the end-to-end tests.
+    /// </summary>
+    [Collection("ApplicationState")]
+    public class ViewModelTests
+    {
+        [Fact]
+        public void WarningLevelsAreEditedValidatedAndCancelledThroughTheCommands()
+        {
+            var device = new Device();
+            device.Data.CustomerEnabledAlarms.Value = 0xFFFFFFFF;
+            device.Data.Vibration.CustomerAlarmLevelHigh.Value = 30;
+            device.Data.Revolutions.CustomerAlarmLevelHigh.Value = 1;
+            device.Data.Revolutions.CustomerAlarmLevelLow.Value = 5;
+
+            WithDisplayedDevice(device, () =>
+            {
+                var vm = new WarningLevelsSettingsViewModel();
+                Assert.False(vm.EditCommand.CanExecute(null));
+                ApplicationState.IsConnected = true;
+                Run(vm.EditCommand);
+
+                var high = vm.Vibration.CustomerAlarmLevelHigh;
+                Assert.True(vm.EditMode && high.EditMode);
+                Assert.Equal(30, high.EditedValue);
+                Assert.Equal(4294967301UL, vm.Revolutions.CustomerAlarmLevelEditedValue);
+
+                high.EditedValue = "3O";
+                Assert.True(high.HasErrors);
+                Assert.False(vm.SaveCommand.CanExecute(null));
+                high.EditedValue = " 45 ";
+                Assert.Equal(45, high.EditedValue);
+                Assert.True(vm.SaveCommand.CanExecute(null));
+                high.EditedValue = "";
+                Assert.Null(high.EditedValue);
+
+                var rev = vm.Revolutions;
+                rev.CustomerAlarmLevelEditedValue = "4294967302";
+                Assert.Equal(new object[] { 1u, 6u }, new[] { rev.CustomerAlarmLevelHigh.EditedValue, rev.CustomerAlarmLevelLow.EditedValue });
+                rev.CustomerAlarmLevelEditedValue = "-1";
+                Assert.NotNull(rev["CustomerAlarmLevelEditedValue"]);
+                Assert.False(vm.SaveCommand.CanExecute(null));
+
+                Run(vm.CancelCommand);
+                Assert.False(vm.EditMode || high.EditMode);
+                Assert.True(vm.EditCommand.CanExecute(null));
+            });
+        }
+
+        [Fact]
+        public void TheEncoderLedShowsTheDisplayedDevicesStateOnlyWhileConnected()
+        {
+            var device = new Device();
+            device.Data.EncoderStatus.Value = (int)EncoderState.FlashingRed;
+
+            WithDisplayedDevice(device, () =>
+            {
+                var vm = new DeviceViewModel();
+                Assert.Equal(EncoderState.Offline, vm.EncoderState);
+                ApplicationState.IsConnected = true;
+                Assert.Equal(EncoderState.FlashingRed, vm.EncoderState);
+                ApplicationState.IsConnected = false;
+                Assert.Equal(EncoderState.Offline, vm.EncoderState);
+            });
+        }
+
+        [Fact]
+        public void AListedDeviceTakesTheLabelOfASessionCreatedAgainForItsSerialNumberUntilDisposed()
+        {
+            Assert.NotNull(TestEnvironment.DataRoot);
+            var entry = new SessionViewModel(new DeviceState { SerialNumber = 90001, CustomerLabel = "Old" });
+            var other = new SessionViewModel(new DeviceState { SerialNumber = 90002, CustomerLabel = "Other" });
+            var changed = new List<string>();
+            entry.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            SessionHandler.GetOrCreateSession(new DeviceState { SerialNumber = 90001, CustomerLabel = "New" });
+            Assert.Equal(new[] { "New", "Other" }, new[] { entry.CustomerLabel, other.CustomerLabel });
+            Assert.Contains("CustomerLabel", changed);
+
+            entry.Dispose();
+            SessionHandler.GetOrCreateSession(new DeviceState { SerialNumber = 90001, CustomerLabel = "Newer" });
+            Assert.Equal("New", entry.CustomerLabel);
+        }
+
+        [Fact]
+        public void ARecordingFileTellsTheListWhenItsInfoIsSet()
+        {
+            string path = Path.Combine(TestEnvironment.DataRoot, "4711_10000.bin");
+            File.WriteAllBytes(path, new byte[0]);
+            var file = new RecordingFile(new FileInfo(path));
+            var changed = new List<string>();
+            file.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            file.UpdateFriendlyInfoAsync();
+
+            Assert.Equal(file.FriendlyName, file.FriendlyInfo);
+            Assert.Equal(new[] { "FriendlyInfo" }, changed);
+        }
+
+        /// <summary>
+        /// A command runs only when it can, as a bound button runs it.
+        /// </summary>
+        private static void Run(System.Windows.Input.ICommand command)
+        {
+            Assert.True(command.CanExecute(null));
+            command.Execute(null);
+        }
+
+        /// <summary>
+        /// Shows the live device offline, runs the test and restores the previous state.
+        /// </summary>
+        private static void WithDisplayedDevice(Device device, Action test)
+        {
+            Assert.NotNull(TestEnvironment.DataRoot);
+            var displayDevice = ApplicationState.DisplayDevice;
+            var liveDevice = ApplicationState.Device;
+            bool connected = ApplicationState.IsConnected;
+            try
+            {
+                ApplicationState.IsConnected = false;
+                ApplicationState.DisplayDevice = device;
+                test();
+            }
+            finally
+            {
+                ApplicationState.IsConnected = connected;
+                ApplicationState.DisplayDevice = displayDevice;
+                ApplicationState.Device = liveDevice;
+            }
+        }
+    }
+}
