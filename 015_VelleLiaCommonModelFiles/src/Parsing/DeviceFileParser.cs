@@ -30,11 +30,10 @@ namespace VelleLia.Common.Model.Files.Parsing
 			{
 				var words = line.Split(' ');
 
-				// Add throws on a repeated file name, and a second word on the same line repeats
-				// the key, so only one friendly name per file name loads.
+				// A repeated checksum (files with equal content) keeps the last name listed with it.
 				for(var i = 1; i < words.Count(); i++)
 					if(string.IsNullOrWhiteSpace(words[i]) == false)
-						deviceLog.Files.Add(words[0], words[i]);
+						deviceLog.Files[words[0]] = words[i];
 			}
 
 			reader.Close();

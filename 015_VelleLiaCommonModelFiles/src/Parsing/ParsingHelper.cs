@@ -68,11 +68,10 @@ namespace VelleLia.Common.Model.Files.Parsing
 			// counts towards the maximum.
 			parameter.Max = parameter.Samples.Max(x => double.IsNaN(x.Value.Max) ? (double.IsNaN(x.Value.Mean) ? x.Value.Min : x.Value.Mean) : x.Value.Max);
 
-			// A single light unit current sample takes its mean as minimum; Mean here is still the
-			// value from before this call, since it is recomputed below.
+			// A single light unit current sample takes its own mean as minimum.
 			if(parameter.ParameterType == Parameter.LightUnitCurrent && parameter.Samples.Count == 1)
 				//special case for LU current as read error gives a 0 state as min
-				parameter.Min = parameter.Mean;
+				parameter.Min = parameter.Samples.Values.First().Mean;
 			else
 				parameter.Min = parameter.Samples.Min(x => double.IsNaN(x.Value.Min) ? (double.IsNaN(x.Value.Mean) ? x.Value.Max : x.Value.Mean) : x.Value.Min);
 

@@ -19,7 +19,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
 {
     /// <summary>
     /// Parses one alarm or warning file. The header is 80 bytes up to the reserved block, then an
-    /// 80-byte reserved block, then NoOfSamples samples of 24 bytes each. Closed files then end
+    /// 80-byte reserved block, then NoOfSamples samples of 24 bytes each. Acknowledged files then end
     /// with a 4-byte acknowledge time and a 20-byte signature.
     /// </summary>
     public class AlarmParser : IParser
@@ -138,7 +138,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                     ReadSamples(binaryReader, recording,   alarm);
                     recording.FileName = file.Name;
 
-                    // The acknowledge time and signature are present only in closed files.
+                    // The acknowledge time and signature are present only in acknowledged files.
                     if (alarm.RecordingFileState == RecordingFileState.Acknowledged)
                     {
                         uint alarmAcknowledgeTime = binaryReader.ReadUInt32();

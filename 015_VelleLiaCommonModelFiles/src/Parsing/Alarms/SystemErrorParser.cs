@@ -112,16 +112,20 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
 
                     List<Alarm> alarms = new List<Alarm>();
 
-                    // A zero system error code yields no alarm. The alarm list built here is not
-                    // attached to the returned recording.
+                    // A zero system error code yields no alarm.
                     if (systemError != 0) {
                         Alarm systemErrorAlarm = alarm.Clone() as Alarm;
                         systemErrorAlarm.SystemErrorCode = systemError;
-                        systemErrorAlarm.Description = (AlarmDescription)systemErrorAlarm.SystemErrorDescription;
+                        systemErrorAlarm.Description = CopyDescription(systemErrorAlarm.SystemErrorDescription);
                         systemErrorAlarm.Description.Short = "System error";
                         alarms.Add(systemErrorAlarm);
                     }
 
+                    recording.Alarm = alarms;
+                    recording.DeviceSerialNumber = devieID;
+                    recording.IdentificationNumber = alarm.IdentificationNumberFile;
+                    recording.FileName = file.Name;
+                    recording.FileStatus = alarm.RecordingFileState;
                     return recording;
                 }
                 else {
@@ -201,13 +205,21 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                 if (systemError != 0) {
                     Alarm systemErrorAlarm = alarm.Clone() as Alarm;
                     systemErrorAlarm.SystemErrorCode = systemError;
-                    systemErrorAlarm.Description = (AlarmDescription)systemErrorAlarm.SystemErrorDescription;
+                    systemErrorAlarm.Description = CopyDescription(systemErrorAlarm.SystemErrorDescription);
                     systemErrorAlarm.Description.Short = "System error";
                     alarms.Add(systemErrorAlarm);
                 }
 
                 return alarms;
             }
+        }
+
+        /// <summary>
+        /// Copies the configured texts, so that the alarm's own Short text leaves the shared
+        /// configuration unchanged.
+        /// </summary>
+        private static AlarmDescription CopyDescription(SystemErrorDescription description) {
+            return new SystemErrorDescription { Error = description.Error, AlarmLevel = description.AlarmLevel, Short = description.Short, Detailed = description.Detailed, RecommendedAction = description.RecommendedAction };
         }
     }
 }

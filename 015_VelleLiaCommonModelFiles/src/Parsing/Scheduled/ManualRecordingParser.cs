@@ -193,7 +193,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
                 mean = double.NaN;
             }
 
-            Sample sample = new Sample(max, min, mean);
+            Sample sample = new Sample(max, mean, min);
             parameter.Samples.Add(sampleTime, sample);
         }
 
@@ -226,7 +226,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
                 mean = double.NaN;
             }
 
-            Sample sample = new Sample(max, min, mean);
+            Sample sample = new Sample(max, mean, min);
             parameter.Samples.Add(sampleTime, sample);
         }
 
@@ -243,7 +243,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
                 mean = double.NaN;
             }
 
-            Sample sample = new Sample(max, min, mean);
+            Sample sample = new Sample(max, mean, min);
             parameter.Samples.Add(sampleTime, sample);
         }
 

@@ -89,7 +89,7 @@ namespace Quavono.MvvmLibrary.Behaviors.Charts.DevExpress.ControlPanel
                 // Unchecking pan here also fires OnPanUnchecked, so listeners may get the pan
                 // change twice.
                 _panButton.IsChecked = false;
-                PanStateChanged(this, new ValueChangedEventArgs<bool>(false, _panButton.IsChecked.Value));
+                PanStateChanged(this, new ValueChangedEventArgs<bool>(false, true));
             }
 
             ZoomStateChanged(this, new ValueChangedEventArgs<bool>(true, false));
