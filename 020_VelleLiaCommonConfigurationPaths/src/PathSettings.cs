@@ -190,10 +190,13 @@ namespace VelleLia.Common.Configuration.Paths
                     return GetPdfHelpFileDe();
                 case AdsFile.Log:
                     return GetLogFile();
+                case AdsFile.GeneralHelp:
+                case AdsFile.ConnectionHelp:
+                case AdsFile.ContactHelp:
+                    // The help pages lie in Documentation and carry the member's name.
+                    return Path.Combine(GetFolder(AdsFolder.Documentation), file + ".html");
                 default:
-                    // GeneralHelp, ConnectionHelp and ContactHelp have no case, so requesting them
-                    // lands here and throws. That also applies to any value cast from outside the
-                    // enum.
+                    // Any value cast from outside the enum lands here and throws.
                     throw new FileNotFoundException("The specified ADS file was not found: " + file);
             }
         }

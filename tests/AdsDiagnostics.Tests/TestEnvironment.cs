@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 
+// The tests share the program's static state (configuration, application state, the device stand-in's ports).
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace AdsDiagnostics.Tests
 {
     /// <summary>

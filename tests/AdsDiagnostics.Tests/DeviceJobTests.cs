@@ -1,0 +1,267 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using AdsDeviceStandIn;
+using SnmpSharpNet;
+using VelleLia.AdsDiagnostics.Core;
+using VelleLia.AdsDiagnostics.Core.Communication;
+using VelleLia.AdsDiagnostics.Core.Sessions;
+using VelleLia.AdsDiagnostics.States;
+using VelleLia.Common.Configuration;
+using VelleLia.Common.Configuration.Paths;
+using VelleLia.Common.Model;
+using VelleLia.Common.Model.Files;
+using VelleLia.Common.Model.Files.Parsing;
+using Xunit;
+
+namespace AdsDiagnostics.Tests
+{
+    /// <summary>
+    /// The program's core as OnlineApplication joins it, against the device stand-in on 127.0.0.1.
+    /// </summary>
+    public sealed class OnlineFixture : IDisposable
+    {
+        public const uint Serial = 1234;
+        public readonly DeviceStandIn Device;
+        public readonly OnlineApplication Application;
+        public int FileTransferErrors;
+
+        public OnlineFixture()
+        {
+            string configuration = Path.Combine(TestEnvironment.DataRoot, "Configuration");
+            string folder = Path.Combine(Environment.CurrentDirectory, "device");
+            Directory.CreateDirectory(folder);
+            DeviceJobTests.WriteAlarmFile(Path.Combine(folder, Serial + "_30001.bin"), 30001, 0x2);
+
+            Device = new DeviceStandIn(TestEnvironment.DevicePort, folder, Path.Combine(configuration, "configuration.xml"),
+                Path.Combine(configuration, "ADS-1.5.8.1.mib"), Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "values.txt"));
+            Device.Start();
+
+            // The program's constructor gives this thread a dispatcher, which Mono's cannot invoke:
+            // the core runs with null dispatchers and is started from a thread that has none.
+            Application = new OnlineApplication();
+            DeviceCommunicator.Instance.Dispatcher = null;
+            FileHandler.Instance.Dispatcher = null;
+            FileHandler.Instance.FileTransferError += (s, e) => Interlocked.Increment(ref FileTransferErrors);
+            var start = new Thread(Application.Start);
+            start.Start();
+            start.Join();
+            DeviceJobTests.WaitFor(() => ApplicationState.IsConnected, 20);
+        }
+
+        public void Dispose()
+        {
+            Application.Stop();
+            Device.Stop();
+        }
+    }
+
+    [Collection("ApplicationState")]
+    public class DeviceJobTests : IClassFixture<OnlineFixture>
+    {
+        private const uint Serial = OnlineFixture.Serial;
+        private readonly OnlineFixture _online;
+
+        public DeviceJobTests(OnlineFixture online)
+        {
+            _online = online;
+            WaitFor(() => ApplicationState.IsConnected, 20);
+        }
+
+        [Fact]
+        public void ConnectsThroughTheHandshakeReadsTheStaticDataAndPollsLiveValues()
+        {
+            Assert.Equal("127.0.0.1", DeviceValue("masterIP"));
+            Assert.Equal(TestEnvironment.TrapPort.ToString(), DeviceValue("masterPort"));
+            Assert.Equal(Serial, ApplicationState.Device.Data.SerialNumber.Value);
+
+            SetOnDevice("vibrationActual", new Integer32(321));
+            WaitFor(() => ApplicationState.Device.Data.Vibration.Actual.Value == 321, 5);
+        }
+
+        [Fact]
+        public void OnConnectTheLogsAndTheListedFilesAreFetchedAndTheChecksAndTrapTestPass()
+        {
+            WaitFor(() => File.Exists(SessionFile(AdsSessionFolder.Log, "_100000.bin")), 20);
+            WaitFor(() => File.Exists(SessionFile(AdsSessionFolder.AlarmRecordings, "_30001.bin")), 20);
+            WaitFor(() => _online.FileTransferErrors > 0, 20);
+
+            Assert.Equal("1.5.8.1", ApplicationState.Device.ManufacturerParameters.MibFileVersion.Value);
+            Assert.DoesNotContain(ConnectionErrorState.ConnectionErrors, e => e.ConnectionError == ConnectionError.MibFileMismatch || e.ConnectionError == ConnectionError.VersionMismatch);
+        }
+
+        [Fact]
+        public void AnAnnouncedAlarmFileIsFetchedAndItsAlarmsListedNewestFirstAndReadBackAfterARestart()
+        {
+            WriteAlarmFile(Path.Combine(_online.Device.Folder, Serial + "_30002.bin"), 30002, 0x5);
+            _online.Device.Announce(Serial + "_30002.bin");
+
+            WaitFor(() => ApplicationState.Alarms.Count(a => a.IdentificationNumberFile == 30002) == 2, 20);
+            Assert.Equal(ApplicationState.Alarms.OrderByDescending(a => a.ID).Select(a => a.ID), ApplicationState.Alarms.Select(a => a.ID));
+
+            ApplicationState.DisplayDevice = null;
+            Assert.Empty(ApplicationState.Alarms);
+            ApplicationState.DisplayDevice = ApplicationState.Device;
+            WaitFor(() => ApplicationState.Alarms.Count(a => a.IdentificationNumberFile == 30002) == 2, 10);
+        }
+
+        [Fact]
+        public void AcknowledgingAnAlarmMarksItsFileOnTheDevice()
+        {
+            WaitFor(() => ApplicationState.Alarms.Any(a => a.IdentificationNumberFile == 30001), 20);
+            Alarm alarm = ApplicationState.Alarms.First(a => a.IdentificationNumberFile == 30001);
+            bool done = false;
+
+            AsyncDeviceCommunicator.AcknowledgeAlarm(alarm, "Tester", () => done = true);
+
+            WaitFor(() => done, 10);
+            var file = new FileInfo(Path.Combine(_online.Device.Folder, Serial + "_30001.bin"));
+            Assert.Equal(RecordingFileState.Acknowledged, file.ReadFileState());
+            Assert.Equal("Tester", DeviceFileParser.GetAlarmInfo(file).First().AcknowledgeSignature.TrimEnd('\0'));
+        }
+
+        [Fact]
+        public void EditedSignalsGoToTheDeviceInOneSetAndReadBackAndWriteAccessIsOpenedAndClosed()
+        {
+            DeviceCommunicator.EnableWriting();
+            Assert.NotEqual("", DeviceValue("writeAccessPassword"));
+
+            DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Data.CustomerLabel, "Line 7");
+            DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Data.Vibration.CustomerAlarmLevelHigh, 450);
+            Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
+            DeviceCommunicator.DisableWriting();
+
+            Assert.Equal("", DeviceValue("writeAccessPassword"));
+            Assert.Equal("450", DeviceValue("vibrationCustomerAlarmLevelMax"));
+            ApplicationState.Device.Data.CustomerLabel.Value = "";
+            DeviceCommunicator.Instance.UpdateStaticData();
+            Assert.Equal("Line 7", ApplicationState.Device.Data.CustomerLabel.Value);
+        }
+
+        [Fact]
+        public void ARecordingIsScheduledInAFreeSlotAndRemoved()
+        {
+            // As ScheduledRecordingsAnalysisViewModel sends it: the slot's data, then Active.
+            DeviceCommunicator.Instance.UpdateRecordingSchedule();
+            var slot = ApplicationState.Device.Recording.Slot1;
+            Assert.NotEqual(1, slot.Active.Value);
+            DeviceCommunicator.Instance.AddEditedSignal(slot.StartTime, DateTime.UtcNow.AddHours(-1));
+            DeviceCommunicator.Instance.AddEditedSignal(slot.StopTime, DateTime.UtcNow.AddHours(1));
+            DeviceCommunicator.Instance.AddEditedSignal(slot.SamplingInterval, 10u);
+            DeviceCommunicator.Instance.AddEditedSignal(slot.Name, "Run 1");
+            Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
+            DeviceCommunicator.Instance.AddEditedSignal(slot.Active, 1);
+            Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
+            DeviceCommunicator.Instance.UpdateRecordingSchedule();
+            Assert.Equal("Run 1", slot.Name.Value);
+
+            // As RecordingSlotViewModel removes it (its handlers call Dispatcher.Invoke, which Mono lacks).
+            DeviceCommunicator.Instance.AddEditedSignal(slot.Active, 0);
+            Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
+            Assert.Equal("0", DeviceValue("recordingSlot1Active"));
+        }
+
+        [Fact]
+        public void ARemoteUpdateIsReadFromTheTftpRootAndItsStatusTrapsMoveTheUpdateStateOrAnErrorAbortsIt()
+        {
+            File.WriteAllBytes(Path.Combine(PathSettings.GetFolder(AdsFolder.FTP), "firmware.bin"), new byte[1500]);
+            DeviceUpdateState.Reset();
+            DeviceUpdateState.IsUpdating = true;
+
+            DeviceCommunicator.Instance.SendRemoteUpdate("firmware.bin");
+            WaitFor(() => DeviceUpdateState.CurrentStep == DeviceUpdateState.TOTAL_STEPS, 20);
+
+            DeviceUpdateState.Reset();
+            DeviceUpdateState.IsUpdating = true;
+            DeviceCommunicator.Instance.SendRemoteUpdate("missing.bin");
+            WaitFor(() => !DeviceUpdateState.IsUpdating, 20);
+        }
+
+        [Fact]
+        public void TheSystemReportIsBroughtIntoTheSession()
+        {
+            // As HelpViewModel does: the report is requested once the device has made it.
+            SetOnDevice("systemReportExecute", new Integer32(1));
+            WaitFor(() => DeviceValue("systemReportExecute") == "0", 10);
+            OnlineApplication.RequestSystemReport();
+
+            WaitFor(() => File.Exists(SessionFile(AdsSessionFolder.Log, "_100004.bin")), 20);
+        }
+
+        [Fact]
+        public void TheDeviceGoingAwayIsADisconnectThatSavesTheSessionWhichIsListedAndDeleted()
+        {
+            var state = new FileInfo(PathSettings.GetSessionStateFile(Serial));
+            Assert.True(state.Exists);
+            DateTime created = state.LastWriteTimeUtc;
+            Thread.Sleep(1100);
+
+            _online.Device.Stop();
+            WaitFor(() => !ApplicationState.IsConnected, 20);
+            state.Refresh();
+            Assert.True(state.LastWriteTimeUtc > created);
+            _online.Device.Start();
+            WaitFor(() => ApplicationState.IsConnected, 20);
+
+            Assert.Contains(SessionHandler.ReadSessions(), s => s.DeviceState.SerialNumber == Serial);
+
+            Directory.CreateDirectory(PathSettings.GetSessionFolder(4321, AdsSessionFolder.Root));
+            File.Copy(PathSettings.GetSessionStateFile(Serial), PathSettings.GetSessionStateFile(4321));
+            SessionHandler.DeleteSession(4321);
+            Assert.False(Directory.Exists(PathSettings.GetSessionFolder(4321, AdsSessionFolder.Root)));
+        }
+
+        internal static void WriteAlarmFile(string path, uint id, uint errorBits)
+        {
+            using (var w = new BinaryWriter(File.Create(path)))
+            {
+                w.Write(Serial); w.Write(id); w.Write((byte)4); w.Write((byte)0); w.Write((ushort)0);
+                w.Write((ushort)1); w.Write(new byte[6]); w.Write(1000u); w.Write(700000000u + id);
+                w.Write(errorBits); w.Write(0u); w.Write(new byte[148 - 36]);
+            }
+        }
+
+        internal static void WaitFor(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "Timed out");
+                Thread.Sleep(100);
+            }
+        }
+
+        private static string SessionFile(AdsSessionFolder folder, string suffix)
+        {
+            return Path.Combine(PathSettings.GetSessionFolder(Serial, folder), Serial + suffix);
+        }
+
+        private static SimpleSnmp DeviceClient()
+        {
+            return new SimpleSnmp("127.0.0.1", TestEnvironment.DevicePort, Config.Instance.Community);
+        }
+
+        private static Oid OidOf(string mibName)
+        {
+            var signals = new System.Collections.Generic.List<VelleLia.Common.Configuration.ConfigurationObjects.SignalConfiguration>();
+            VelleLia.Common.Configuration.Helpers.PropertyHelper.GetSignalConfigurations(Config.Instance.DeviceConfiguration, signals);
+            return new Oid(signals.First(s => s.MibName == mibName).SignalNameWithIndex);
+        }
+
+        private static string DeviceValue(string mibName)
+        {
+            var pdu = new Pdu(new VbCollection()) { Type = PduType.Get };
+            pdu.VbList.Add(new Vb(OidOf(mibName), new Null()));
+            return DeviceClient().Get(SnmpVersion.Ver2, pdu).Values.Single().ToString();
+        }
+
+        private static void SetOnDevice(string mibName, AsnType value)
+        {
+            var pdu = new Pdu(new VbCollection()) { Type = PduType.Set };
+            pdu.VbList.Add(new Vb(OidOf(mibName), value));
+            Assert.NotNull(DeviceClient().Set(SnmpVersion.Ver2, pdu));
+        }
+    }
+}
