@@ -46,11 +46,11 @@ namespace VelleLia.Common.Communication.Interfaces
 				
 				else if (source is ISignalValue<string>)
 				{
-					// A string source is parsed when the target holds an IPAddress.
-					// IPAddress.Parse throws FormatException on bad text, which the catch does not
-					// handle.
+					// A string source is parsed when the target holds an IPAddress, each part as
+					// decimal, so zero-padded text such as the program's own echoed addresses keeps
+					// its value. Bad text throws FormatException, which the catch does not handle.
 					if (target is ISignalValue<IPAddress>)
-						(target as ISignalValue<IPAddress>).Value = IPAddress.Parse((source as ISignalValue<string>).Value);
+						(target as ISignalValue<IPAddress>).Value = ValueConverter.StringToIPAddress((source as ISignalValue<string>).Value);
 					else
 						(target as ISignalValue<string>).Value = (source as ISignalValue<string>).Value;
 				}

@@ -1,0 +1,22 @@
+using System.Net;
+using VelleLia.Common.Communication.Interfaces;
+using VelleLia.Common.Model;
+using Xunit;
+
+namespace AdsDiagnostics.Tests
+{
+    public class CommunicationTests
+    {
+        [Fact]
+        public void AnEchoedZeroPaddedAddressKeepsItsDecimalParts()
+        {
+            Assert.NotNull(TestEnvironment.DataRoot);
+            var device = new Device();
+
+            SignalUpdater.UpdateSignal(device.CommunicationInterface.MasterIP,
+                new VelleLia.Common.Communication.Snmp.SignalImplementations.SignalValue<string>(null, "192.168.001.010"));
+
+            Assert.Equal(IPAddress.Parse("192.168.1.10"), device.CommunicationInterface.MasterIP.Value);
+        }
+    }
+}
