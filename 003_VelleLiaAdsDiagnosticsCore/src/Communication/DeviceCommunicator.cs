@@ -65,6 +65,8 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
             lock (_fileLock)
             {
                 _requestQueue.Clear();
+                FileRequestState.NumberOfFilesToRequest = 0;
+                FileRequestState.NumberOfFilesReceived = 0;
             }
 
             // While connected, the new endpoint is pushed at once. Otherwise it waits for the next
@@ -125,6 +127,7 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                     // next connection.
                     _requestQueue.Clear();
                     FileRequestState.NumberOfFilesToRequest = 0;
+                    FileRequestState.NumberOfFilesReceived = 0;
                 }
 
                 // ConnectionStatusChanged subscribers run on the Dispatcher thread when one is
@@ -406,6 +409,11 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                             FileRequestState.NumberOfFilesReceived++;
                             FileRequestState.Errors++;
                         }
+                    }
+                    else // a request that could not be sent ends as an error too
+                    {
+                        FileRequestState.NumberOfFilesReceived++;
+                        FileRequestState.Errors++;
                     }
                 }
             }
