@@ -132,7 +132,7 @@ namespace VelleLia.AdsDiagnostics.Core
                 foreach (Alarm a in oldAlarmWithSameId)
                 {
                     Alarm alarm = a;
-                    // Acknowledgement data is copied only once the recording is deleted; other
+                    // Acknowledgement data is copied only once the recording is acknowledged; other
                     // states change just the recording state.
                     if (newAlarm.RecordingFileState == RecordingFileState.Acknowledged)
                     {

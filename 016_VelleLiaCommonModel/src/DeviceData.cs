@@ -191,8 +191,7 @@ namespace VelleLia.Common.Model
 
         private void UpdateRotationDirection()
         {
-            // The unsigned frequency is cast to int, so a raw value above int.MaxValue becomes
-            // negative before the direction is computed.
+            // The raw frequency keeps its top bit, which tells the direction.
             RotationDirection.Value = CalculationHelper.CalculateRotationDirection((uint)Frequency.Actual.Value);
         }
 

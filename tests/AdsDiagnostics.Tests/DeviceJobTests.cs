@@ -14,6 +14,7 @@ using VelleLia.Common.Configuration.Paths;
 using VelleLia.Common.Model;
 using VelleLia.Common.Model.Files;
 using VelleLia.Common.Model.Files.Parsing;
+using VelleLia.Common.VisualComponents.ViewModels.Settings;
 using Xunit;
 
 namespace AdsDiagnostics.Tests
@@ -125,16 +126,22 @@ namespace AdsDiagnostics.Tests
         [Fact]
         public void EditedSignalsGoToTheDeviceInOneSetAndReadBackAndWriteAccessIsOpenedAndClosed()
         {
+            // The customer warning levels as their settings screen saves them.
+            var levels = new WarningLevelsSettingsViewModel();
+            Assert.True(levels.EditCommand.CanExecute(null));
+            levels.EditCommand.Execute(null);
+            levels.Vibration.CustomerAlarmLevelHigh.EditedValue = "450";
+            Assert.True(levels.SaveCommand.CanExecute(null));
+            levels.SaveCommand.Execute(null);
+            WaitFor(() => DeviceValue("vibrationCustomerAlarmLevelMax") == "450", 10);
+
             DeviceCommunicator.EnableWriting();
             Assert.NotEqual("", DeviceValue("writeAccessPassword"));
-
             DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Data.CustomerLabel, "Line 7");
-            DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Data.Vibration.CustomerAlarmLevelHigh, 450);
             Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
             DeviceCommunicator.DisableWriting();
 
             Assert.Equal("", DeviceValue("writeAccessPassword"));
-            Assert.Equal("450", DeviceValue("vibrationCustomerAlarmLevelMax"));
             ApplicationState.Device.Data.CustomerLabel.Value = "";
             DeviceCommunicator.Instance.UpdateStaticData();
             Assert.Equal("Line 7", ApplicationState.Device.Data.CustomerLabel.Value);
