@@ -74,7 +74,7 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
         }
 
         /// <summary>
-        /// The first update in the list is taken as the step number. A value that does not parse as
+        /// The Status update is taken as the step number. A value that does not parse as
         /// an int leaves CurrentStep unchanged. A status outside an update is reported, not
         /// applied.
         /// </summary>
@@ -83,7 +83,7 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
             if (DeviceUpdateState.IsUpdating)
             {
                 var signalValue = 0;
-                if (int.TryParse(updates.First().StringValue, out signalValue))
+                if (int.TryParse(updates.First(u => u.SignalName.Equals(Config.Instance.DeviceConfiguration.RemoteUpdate.Status.SignalName)).StringValue, out signalValue))
                 {
                     DeviceUpdateState.CurrentStep = signalValue;
                 }
