@@ -10,7 +10,7 @@ namespace AdsDiagnostics.Tests
         [Fact]
         public void AnEchoedZeroPaddedAddressKeepsItsDecimalParts()
         {
-            Assert.NotNull(TestEnvironment.DataRoot);
+            TestEnvironment.Prepare();
             var device = new Device();
 
             SignalUpdater.UpdateSignal(device.CommunicationInterface.MasterIP,

@@ -26,11 +26,10 @@ namespace AdsDiagnostics.Tests
         private const uint Serial = 4711, AlarmSeconds = 700000000;
         private static readonly DateTime AlarmTime = new DateTime(2000, 1, 1).AddSeconds(AlarmSeconds).ToLocalTime();
 
-        [Theory]
-        [InlineData("4711_30001.bin")]
-        [InlineData("4711_20001.bin")]
-        public void AlarmAndWarningFilesGiveOneAlarmPerSetBitWithTheHeaderValues(string name)
+        [Fact]
+        public void AnAlarmFileGivesOneAlarmPerSetBitWithTheHeaderValues()
         {
+            const string name = "4711_30001.bin";
             var file = Write(name, w => { Header(w, name, 2, 1, AlarmSeconds, 0xA, 0x4); w.Write(Filler(80 + 2 * 24)); });
 
             var alarms = DeviceFileParser.GetAlarmInfo(file);

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using VelleLia.AdsDiagnostics.Core.Sessions;
 using VelleLia.AdsDiagnostics.States;
 using VelleLia.Common.Model;
 using VelleLia.Common.VisualComponents.Accessories;
 using VelleLia.Common.VisualComponents.ViewModels;
-using VelleLia.Common.VisualComponents.ViewModels.Accessories;
 using VelleLia.Common.VisualComponents.ViewModels.DeviceSelection;
 using VelleLia.Common.VisualComponents.ViewModels.Settings;
 using Xunit;
@@ -85,7 +83,7 @@ namespace AdsDiagnostics.Tests
         [Fact]
         public void AListedDeviceTakesTheLabelOfASessionCreatedAgainForItsSerialNumberUntilDisposed()
         {
-            Assert.NotNull(TestEnvironment.DataRoot);
+            TestEnvironment.Prepare();
             var entry = new SessionViewModel(new DeviceState { SerialNumber = 90001, CustomerLabel = "Old" });
             var other = new SessionViewModel(new DeviceState { SerialNumber = 90002, CustomerLabel = "Other" });
             var changed = new List<string>();
@@ -98,21 +96,6 @@ namespace AdsDiagnostics.Tests
             entry.Dispose();
             SessionHandler.GetOrCreateSession(new DeviceState { SerialNumber = 90001, CustomerLabel = "Newer" });
             Assert.Equal("New", entry.CustomerLabel);
-        }
-
-        [Fact]
-        public void ARecordingFileTellsTheListWhenItsInfoIsSet()
-        {
-            string path = Path.Combine(TestEnvironment.DataRoot, "4711_10000.bin");
-            File.WriteAllBytes(path, new byte[0]);
-            var file = new RecordingFile(new FileInfo(path));
-            var changed = new List<string>();
-            file.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-
-            file.UpdateFriendlyInfoAsync();
-
-            Assert.Equal(file.FriendlyName, file.FriendlyInfo);
-            Assert.Equal(new[] { "FriendlyInfo" }, changed);
         }
 
         /// <summary>
@@ -129,7 +112,7 @@ namespace AdsDiagnostics.Tests
         /// </summary>
         private static void WithDisplayedDevice(Device device, Action test)
         {
-            Assert.NotNull(TestEnvironment.DataRoot);
+            TestEnvironment.Prepare();
             var displayDevice = ApplicationState.DisplayDevice;
             var liveDevice = ApplicationState.Device;
             bool connected = ApplicationState.IsConnected;

@@ -160,7 +160,7 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                 switch (function.Func)
                 {
                     // A transfer error with no configured error code is passed on as
-                    // AccessViolationFailed.
+                    // UnknownError.
                     case FunctionCode.FileRequest:
                         if (errorCode != null)
                         {

@@ -83,7 +83,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         private void OnWritingEnabled()
         {
             // Writing 1 starts report generation on the device. Completion is detected by polling
-            // this signal until it reads ModifyFile.NONE.
+            // this signal until it reads DefinedValues.WAIT.
             AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.SystemReportExecute, 1);
             AsyncDeviceCommunicator.SendEditedSignals(OnReportSignalSent);
         }

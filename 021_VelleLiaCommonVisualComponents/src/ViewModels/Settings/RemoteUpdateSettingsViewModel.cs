@@ -226,7 +226,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         /// <param name="notUsed">Not used.</param>
         private void PerformUpdate(object notUsed)
         {
-            // The destination is the control folder plus the source's file name. Only that name is
+            // The destination is the TFTP root plus the source's file name. Only that name is
             // passed to SendRemoteUpdate, not the full path.
             var source = new FileInfo(_path);
             var destination = new FileInfo(PathSettings.GetFolder(AdsFolder.FTP) +
