@@ -22,7 +22,9 @@ namespace VelleLia.AdsDiagnostics.Zipper
             using (var zip = new ZipFile())
             {
                 zip.AddDirectory(PathSettings.GetSessionFolder(SerialNumber, AdsSessionFolder.Log));
-                zip.AddItem(PathSettings.GetFolder(AdsFolder.Logs));
+                // The Logs folder exists only once something has been logged.
+                if (System.IO.Directory.Exists(PathSettings.GetFolder(AdsFolder.Logs)))
+                    zip.AddItem(PathSettings.GetFolder(AdsFolder.Logs));
 
                 var saveFileDialog = new SaveFileDialog
                 {

@@ -16,6 +16,9 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     {
       DirectoryInfo sessionDir = new DirectoryInfo(PathSettings.GetFolder(AdsFolder.Sessions));
       List<Session> sessionSerialNumbers = new List<Session>();
+      // A new install has no Sessions folder yet: there are no sessions to list.
+      if (!sessionDir.Exists)
+        return sessionSerialNumbers;
 
       foreach (var d in sessionDir.EnumerateDirectories())
       {

@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using VelleLia.AdsDiagnostics.Core.Sessions;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.ConfigurationObjects;
 using VelleLia.Common.Configuration.Helpers;
@@ -12,7 +15,7 @@ namespace AdsDiagnostics.Tests
         [Fact]
         public void ShippedConfigurationGivesEverySignalItsOidAndTypeAndBuildsTheDevice()
         {
-            Assert.NotNull(TestEnvironment.DataRoot);
+            TestEnvironment.Prepare();
 
             var signals = new List<SignalConfiguration>();
             PropertyHelper.GetSignalConfigurations(Config.Instance.DeviceConfiguration, signals);
@@ -28,6 +31,23 @@ namespace AdsDiagnostics.Tests
 
             var device = new Device();
             Assert.Equal(Config.Instance.DeviceConfiguration.Data.SerialNumber.SignalName + ".0", device.Data.SerialNumber.SignalName);
+        }
+
+        [Fact]
+        public void ANewInstallWithoutASessionsFolderListsNoSessions()
+        {
+            TestEnvironment.Prepare();
+            string runDirectory = Environment.CurrentDirectory;
+            // Another current directory gives a new data root, which holds nothing yet.
+            Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(runDirectory, "newinstall")).FullName;
+            try
+            {
+                Assert.Empty(SessionHandler.ReadSessions());
+            }
+            finally
+            {
+                Environment.CurrentDirectory = runDirectory;
+            }
         }
     }
 }

@@ -183,6 +183,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             if (_serialNumber == 0) return;
 
             DirectoryInfo directory = new DirectoryInfo(PathSettings.GetSessionFolder(_serialNumber, _folder));
+            // The folder exists only once a file of this kind has arrived.
+            if (!directory.Exists) return;
             bool systemLogReached = false;
             FileType fileType;
             uint fileId;

@@ -393,7 +393,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 ApplicationState.Device.CommunicationInterface.SubnetMask.Value = localSubnetMask;
             }
 
-            // A mismatch adds CANNOT_CONNECT_TO_LOCAL_IP, which the next network refresh reacts to
+            // A mismatch adds SubnetMismatch, which the next network refresh reacts to
             // by choosing a closer IP.
             if(!CommunicationHelper.AreInSameSubnet(_encoderEndpoint.Address, _selectedLocalIP, localSubnetMask))
                 ConnectionErrorState.ConnectionErrors.Add(new ConnectionErrorDescription(ConnectionError.SubnetMismatch));
@@ -439,6 +439,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         private void LoadSessionStates()
         {
             string path = PathSettings.GetFolder(AdsFolder.Sessions);
+            // A new install has no Sessions folder yet: there are no sessions to list.
+            if (!System.IO.Directory.Exists(path))
+                return;
             // Session folders are named by numeric id; other folder names are skipped.
             string[] folders = System.IO.Directory.GetDirectories(path);
             ArrayList sessionsId = new ArrayList();
@@ -546,6 +549,11 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         /// </summary>
         public void SaveConnectionSettings(object notUsed)
         {
+            // No selection (the address in use is not listed, e.g. loopback, or the screen was
+            // built before the start) keeps the address in use, as ConnectionSettingsHaveChanged
+            // counts it.
+            if (_selectedLocalIP == null)
+                _selectedLocalIP = ApplicationState.LocalEndpoint.Address;
             // A changed SNMP port field applies to the device endpoint.
             if (SnmpPort != _encoderEndpoint.Port)
                 DeviceIP = EndPointFormatter.FormatEndPoint(_encoderEndpoint.Address.ToString(), SnmpPort);
