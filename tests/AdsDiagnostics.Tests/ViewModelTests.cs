@@ -81,6 +81,23 @@ namespace AdsDiagnostics.Tests
         }
 
         [Fact]
+        public void TheVelleLiaTabsCommandsFollowTheConnectionBeforeTheViewReadsThemAll()
+        {
+            WithDisplayedDevice(new Device(), () =>
+            {
+                var command = new VelleLiaSettingsViewModel().GetErrorLogfileCommand;
+                int raised = 0;
+                command.CanExecuteChanged += (s, e) => raised++;
+                Assert.False(command.CanExecute(null));
+
+                ApplicationState.IsConnected = true;
+
+                Assert.Equal(1, raised);
+                Assert.True(command.CanExecute(null));
+            });
+        }
+
+        [Fact]
         public void AListedDeviceTakesTheLabelOfASessionCreatedAgainForItsSerialNumberUntilDisposed()
         {
             TestEnvironment.Prepare();

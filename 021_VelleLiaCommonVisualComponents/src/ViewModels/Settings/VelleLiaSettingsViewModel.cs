@@ -48,10 +48,11 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 		#region Event Handling
 		private void OnConnectionStatusChanged(object sender, Quavono.General.Events.ValueChangedEventArgs<bool> e)
 		{
-			// Assumes both command getters ran before any connection change; otherwise these
-			// fields are null.
-			_resetCommand.RaiseCanExecuteChanged();
-			_setTimeCommand.RaiseCanExecuteChanged();
+			// Each command depends on the connection. The properties create a command the view has
+			// not read yet.
+			ResetCommand.RaiseCanExecuteChanged();
+			SetTimeCommand.RaiseCanExecuteChanged();
+			GetErrorLogfileCommand.RaiseCanExecuteChanged();
 		}
 		#endregion
 
