@@ -28,6 +28,12 @@ namespace AdsDeviceStandIn
         private const int NO_SUCH_NAME = 2;
         private const int UPDATE_STEPS = 11;
         private const int DEFAULT_TFTP_PORT = 69;
+        /// <summary>
+        /// How long the restart after an update leaves SNMP unanswered. The program polls every
+        /// second and gives a request up after 2 s and one retry (2 s more), so 5 s lets a whole
+        /// poll go unanswered, which it takes as the device dropping off, with time to spare.
+        /// </summary>
+        private const int RESTART_MS = 5000;
         private static readonly DateTime START_DATE = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         /// <summary>
@@ -51,6 +57,7 @@ namespace AdsDeviceStandIn
         private readonly DateTime _started = DateTime.UtcNow;
         private TimeSpan _clockOffset;
         private UdpClient _socket;
+        private volatile bool _restarting;
 
         /// <param name="port">UDP port of the SNMP agent on 127.0.0.1.</param>
         /// <param name="folder">Folder holding the device files; created if missing.</param>
@@ -129,6 +136,10 @@ namespace AdsDeviceStandIn
                 {
                     return;
                 }
+                // A restarting device answers nothing; the socket stays open, so Stop and Start
+                // work as ever.
+                if (_restarting)
+                    continue;
 
                 var request = new SnmpV2Packet();
                 try
@@ -243,8 +254,8 @@ namespace AdsDeviceStandIn
         }
 
         /// <summary>
-        /// Reads the firmware file by TFTP read and reports the update steps by Status traps; a
-        /// failed read gives an error trap (function remote update).
+        /// Reads the firmware file by TFTP read and reports the update steps by Status traps, then
+        /// restarts; a failed read gives an error trap (function remote update).
         /// </summary>
         private void RemoteUpdate(string name)
         {
@@ -260,6 +271,18 @@ namespace AdsDeviceStandIn
                 Thread.Sleep(100);
                 Status(step);
             }
+            Restart();
+        }
+
+        /// <summary>
+        /// Restarts as the device does after an update: no SNMP answers for RESTART_MS, which the
+        /// program sees as the device dropping off. The table keeps its values.
+        /// </summary>
+        private void Restart()
+        {
+            _restarting = true;
+            Thread.Sleep(RESTART_MS);
+            _restarting = false;
         }
 
         private void WriteSystemReport()
@@ -273,7 +296,8 @@ namespace AdsDeviceStandIn
 
         /// <summary>
         /// Marks the alarm file AlarmAcknowledgement.FileName acknowledged: state word at 12 = 2
-        /// (bit 1), then appends u32 ack time (seconds since 2000) and the 20-byte ASCII signature.
+        /// (bit 1), then appends u32 ack time (seconds since 2000) and the 20-byte ASCII signature,
+        /// and announces the file, as the device announces a file it has changed.
         /// </summary>
         private void Acknowledge()
         {
@@ -292,6 +316,7 @@ namespace AdsDeviceStandIn
                 writer.Write(Number(ack.Time));
                 writer.Write(Encoding.ASCII.GetBytes(Text(ack.Signature).PadRight(20, '\0').Substring(0, 20)));
             }
+            Announce(Path.GetFileName(path));
         }
 
         /// <summary>

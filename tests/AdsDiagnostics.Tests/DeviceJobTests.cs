@@ -113,11 +113,11 @@ namespace AdsDiagnostics.Tests
         {
             WaitFor(() => ApplicationState.Alarms.Any(a => a.IdentificationNumberFile == 30001), 20);
             Alarm alarm = ApplicationState.Alarms.First(a => a.IdentificationNumberFile == 30001);
-            bool done = false;
 
-            AsyncDeviceCommunicator.AcknowledgeAlarm(alarm, "Tester", () => done = true);
+            AsyncDeviceCommunicator.AcknowledgeAlarm(alarm, "Tester");
 
-            WaitFor(() => done, 10);
+            // The device announces the marked file; the program fetches it and reads the new state.
+            WaitFor(() => ApplicationState.Alarms.Any(a => a.IdentificationNumberFile == 30001 && a.RecordingFileState == RecordingFileState.Acknowledged), 20);
             var file = new FileInfo(Path.Combine(_online.Device.Folder, Serial + "_30001.bin"));
             Assert.Equal(RecordingFileState.Acknowledged, file.ReadFileState());
             Assert.Equal("Tester", DeviceFileParser.GetAlarmInfo(file).First().AcknowledgeSignature.TrimEnd('\0'));
@@ -179,6 +179,10 @@ namespace AdsDiagnostics.Tests
 
             DeviceCommunicator.Instance.SendRemoteUpdate("firmware.bin");
             WaitFor(() => DeviceUpdateState.CurrentStep == DeviceUpdateState.TOTAL_STEPS, 20);
+            // The device restarts after the last step: the program sees it drop off, which ends the
+            // update, and connects again.
+            WaitFor(() => !DeviceUpdateState.IsUpdating, 20);
+            WaitFor(() => ApplicationState.IsConnected, 20);
 
             DeviceUpdateState.Reset();
             DeviceUpdateState.IsUpdating = true;
