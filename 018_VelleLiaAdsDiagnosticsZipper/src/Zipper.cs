@@ -23,8 +23,9 @@ namespace VelleLia.AdsDiagnostics.Zipper
             {
                 zip.AddDirectory(PathSettings.GetSessionFolder(SerialNumber, AdsSessionFolder.Log));
                 // The Logs folder exists only once something has been logged.
-                if (System.IO.Directory.Exists(PathSettings.GetFolder(AdsFolder.Logs)))
-                    zip.AddItem(PathSettings.GetFolder(AdsFolder.Logs));
+                string logs = PathSettings.GetFolder(AdsFolder.Logs);
+                if (System.IO.Directory.Exists(logs))
+                    zip.AddItem(logs);
 
                 var saveFileDialog = new SaveFileDialog
                 {

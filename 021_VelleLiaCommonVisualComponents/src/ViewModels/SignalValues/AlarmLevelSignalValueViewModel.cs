@@ -49,6 +49,15 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
         {
             get { return (_signalValue as AlarmLevelSignalValue<T>).IsEnabled; }
         }
+        /// <summary>
+        /// Whether the level has its place on a levels screen: a saved level as it was saved, a
+        /// live one when it is defined.
+        /// </summary>
+        public bool IsConfigured
+        {
+            get { return offlineIsVisible ?? IsDefined; }
+        }
+
         public Visibility Visibility
         {
             get
