@@ -20,6 +20,11 @@ namespace AdsDiagnostics.Tests
     [Collection("ApplicationState")]
     public class ViewModelTests
     {
+        public ViewModelTests()
+        {
+            TestEnvironment.Prepare();
+        }
+
         [Fact]
         public void WarningLevelsAreEditedValidatedAndCancelledThroughTheCommands()
         {
@@ -100,7 +105,6 @@ namespace AdsDiagnostics.Tests
         [Fact]
         public void AListedDeviceTakesTheLabelOfASessionCreatedAgainForItsSerialNumberUntilDisposed()
         {
-            TestEnvironment.Prepare();
             var entry = new SessionViewModel(new DeviceState { SerialNumber = 90001, CustomerLabel = "Old" });
             var other = new SessionViewModel(new DeviceState { SerialNumber = 90002, CustomerLabel = "Other" });
             var changed = new List<string>();
@@ -118,7 +122,7 @@ namespace AdsDiagnostics.Tests
         /// <summary>
         /// A command runs only when it can, as a bound button runs it.
         /// </summary>
-        private static void Run(System.Windows.Input.ICommand command)
+        internal static void Run(System.Windows.Input.ICommand command)
         {
             Assert.True(command.CanExecute(null));
             command.Execute(null);
@@ -129,7 +133,6 @@ namespace AdsDiagnostics.Tests
         /// </summary>
         private static void WithDisplayedDevice(Device device, Action test)
         {
-            TestEnvironment.Prepare();
             var displayDevice = ApplicationState.DisplayDevice;
             var liveDevice = ApplicationState.Device;
             bool connected = ApplicationState.IsConnected;
