@@ -66,6 +66,14 @@ namespace SnmpSharpNet
         }
 
         /// <summary>
+        /// sysUpTime.0 and snmpTrapOID.0 of this trap or inform.
+        /// </summary>
+        internal Vb[] TrapHeader()
+        {
+            return new[] { new Vb(SysUpTime, new TimeTicks(TimeStamp)), new Vb(SnmpTrapOid, (AsnType)TrapObjectID ?? new Null()) };
+        }
+
+        /// <summary>
         /// [type] { request-id, error-status, error-index, varbinds }; a v2 trap or inform gets
         /// sysUpTime.0 and snmpTrapOID.0 in front of the payload.
         /// </summary>
@@ -73,10 +81,8 @@ namespace SnmpSharpNet
         {
             var vbs = new List<byte[]>();
             if (IsV2Trap)
-            {
-                vbs.Add(new Vb(SysUpTime, new TimeTicks(TimeStamp)).Encode());
-                vbs.Add(new Vb(SnmpTrapOid, (AsnType)TrapObjectID ?? new Null()).Encode());
-            }
+                foreach (Vb vb in TrapHeader())
+                    vbs.Add(vb.Encode());
             foreach (Vb vb in VbList)
                 vbs.Add(vb.Encode());
 

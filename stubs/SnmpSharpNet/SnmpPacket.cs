@@ -118,8 +118,8 @@ namespace SnmpSharpNet
             var response = new SnmpV2Packet(Community);
             response.Pdu.Type = PduType.Response;
             response.Pdu.RequestId = Pdu.RequestId;
-            response.Pdu.VbList.Add(new Vb(new Oid("1.3.6.1.2.1.1.3.0"), new TimeTicks(Pdu.TimeStamp)));
-            response.Pdu.VbList.Add(new Vb(new Oid("1.3.6.1.6.3.1.1.4.1.0"), (AsnType)Pdu.TrapObjectID ?? new Null()));
+            foreach (Vb vb in Pdu.TrapHeader())
+                response.Pdu.VbList.Add(vb);
             foreach (Vb vb in Pdu.VbList)
                 response.Pdu.VbList.Add(vb);
             return response;
