@@ -10,13 +10,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
 using SnmpSharpNet;
+using VelleLia.Common.Communication.ValueConversion;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.ConfigurationObjects;
+using VelleLia.Common.Configuration.Helpers;
 using VelleLia.Common.Configuration.Signals;
 using VelleLia.Common.Model.Files;
 using Mib = VelleLia.Common.Communication.Snmp.Mib;
@@ -34,7 +35,6 @@ namespace AdsDeviceStandIn
         /// poll go unanswered, which it takes as the device dropping off, with time to spare.
         /// </summary>
         private const int RESTART_MS = 5000;
-        private static readonly DateTime START_DATE = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         /// <summary>
         /// One signal of the device: its MIB name, node OID (without instance) and MIB type, and
@@ -77,7 +77,9 @@ namespace AdsDeviceStandIn
             _community = config.Community;
 
             List<Mib.MibDefinition> definitions = new Mib.MibParser(mibFile).MibDefinitions;
-            foreach (SignalConfiguration signal in SignalsOf(_signals))
+            var signals = new List<SignalConfiguration>();
+            PropertyHelper.GetSignalConfigurations(_signals, signals);
+            foreach (SignalConfiguration signal in signals)
             {
                 Mib.MibDefinition definition = definitions.FirstOrDefault(d => d.Name == signal.MibName && d.SnmpType != null);
                 if (definition == null || _oids.ContainsKey(signal.MibName))
@@ -468,7 +470,7 @@ namespace AdsDeviceStandIn
         private AsnType Value(Entry entry)
         {
             if (entry.Name == _signals.ManufacturerParameters.ActualTime.MibName)
-                return new UInteger32((uint)(DateTime.UtcNow + _clockOffset - START_DATE).TotalSeconds);
+                return new UInteger32(ValueConverter.DateTimeToUint(DateTime.UtcNow + _clockOffset));
             return entry.Value;
         }
 
@@ -508,22 +510,6 @@ namespace AdsDeviceStandIn
                 if (parts.Length != 4 || !byte.TryParse(parts[i], NumberStyles.None, CultureInfo.InvariantCulture, out bytes[i]))
                     return null;
             return new IPAddress(bytes);
-        }
-
-        /// <summary>
-        /// Every signal of the configuration's groups, in property order.
-        /// </summary>
-        private static IEnumerable<SignalConfiguration> SignalsOf(object group)
-        {
-            foreach (PropertyInfo property in group.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0))
-            {
-                object value = property.GetValue(group, null);
-                if (value is SignalConfiguration)
-                    yield return (SignalConfiguration)value;
-                else if (value != null && value.GetType().Namespace == typeof(DeviceConfiguration).Namespace)
-                    foreach (SignalConfiguration signal in SignalsOf(value))
-                        yield return signal;
-            }
         }
 
         #endregion
