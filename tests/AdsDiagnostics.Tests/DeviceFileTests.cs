@@ -194,12 +194,12 @@ namespace AdsDiagnostics.Tests
         }
 
         /// <summary>
-        /// The first 68 bytes of alarm, warning and system error files; the masks are the system
-        /// error and process error codes in system error files.
+        /// The first 68 bytes of alarm, warning and system error files (serial and id from the
+        /// name); the masks are the system error and process error codes in system error files.
         /// </summary>
-        private static void Header(BinaryWriter w, string name, ushort samples, ushort state, uint time, uint maskA, uint maskB)
+        internal static void Header(BinaryWriter w, string name, ushort samples, ushort state, uint time, uint maskA, uint maskB)
         {
-            w.Write(Serial); w.Write((uint)FileDefinitions.GetIDFromFileName(name)); w.Write((byte)4); w.Write((byte)0);
+            w.Write(uint.Parse(name.Split(FileDefinitions.SEPARATOR)[0])); w.Write((uint)FileDefinitions.GetIDFromFileName(name)); w.Write((byte)4); w.Write((byte)0);
             w.Write(samples); w.Write(state); w.Write((ushort)0xFFFF); w.Write((byte)5); w.Write(new byte[] { 0xFF, 0xFF, 0xFF });
             w.Write(1000u); w.Write(time); w.Write(maskA); w.Write(maskB); w.Write(0x80000032u);
             w.Write((ushort)1024); w.Write((ushort)7); w.Write((short)-12); w.Write((short)33); w.Write((ushort)140); w.Write((ushort)240);

@@ -128,11 +128,9 @@ namespace AdsDiagnostics.Tests
         {
             // The customer warning levels as their settings screen saves them.
             var levels = new WarningLevelsSettingsViewModel();
-            Assert.True(levels.EditCommand.CanExecute(null));
-            levels.EditCommand.Execute(null);
+            ViewModelTests.Run(levels.EditCommand);
             levels.Vibration.CustomerAlarmLevelHigh.EditedValue = "450";
-            Assert.True(levels.SaveCommand.CanExecute(null));
-            levels.SaveCommand.Execute(null);
+            ViewModelTests.Run(levels.SaveCommand);
             WaitFor(() => DeviceValue("vibrationCustomerAlarmLevelMax") == "450", 10);
 
             DeviceCommunicator.EnableWriting();
@@ -228,9 +226,8 @@ namespace AdsDiagnostics.Tests
         {
             using (var w = new BinaryWriter(File.Create(path)))
             {
-                w.Write(Serial); w.Write(id); w.Write((byte)4); w.Write((byte)0); w.Write((ushort)0);
-                w.Write((ushort)1); w.Write(new byte[6]); w.Write(1000u); w.Write(700000000u + id);
-                w.Write(errorBits); w.Write(0u); w.Write(new byte[148 - 36]);
+                DeviceFileTests.Header(w, Path.GetFileName(path), 0, 1, 700000000u + id, errorBits, 0);
+                w.Write(new byte[80]);
             }
         }
 
