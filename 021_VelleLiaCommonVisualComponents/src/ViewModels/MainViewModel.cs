@@ -68,9 +68,6 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 ExpanderNotExpandedHeader = Resources.ShowDeviceList;
                 _deviceListExpanderHeader = ExpanderExpandedHeader;
                 _isExpandedCheck = true;
-
-                if (ApplicationState.LocalEndpoint != null)
-                    IP = ApplicationState.LocalEndpoint.Address;
             }
         }
 
@@ -268,17 +265,6 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             RaisePropertyChanged("IsConnected");
         }
         #endregion
-        /// <summary>
-        /// Whether the application is connected to the device
-        /// </summary>
-        public bool IsConnected
-        {
-            get
-            {
-                return ApplicationState.IsConnected;
-            }
-        }
-
         /// <summary>
         /// The local IP address used for the connection
         /// </summary>
