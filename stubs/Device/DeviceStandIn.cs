@@ -1,8 +1,8 @@
 // Stand-in for the ADS encoder device, which is not available here: the SNMP v2c agent, trap sender
 // and TFTP client that the program talks to. It knows each signal's OID and type from the shipped
 // configuration.xml and MIB, answers GET and SET from an in-memory table (start values from a values
-// file), sends traps to the MasterIP/MasterPort the program writes, and holds the device files
-// <serial>_<id>.bin in a folder.
+// file, which a factory reset puts back), sends traps to the MasterIP/MasterPort the program writes,
+// and holds the device files <serial>_<id>.bin in a folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,6 +46,7 @@ namespace AdsDeviceStandIn
             public string Node;
             public ISignalDataType Type;
             public AsnType Value;
+            public AsnType StartValue;
         }
 
         private readonly Dictionary<Oid, Entry> _table = new Dictionary<Oid, Entry>();
@@ -95,6 +96,8 @@ namespace AdsDeviceStandIn
                     int space = line.IndexOf(' ');
                     Put(space < 0 ? line : line.Substring(0, space), space < 0 ? "" : line.Substring(space + 1).Trim());
                 }
+            foreach (Entry entry in _table.Values)
+                entry.StartValue = entry.Value;
         }
 
         public string Folder { get; private set; }
@@ -222,9 +225,11 @@ namespace AdsDeviceStandIn
                         WriteSystemReport();
                     else if (name == _signals.AlarmHandling.AlarmAcknowledgement.Execute.MibName)
                         Acknowledge();
+                    else if (name == _signals.ManufacturerParameters.Reset.MibName)
+                        FactoryReset();
                     else
                         continue;
-                    // Done: the trigger reads 0 again (the program polls SystemReportExecute until 0).
+                    // Done: the trigger reads 0 again (the program polls SystemReportExecute and Reset until 0).
                     Put(name, "0");
                 }
             }
@@ -319,6 +324,16 @@ namespace AdsDeviceStandIn
                 writer.Write(Encoding.ASCII.GetBytes(Text(ack.Signature).PadRight(20, '\0').Substring(0, 20)));
             }
             Announce(Path.GetFileName(path));
+        }
+
+        /// <summary>
+        /// Factory reset: every signal holds its start value again (values file, else 0 or "").
+        /// </summary>
+        private void FactoryReset()
+        {
+            lock (_lock)
+                foreach (Entry entry in _table.Values)
+                    entry.Value = entry.StartValue;
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using VelleLia.AdsDiagnostics.Core;
 using VelleLia.AdsDiagnostics.Core.Communication;
 using VelleLia.AdsDiagnostics.Core.Sessions;
 using VelleLia.AdsDiagnostics.States;
+using VelleLia.Common.Communication.ValueConversion;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.Paths;
 using VelleLia.Common.Model;
@@ -200,6 +201,17 @@ namespace AdsDiagnostics.Tests
         }
 
         [Fact]
+        public void SetTimePutsTheDeviceClockToThePcsUtcTimeAndClosesWriteAccessAgain()
+        {
+            // ActualTimeSet as yyMMwwddHHmmss: 2019-03-05 12:00 UTC.
+            SetOnDevice("encoderActualTimeSet", new OctetString("19030305120000"));
+            WaitFor(() => DeviceClock() < DateTime.UtcNow.AddYears(-1), 10);
+
+            ViewModelTests.Run(new VelleLiaSettingsViewModel().SetTimeCommand);
+            WaitFor(() => Math.Abs((DeviceClock() - DateTime.UtcNow).TotalSeconds) < 5 && DeviceValue("writeAccessPassword") == "", 10);
+        }
+
+        [Fact]
         public void TheDeviceGoingAwayIsADisconnectThatSavesTheSessionWhichIsListedAndDeleted()
         {
             var state = new FileInfo(PathSettings.GetSessionStateFile(Serial));
@@ -263,6 +275,11 @@ namespace AdsDiagnostics.Tests
             var pdu = new Pdu(new VbCollection()) { Type = PduType.Get };
             pdu.VbList.Add(new Vb(OidOf(mibName), new Null()));
             return DeviceClient().Get(SnmpVersion.Ver2, pdu).Values.Single().ToString();
+        }
+
+        private static DateTime DeviceClock()
+        {
+            return ValueConverter.UIntToDateTime(uint.Parse(DeviceValue("encoderActualTime")));
         }
 
         private static void SetOnDevice(string mibName, AsnType value)
