@@ -100,8 +100,8 @@ namespace AdsDiagnostics.Tests
             WriteAlarmFile(Path.Combine(_online.Device.Folder, Serial + "_30002.bin"), 30002, 0x5);
             _online.Device.Announce(Serial + "_30002.bin");
 
-            WaitFor(() => ApplicationState.Alarms.Count(a => a.IdentificationNumberFile == 30002) == 2, 20);
-            Assert.Equal(ApplicationState.Alarms.OrderByDescending(a => a.ID).Select(a => a.ID), ApplicationState.Alarms.Select(a => a.ID));
+            WaitFor(() => ApplicationState.Alarms.Count(a => a.IdentificationNumberFile == 30002) == 2
+                && ApplicationState.Alarms.OrderByDescending(a => a.ID).Select(a => a.ID).SequenceEqual(ApplicationState.Alarms.Select(a => a.ID)), 20);
 
             ApplicationState.DisplayDevice = null;
             Assert.Empty(ApplicationState.Alarms);
@@ -246,10 +246,23 @@ namespace AdsDiagnostics.Tests
         internal static void WaitFor(Func<bool> condition, int seconds)
         {
             DateTime end = DateTime.Now.AddSeconds(seconds);
-            while (!condition())
+            while (!Holds(condition))
             {
                 Assert.True(DateTime.Now < end, "Timed out");
                 Thread.Sleep(100);
+            }
+        }
+
+        // Without a dispatcher the program changes the alarm list on a worker thread while the condition reads it: try again.
+        private static bool Holds(Func<bool> condition)
+        {
+            try
+            {
+                return condition();
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
             }
         }
 
