@@ -210,10 +210,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
 
         public void OpenLink(object url)
         {
-            var browserPath = GetDefaultBrowserPath();
-           
             try
             {
+                var browserPath = GetDefaultBrowserPath();
                 // The URL goes to the browser as its command-line argument. A non-string parameter
                 // passes null.
                 Process.Start(browserPath, url as string);
