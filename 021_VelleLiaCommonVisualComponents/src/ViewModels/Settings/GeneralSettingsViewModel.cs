@@ -571,6 +571,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 if (Config.Instance.FtpServerPort != TftpPort)
                 {
                     Config.Instance.FtpServerPort = TftpPort;
+                    _lastSaveSucceeded = Config.Instance.SaveConfiguration();
                 }
             }
             // A changed trap port is saved, and traps are listened for on it.
