@@ -112,7 +112,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                     _path = value;
                     _updateFilePathChanged = true;
                     RaisePropertyChanged("UpdateFilePath");
-                    _performUpdateCommand.RaiseCanExecuteChanged();
+                    if (_performUpdateCommand != null)
+                        _performUpdateCommand.RaiseCanExecuteChanged();
                 }
             }
         }
