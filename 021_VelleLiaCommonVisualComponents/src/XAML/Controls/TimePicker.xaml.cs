@@ -76,6 +76,12 @@ namespace VelleLia.Common.VisualComponents.XAML.Controls
         /// </summary>
         private void ModifyFocusedTextBox(int modifier)
         {
+            // Until a time is set, Time is DateTime.MinValue, before which no step may go: a time on
+            // that first day moves a day ahead first (the boxes show no date), so 00:00 minus one
+            // hour gives 23:00.
+            if (Time < System.DateTime.MinValue.AddDays(1))
+                Time = Time.AddDays(1);
+
             if (_focusedTextBox == _txtHours)
             {
                 Time += System.TimeSpan.FromHours(modifier);
