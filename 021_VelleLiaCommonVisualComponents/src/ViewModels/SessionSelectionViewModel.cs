@@ -176,7 +176,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             if (device == null)
                 return;
 
-            if (SelectedDevice.SerialNumber == device.SerialNumber)
+            if (SelectedDevice != null && SelectedDevice.SerialNumber == device.SerialNumber)
             {
                 // The label is copied only when it differs.
                 if (SelectedDevice.CustomerLabel != device.CustomerLabel)
