@@ -124,6 +124,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 					true,
 					true,
 					false);
+				// No reset runs: Reset is enabled again and writing is closed.
+				_resetInProgress = false;
+				_resetCommand.RaiseCanExecuteChanged();
+				AsyncDeviceCommunicator.DisableWriting();
 			}
 		}
 
