@@ -180,6 +180,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.DeviceSelection
         public void Dispose()
         {
             AdsDiagnostics.Core.Sessions.SessionHandler.SessionCreated -= OnSessionUpdated;
+            _device.LastEndPointChanged -= OnLastEndPointChanged;
             // The timer exists only when a communicator was passed in.
             if (_statusUpdateTimer != null)
             {
