@@ -11,6 +11,7 @@ namespace VelleLia.Common.Communication.Snmp.Mib
         static private string ObjectType = "OBJECT-TYPE";
         static private string ObjectIdentity = "OBJECT-IDENTITY";
         static private string ModuleIdentity = "MODULE-IDENTITY";
+        static private string ObjectIdentifier = "OBJECT IDENTIFIER";
         static private string Syntax = "SYNTAX";
         static private string MaxAccess = "MAX-ACCESS";
         static private string EndOfDefinition = ":=";
@@ -82,6 +83,9 @@ namespace VelleLia.Common.Communication.Snmp.Mib
             // Takes the text between braces, e.g. "{ enterprises 42 }" gives "enterprises 42", so
             // oidData[0] is the parent name and oidData[1] the index.
             string oidDataString = lines[0].Substring(begin + 1, end - begin - 1).Trim();
+            // The oid line is consumed too, since in a one-line OBJECT IDENTIFIER assignment it is
+            // also the header line.
+            lines.RemoveAt(0);
             string[] oidData = oidDataString.Split(' ');
             result.Index = int.Parse(oidData[1]);
             // The last matching earlier definition wins, because the loop does not stop at the
@@ -101,7 +105,7 @@ namespace VelleLia.Common.Communication.Snmp.Mib
 
         static private bool IsMibDefinition(string line)
         {
-            return line.Contains(ObjectType) || line.Contains(ObjectIdentity) || line.Contains(ModuleIdentity);
+            return line.Contains(ObjectType) || line.Contains(ObjectIdentity) || line.Contains(ModuleIdentity) || line.Contains(ObjectIdentifier);
         }
         public MibDefinition Parent
         {

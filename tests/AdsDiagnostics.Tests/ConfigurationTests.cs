@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using VelleLia.AdsDiagnostics.Core.Sessions;
+using VelleLia.Common.Communication.Snmp.Mib;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.ConfigurationObjects;
 using VelleLia.Common.Configuration.Helpers;
@@ -31,6 +32,23 @@ namespace AdsDiagnostics.Tests
 
             var device = new Device();
             Assert.Equal(Config.Instance.DeviceConfiguration.Data.SerialNumber.SignalName + ".0", device.Data.SerialNumber.SignalName);
+        }
+
+        [Theory]
+        [InlineData("IMPORTS\n    OBJECT-TYPE, enterprises\n        FROM SNMPv2-SMI;", "adsData OBJECT IDENTIFIER ::= { ads 1 }", "Integer32")]
+        public void AMibGivesAnObjectBelowABranchItsOid(string imports, string branch, string syntax)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mib");
+            File.WriteAllText(path, "ADS-MIB DEFINITIONS ::= BEGIN\n" + imports + "\nads MODULE-IDENTITY\n    ::= { enterprises 99999 }\n" + branch
+                + "\nadsSerial OBJECT-TYPE\n    SYNTAX " + syntax + "\n    MAX-ACCESS read-only\n    ::= { adsData 1 }\nEND\n");
+            try
+            {
+                Assert.Equal("1.3.6.1.4.1.99999.1.1", new MibParser(path).GetOid("adsSerial"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]
