@@ -38,12 +38,12 @@ namespace VelleLia.Common.Communication.Snmp.Mib
             bool inImportentLine = false;
             // Skips lines until an object header, but never ends inside an IMPORTS block even if a
             // header keyword appears there.
-            while (!IsMibDefinition(lines[0]) || inImportentLine)
+            while (!IsMibDefinition(lines[0]) || inImportentLine || lines[0].Contains(Imports))
             {
 
                 if (lines[0].Contains(Imports))
                     inImportentLine = true;
-                else if (inImportentLine && lines[0].Contains(";"))
+                if (inImportentLine && lines[0].Contains(";"))
                     inImportentLine = false;
                 // Consumes lines from the shared list, so the caller's next call resumes after
                 // this definition.
