@@ -31,17 +31,18 @@ namespace VelleLia.Common.Communication.Snmp.Mib
                 return new Counter64();
             else if (syntaxString.Contains(OCTETSTRING))
             {
-                // Expects a SIZE clause after OCTET STRING and reads the number or range inside
-                // its parentheses.
+                // Reads the number or range inside the parentheses of a SIZE clause after OCTET
+                // STRING; without one the string may hold up to 65535 octets, the SMI limit.
+                if (!syntaxString.Contains(OCTETSTRING_SIZE))
+                    return new OctetString(65535);
                 string sizeString = syntaxString.Substring(syntaxString.IndexOf(OCTETSTRING_SIZE));
                 int sizeStringBegin = sizeString.IndexOf('(') + 1;
                 string subtypeString = sizeString.Substring(sizeStringBegin, sizeString.IndexOf(')') - sizeStringBegin).Trim();
                 if (subtypeString.Contains(".."))
                 {
                     string[] sizes = subtypeString.Split(new string[] { ".." }, StringSplitOptions.RemoveEmptyEntries);
-                    // For a range, the size is the upper bound minus the lower bound, e.g. "SIZE
-                    // (0..255)" gives 255.
-                    return new OctetString(int.Parse(sizes[1]) - int.Parse(sizes[0]));
+                    // For a range, the size is the upper bound, e.g. "SIZE (1..255)" gives 255.
+                    return new OctetString(int.Parse(sizes[1]));
                 }
                 else
                 {

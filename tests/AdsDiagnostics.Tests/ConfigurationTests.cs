@@ -38,6 +38,7 @@ namespace AdsDiagnostics.Tests
         [InlineData("IMPORTS\n    OBJECT-TYPE, enterprises\n        FROM SNMPv2-SMI;", "adsData OBJECT IDENTIFIER ::= { ads 1 }", "Integer32")]
         [InlineData("IMPORTS enterprises, Integer32 FROM SNMPv2-SMI;", "adsData OBJECT-IDENTITY\n    ::= { ads 1 }", "Integer32")]
         [InlineData("IMPORTS OBJECT-TYPE, enterprises FROM SNMPv2-SMI;", "adsData OBJECT-IDENTITY\n    ::= { ads 1 }", "Integer32")]
+        [InlineData("IMPORTS\n    OBJECT-TYPE, enterprises\n        FROM SNMPv2-SMI;", "adsData OBJECT-IDENTITY\n    ::= { ads 1 }", "OCTET STRING")]
         public void AMibGivesAnObjectBelowABranchItsOid(string imports, string branch, string syntax)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mib");
