@@ -147,6 +147,15 @@ namespace AdsDiagnostics.Tests
         }
 
         [Fact]
+        public void AnAsyncParseOfAMissingLogOrOfALogAsRecordingCallsBackWithNull()
+        {
+            var missing = new FileInfo(Path.Combine(TestEnvironment.DataRoot, "DeviceFileTests", "4711_100003.bin"));
+
+            Assert.Null(Await<DeviceLog>(done => AsyncDeviceFileParser.ParseDeviceLog(missing, done)));
+            Assert.Null(Await<Recording>(done => AsyncDeviceFileParser.ParseRecording(Write("4711_100002.bin", w => w.Write(Filler(30))), done)));
+        }
+
+        [Fact]
         public void ASingleLightUnitCurrentSampleTakesItsMeanAsMinimum()
         {
             var luc = new ParameterData(Parameter.LightUnitCurrent);

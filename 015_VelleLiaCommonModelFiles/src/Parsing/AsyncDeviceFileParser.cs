@@ -96,7 +96,16 @@ namespace VelleLia.Common.Model.Files.Parsing
             // matches.
             FileThreadContext<DeviceLog> context = threadContext as FileThreadContext<DeviceLog>;
 
-            DeviceLog parsedLog = DeviceFileParser.ParseDeviceLog(context.File);
+            DeviceLog parsedLog = null;
+            try
+            {
+                parsedLog = DeviceFileParser.ParseDeviceLog(context.File);
+            }
+            catch (Exception exp)
+            {
+                // An exception left on the pool thread would end the process; the callback gets null.
+                ErrorHandler.HandleError(exp, "AsyncDeviceFileParser.ParseDeviceLog", "Failed to parse " + context.File.Name, true, false, false);
+            }
 
             context.RaiseCallback(parsedLog);
         }
@@ -118,7 +127,16 @@ namespace VelleLia.Common.Model.Files.Parsing
         {
             FileThreadContext<Recording> context = threadContext as FileThreadContext<Recording>;
 
-            Recording parsedRecording = DeviceFileParser.ParseRecording(context.File);
+            Recording parsedRecording = null;
+            try
+            {
+                parsedRecording = DeviceFileParser.ParseRecording(context.File);
+            }
+            catch (Exception exp)
+            {
+                // Unknown and log file types throw; on the pool thread that would end the process.
+                ErrorHandler.HandleError(exp, "AsyncDeviceFileParser.ParseRecording", "Failed to parse " + context.File.Name, true, false, false);
+            }
 
             context.RaiseCallback(parsedRecording);
         }
