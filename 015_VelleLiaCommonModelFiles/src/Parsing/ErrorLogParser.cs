@@ -22,6 +22,7 @@ namespace VelleLia.Common.Model.Files.Parsing
             uint noOfAlarms = 0;
 
             ErrorLogRecording recording = new ErrorLogRecording();
+            recording.ErrorLog = new System.Collections.Generic.List<ErrorLog>();
             ErrorLog errorLog = new ErrorLog();
             using (BinaryReader binaryReader = FileProvider.OpenBinaryFileForReadingOrWait(file))
 			{
@@ -53,7 +54,7 @@ namespace VelleLia.Common.Model.Files.Parsing
 
                     errorLog.TimeInMotion = ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32());
                     errorLog.TimePowered = ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32());
-                    recording.ErrorLog.Add(errorLog);
+                    recording.ErrorLog.Add(errorLog.Clone() as ErrorLog);
 
                 }
                 recording.FileName = file.Name;
