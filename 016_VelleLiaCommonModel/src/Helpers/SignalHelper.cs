@@ -182,17 +182,18 @@ namespace VelleLia.Common.Model.Helpers
 
         public static PropertyInfo GetProperty(Signal s, object obj)
         {
-            // Unlike the other walkers, indexed properties are not skipped here. The loop also
-            // returns the result of the first non-signal property, even when that result is null,
-            // so later properties are never searched.
             foreach (PropertyInfo pi in obj.GetType().GetProperties()) {
+                if (pi.GetIndexParameters().Count() != 0) continue;
                 object val = pi.GetValue(obj, null);
 
                 if (val is Signal) {
                     if (val == s) {
                         return pi;
                     }
-                } else return GetProperty(s, val);
+                } else if (val is ValueGroupBase || val is DeviceData || val is RecordingSlotValueGroup) {
+                    PropertyInfo found = GetProperty(s, val);
+                    if (found != null) return found;
+                }
             }
             return null;
         }
