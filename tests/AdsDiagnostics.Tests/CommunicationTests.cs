@@ -21,13 +21,15 @@ namespace AdsDiagnostics.Tests
         }
 
         [Fact]
-        public void ADeviceSignalIsFoundInItsGroup()
+        public void ADeviceSignalIsFoundInItsGroupAndByItsName()
         {
             TestEnvironment.Prepare();
             var device = new Device();
 
             Assert.Equal("SubnetMask", SignalHelper.GetProperty(device.CommunicationInterface.SubnetMask, device).Name);
             Assert.Equal("Name", SignalHelper.GetProperty(device.Recording.Slot2.Name, device).Name);
+            Assert.Same(device.CommunicationInterface.MasterIP,
+                SignalHelper.GetConfiguredSignalsDictionary(device, true)[device.CommunicationInterface.MasterIP.SignalName]);
         }
     }
 }

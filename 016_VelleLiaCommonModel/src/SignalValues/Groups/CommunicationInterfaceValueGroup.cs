@@ -15,9 +15,8 @@ namespace VelleLia.Common.Model.SignalValues.Groups
         /// </summary>
         public CommunicationInterfaceValueGroup(CommunicationInterfaceConfiguration config)
         {
-            // MasterIP and EncoderIP are both built from config.MasterIP.
             MasterIP = new SignalValue<System.Net.IPAddress>(config.MasterIP);
-            EncoderIP = new SignalValue<System.Net.IPAddress>(config.MasterIP);
+            EncoderIP = new SignalValue<System.Net.IPAddress>(config.EncoderIP);
             MacAddress = new SignalValue<string>(config.MacAddress);
             DevicePort = new SignalValue<uint>(config.DevicePort);
             MasterPort = new SignalValue<uint>(config.MasterPort);
