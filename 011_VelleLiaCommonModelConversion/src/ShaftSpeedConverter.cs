@@ -15,9 +15,8 @@ namespace VelleLia.Common.Model.Conversion
 
 			try
 			{
-				// 32767 marks a missing reading and shows as "-"; the check matches a boxed int
-				// only.
-				if (value.Equals(32767))
+				// 32767 marks a missing reading and shows as "-".
+				if (value.ToString() == "32767")
 					return "-";
 
 				// RPM depends on the line count of the device currently shown, so the same raw
