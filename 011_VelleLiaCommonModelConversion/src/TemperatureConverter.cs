@@ -15,8 +15,8 @@ namespace VelleLia.Common.Model.Conversion
 			if (!(value is uint || value is int))
 				return value;
 
-			// 32767 marks a missing reading and shows as "-"; the check matches a boxed int only.
-			if (value.Equals(32767))
+			// 32767 marks a missing reading and shows as "-".
+			if (value.ToString() == "32767")
 				return "-";
 
 			try
