@@ -14,7 +14,7 @@ namespace VelleLia.Common.Model.Conversion
 				return value;
 
 			if (value is int)
-				value = ValueConverter.UIntToTimeSpan(System.Convert.ToUInt32(value));
+				value = ValueConverter.UIntToTimeSpan((uint) (int) value);
 
 			if (value is TimeSpan)
 				return ((TimeSpan) value).TotalSeconds;
