@@ -15,7 +15,7 @@ namespace VelleLia.Common.Model.Conversion
 			try
 			{
 				// Digits are grouped with spaces in place of commas, so 12345 shows as "12 345".
-				return FormatFrequencyValue(System.Convert.ToUInt32(value)).ToString("#,0").Replace(',', ' ');
+				return FormatFrequencyValue(value is int ? (uint) (int) value : (uint) value).ToString("#,0", CultureInfo.InvariantCulture).Replace(',', ' ');
 			}
 
 			catch (InvalidCastException)
