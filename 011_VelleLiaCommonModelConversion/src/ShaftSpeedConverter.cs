@@ -21,7 +21,7 @@ namespace VelleLia.Common.Model.Conversion
 
 				// RPM depends on the line count of the device currently shown, so the same raw
 				// value reads differently per device.
-				return CalculationHelper.CalculateRPM(System.Convert.ToUInt32(value), ApplicationState.DisplayDevice.LineCount).ToString("#,0").Replace(',', ' ');
+				return CalculationHelper.CalculateRPM(value is int ? (uint) (int) value : (uint) value, ApplicationState.DisplayDevice.LineCount).ToString("#,0", CultureInfo.InvariantCulture).Replace(',', ' ');
 			}
 
 			catch (InvalidCastException)
