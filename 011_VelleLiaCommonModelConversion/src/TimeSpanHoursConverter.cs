@@ -14,7 +14,7 @@ namespace VelleLia.Common.Model.Conversion
 				value = ValueConverter.UIntToTimeSpan((uint) (int) value);
 
 			if (value is TimeSpan)
-				return Math.Floor(((TimeSpan) value).TotalHours).ToString("#,0").Replace(',', ' ');
+				return Math.Floor(((TimeSpan) value).TotalHours).ToString("#,0", CultureInfo.InvariantCulture).Replace(',', ' ');
 
 			return value;
 		}
