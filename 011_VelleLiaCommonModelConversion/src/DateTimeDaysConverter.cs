@@ -34,7 +34,7 @@ namespace VelleLia.Common.Model.Conversion
 		{
 			// Empty input maps back to START_DATE, which Convert renders as empty, so an empty
 			// round trip stays empty.
-			return string.IsNullOrEmpty(value.ToString()) ? DefinedValues.START_DATE : DateTime.Parse(value.ToString());
+			return string.IsNullOrEmpty(value.ToString()) ? DefinedValues.START_DATE : DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture.DateTimeFormat).ToUniversalTime();
 		}
 	}
 }
