@@ -32,7 +32,7 @@ namespace VelleLia.Common.Model.Conversion
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			// Empty input maps back to START_DATE, which Convert renders as empty.
-			return String.IsNullOrEmpty(value.ToString()) ? DefinedValues.START_DATE : DateTime.Parse(value.ToString());
+			return String.IsNullOrEmpty(value.ToString()) ? DefinedValues.START_DATE : DateTime.Parse(value.ToString(), CultureInfo.InvariantCulture.DateTimeFormat).ToUniversalTime();
 		}
 	}
 }
