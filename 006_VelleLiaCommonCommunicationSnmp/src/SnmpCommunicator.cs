@@ -195,45 +195,54 @@ namespace VelleLia.Common.Communication.Snmp
 
                 if (bytes > 0)
                 {
-                    int ver = SnmpPacket.GetProtocolVersion(so.Buffer, bytes);
                     List<ISignalUpdate> signalUpdates = new List<ISignalUpdate>();
-
-                    if (ver == (int)SnmpVersion.Ver1)
+                    // A packet that cannot be decoded (garbage, an unreadable version 3 message, an unknown
+                    // version) is reported and dropped, and receiving goes on.
+                    try
                     {
-                        SnmpV1TrapPacket pkt = new SnmpV1TrapPacket();
-                        pkt.decode(so.Buffer, so.BufferSize);
+                        int ver = SnmpPacket.GetProtocolVersion(so.Buffer, bytes);
 
-                        foreach (Vb vb in pkt.Pdu.VbList)
-                            signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
-                    }
-                    else if (ver == (int)SnmpVersion.Ver2)
-                    {
-                        SnmpV2Packet pkt = new SnmpV2Packet();
-                        pkt.decode(so.Buffer, so.BufferSize);
-
-                        if (pkt.Pdu.Type == PduType.V2Trap)
+                        if (ver == (int)SnmpVersion.Ver1)
                         {
+                            SnmpV1TrapPacket pkt = new SnmpV1TrapPacket();
+                            pkt.decode(so.Buffer, so.BufferSize);
+
+                            foreach (Vb vb in pkt.Pdu.VbList)
+                                signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
+                        }
+                        else if (ver == (int)SnmpVersion.Ver2)
+                        {
+                            SnmpV2Packet pkt = new SnmpV2Packet();
+                            pkt.decode(so.Buffer, so.BufferSize);
+
+                            if (pkt.Pdu.Type == PduType.V2Trap)
+                            {
+                                foreach (Vb vb in pkt.Pdu.VbList) 
+                                    signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
+                            }
+
+                            if (pkt.Pdu.Type == PduType.Inform)
+                            {
+                                foreach (Vb vb in pkt.Pdu.VbList) 
+                                    signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
+
+                                // Build a response
+                                SnmpV2Packet response = pkt.BuildInformResponse();
+                                SendPacket(response, from);
+                            }
+                        }
+                        else
+                        {
+                            SnmpV3Packet pkt = new SnmpV3Packet();
+                            pkt.decode(so.Buffer, so.BufferSize);
+
                             foreach (Vb vb in pkt.Pdu.VbList) 
                                 signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
                         }
-
-                        if (pkt.Pdu.Type == PduType.Inform)
-                        {
-                            foreach (Vb vb in pkt.Pdu.VbList) 
-                                signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
-
-                            // Build a response
-                            SnmpV2Packet response = pkt.BuildInformResponse();
-                            SendPacket(response, from);
-                        }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        SnmpV3Packet pkt = new SnmpV3Packet();
-                        pkt.decode(so.Buffer, so.BufferSize);
-
-                        foreach (Vb vb in pkt.Pdu.VbList) 
-                            signalUpdates.Add(AsnConverter.GetUpdateFromVb(vb));
+                        ErrorHandler.HandleError(ex, "SnmpCommunicator.PacketReceived", "Received SNMP packet could not be decoded: " + ex.Message, true, false, false);
                     }
 
                     Dispatcher dispatcher = Dispatcher.FromThread(so.CallingThread);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using AdsDeviceStandIn;
 using SnmpSharpNet;
@@ -97,6 +98,10 @@ namespace AdsDiagnostics.Tests
         [Fact]
         public void AnAnnouncedAlarmFileIsFetchedAndItsAlarmsListedNewestFirstAndReadBackAfterARestart()
         {
+            // Garbage and a message of unknown version on the trap port are dropped; the announcement is still received.
+            using (var udp = new UdpClient())
+                foreach (byte[] datagram in new[] { new byte[] { 1, 2, 3 }, new byte[] { 0x30, 0x03, 0x02, 0x01, 0x05 } })
+                    udp.Send(datagram, datagram.Length, "127.0.0.1", TestEnvironment.TrapPort);
             WriteAlarmFile(Path.Combine(_online.Device.Folder, Serial + "_30002.bin"), 30002, 0x5);
             _online.Device.Announce(Serial + "_30002.bin");
 
