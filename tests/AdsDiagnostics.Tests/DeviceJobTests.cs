@@ -143,6 +143,10 @@ namespace AdsDiagnostics.Tests
             Assert.NotEqual("", DeviceValue("writeAccessPassword"));
             DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Data.CustomerLabel, "Line 7");
             Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
+            // A time typed as unreadable text fails the whole set: the label edited with it is not sent either.
+            DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Data.CustomerLabel, "Line 8");
+            DeviceCommunicator.Instance.AddEditedSignal(ApplicationState.Device.Recording.Slot1.StartTime, "tomorrow");
+            Assert.False(DeviceCommunicator.Instance.SendEditedSignals());
             DeviceCommunicator.DisableWriting();
 
             Assert.Equal("", DeviceValue("writeAccessPassword"));

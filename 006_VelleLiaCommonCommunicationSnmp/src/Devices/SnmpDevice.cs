@@ -146,7 +146,11 @@ namespace VelleLia.Common.Communication.Snmp.Devices
         {
             lock (m_lock)
             {
-                var pdu = new Pdu(AsnConverter.GetVbCollectionFromNewValues(newValues)) { Type = PduType.Set };
+                VbCollection vbs = AsnConverter.GetVbCollectionFromNewValues(newValues);
+                // A value that could not be converted sends nothing and reports the set as failed.
+                if (vbs == null)
+                    return false;
+                var pdu = new Pdu(vbs) { Type = PduType.Set };
 
                 Dictionary<Oid, AsnType> result = null;
 
@@ -207,7 +211,10 @@ namespace VelleLia.Common.Communication.Snmp.Devices
             {
                 // The dynamic cast picks the typed overload of GetVbCollectionFromSignal at run
                 // time from the value's actual type.
-                var pdu = new Pdu(AsnConverter.GetVbCollectionFromSignal(signal, (dynamic)newValue)) { Type = PduType.Set };
+                VbCollection vbs = AsnConverter.GetVbCollectionFromSignal(signal, (dynamic)newValue);
+                if (vbs == null)
+                    return false;
+                var pdu = new Pdu(vbs) { Type = PduType.Set };
                 Dictionary<Oid, AsnType> result = null;
 
                 result = m_agent.Set(m_communicator.SelectedSnmpVersion, pdu);

@@ -4,6 +4,7 @@ using SnmpSharpNet;
 using System;
 using System.Collections.Generic;
 using System.Net;
+using VelleLia.Common.ErrorHandling;
 
 namespace VelleLia.Common.Communication.Snmp.Helpers
 {
@@ -123,7 +124,12 @@ namespace VelleLia.Common.Communication.Snmp.Helpers
         foreach (KeyValuePair<ISignal, object> kvp in newValues)
           vbColl.Add(GetVbFromSignal(kvp.Key, kvp.Value));
       }
-      catch { }
+      // A value that cannot be converted fails the whole set: null, so nothing is sent.
+      catch (Exception ex)
+      {
+        ErrorHandler.HandleError(ex, "AsnConverter.GetVbCollectionFromNewValues", ex.Message, true, false, false);
+        return null;
+      }
       return vbColl;
     }
     internal static void UpdateSignalsFromResult(Dictionary<ISignal, object> newValues,
