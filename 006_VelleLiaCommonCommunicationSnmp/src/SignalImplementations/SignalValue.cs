@@ -5,6 +5,8 @@ namespace VelleLia.Common.Communication.Snmp.SignalImplementations
 {
     class SignalValue<T> : ISignalValue<T>
     {
+        private T _value;
+
         #region ctors
 
         public SignalValue()
@@ -21,11 +23,19 @@ namespace VelleLia.Common.Communication.Snmp.SignalImplementations
         #region ISignalValue Implementierung
 
         public string SignalName { get; set; }
-        public T Value { get; set; }
+        public T Value
+        {
+            get { return _value; }
+            set
+            {
+                _value = value;
+                ValueChanged(this, EventArgs.Empty);
+            }
+        }
 
         public void UpdateValueSilently(T value)
         {
-            Value = value;
+            _value = value;
         }
 
         #region LoggerStuff
