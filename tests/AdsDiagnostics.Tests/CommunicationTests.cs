@@ -1,5 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Net;
+using VelleLia.AdsDiagnostics.Core.Communication;
 using VelleLia.Common.Communication.Interfaces;
+using VelleLia.Common.Communication.Snmp.SignalImplementations;
+using VelleLia.Common.Configuration;
+using VelleLia.Common.Configuration.Paths;
 using VelleLia.Common.Model;
 using VelleLia.Common.Model.Helpers;
 using Xunit;
@@ -30,6 +37,21 @@ namespace AdsDiagnostics.Tests
             Assert.Equal("Name", SignalHelper.GetProperty(device.Recording.Slot2.Name, device).Name);
             Assert.Same(device.CommunicationInterface.MasterIP,
                 SignalHelper.GetConfiguredSignalsDictionary(device, true)[device.CommunicationInterface.MasterIP.SignalName]);
+        }
+
+        [Fact]
+        public void ADeviceErrorInAnUnconfiguredFunctionIsLoggedWithTheFunctionsNumber()
+        {
+            TestEnvironment.Prepare();
+            var error = Config.Instance.DeviceConfiguration.Error;
+
+            DeviceMessageHandler.HandleMessage(new List<ISignalUpdate>
+            {
+                new SignalValueUpdate<uint>(0, DateTime.Now, error.ErrorCode.SignalName) { Value = 2 },
+                new SignalValueUpdate<uint>(0, DateTime.Now, error.Function.SignalName) { Value = 99 }
+            });
+
+            Assert.Contains("Device error in function [Function code (99): File missing]", File.ReadAllText(Path.Combine(PathSettings.GetFolder(AdsFolder.Logs), "default.log")));
         }
     }
 }

@@ -153,8 +153,8 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
             var errorDesc = errorCode != null ? errorCode.Description : string.Format("Error code ({0})", errorCodeSignal.Value);
             var funcName = function != null ? function.Name : string.Format("Function code ({0})", functionCodeSignal.Value);
 
-            // When the function code is not configured, the message produces no report at all,
-            // because only known functions are dispatched.
+            // Only known functions are dispatched; an unconfigured function code is reported with
+            // its raw number, e.g. "Function code (17)".
             if (function != null)
             {
                 switch (function.Func)
@@ -192,6 +192,10 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                                                  false);
                         break;
                 }
+            }
+            else
+            {
+                ErrorHandler.HandleError(MethodBase.GetCurrentMethod().Name, string.Format("Device error in function [{0}: {1}]", funcName, errorDesc), true, false, false);
             }
         }
 
