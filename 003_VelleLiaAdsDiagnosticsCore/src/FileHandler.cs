@@ -262,11 +262,10 @@ namespace VelleLia.AdsDiagnostics.Core
 			}
 			catch (Exception ex)
 			{
-				// The error is reported and the UI notified before rethrowing, so the failure
-				// still ends the thread-pool work item.
-				ErrorHandler.HandleError("FileHandler.HandleFile", string.Format("Unexpected error while receiving {0} {1}. {2}", fileType, stateObj.File.Name, ex.Message));
+				// The error is reported with its stack trace and the UI notified; it is not
+				// rethrown, as an exception leaving a thread-pool work item ends the process.
+				ErrorHandler.HandleError(ex, "FileHandler.HandleFile", string.Format("Unexpected error while receiving {0} {1}.", fileType, stateObj.File.Name));
 				FileTransferErrorOccurred(ErrorCode.UnknownError);
-				throw ex;
 			}
 		}
 

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using VelleLia.AdsDiagnostics.Core.Communication;
 using VelleLia.Common.Communication.Interfaces;
 using VelleLia.Common.Communication.Snmp.SignalImplementations;
 using VelleLia.Common.Configuration;
-using VelleLia.Common.Configuration.Paths;
 using VelleLia.Common.Model;
 using VelleLia.Common.Model.Helpers;
 using Xunit;
@@ -51,7 +49,7 @@ namespace AdsDiagnostics.Tests
                 new SignalValueUpdate<uint>(0, DateTime.Now, error.Function.SignalName) { Value = 99 }
             });
 
-            Assert.Contains("Device error in function [Function code (99): File missing]", File.ReadAllText(Path.Combine(PathSettings.GetFolder(AdsFolder.Logs), "default.log")));
+            DeviceJobTests.WaitFor(() => DeviceJobTests.Log().Contains("Device error in function [Function code (99): File missing]"), 5);
         }
     }
 }

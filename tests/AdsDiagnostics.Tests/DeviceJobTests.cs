@@ -115,6 +115,18 @@ namespace AdsDiagnostics.Tests
         }
 
         [Fact]
+        public void AnAlarmFileThatCannotBeReadIsLoggedWithItsStackTraceAsATransferErrorAndTheProgramGoesOn()
+        {
+            string file = Path.Combine(_online.Device.Folder, Serial + "_30003.bin");
+            File.WriteAllBytes(file, new byte[30]);
+            int errors = _online.FileTransferErrors;
+            _online.Device.Announce(Path.GetFileName(file));
+
+            WaitFor(() => _online.FileTransferErrors > errors && Log().Contains("at VelleLia.AdsDiagnostics.Core.FileHandler.HandleFile"), 20);
+            File.Delete(file);
+        }
+
+        [Fact]
         public void AcknowledgingAnAlarmMarksItsFileOnTheDevice()
         {
             WaitFor(() => ApplicationState.Alarms.Any(a => a.IdentificationNumberFile == 30001), 20);
@@ -262,17 +274,24 @@ namespace AdsDiagnostics.Tests
             }
         }
 
-        // Without a dispatcher the program changes the alarm list on a worker thread while the condition reads it: try again.
+        // Without a dispatcher the program changes the alarm list on a worker thread while the condition reads it, or
+        // writes its log while the condition reads that: try again.
         private static bool Holds(Func<bool> condition)
         {
             try
             {
                 return condition();
             }
-            catch (InvalidOperationException)
+            catch (Exception e) when (e is InvalidOperationException || e is IOException)
             {
                 return false;
             }
+        }
+
+        // The program's log, which it holds open while writing a line.
+        internal static string Log()
+        {
+            return File.ReadAllText(Path.Combine(PathSettings.GetFolder(AdsFolder.Logs), "default.log"));
         }
 
         private static string SessionFile(AdsSessionFolder folder, string suffix)
