@@ -219,8 +219,8 @@ namespace VelleLia.AdsDiagnostics.Core
 						RaiseAlarmFileReceived(fi);
 						break;
 					case FileType.LogfileFlash:
-						// Log files keep raising events with the received FileInfo, not the moved
-						// target, so listeners get the original path.
+						// Log files raise events with the received FileInfo, which the move (MoveTo)
+						// has pointed at the moved target, so listeners get the new path.
 						HandleLogFileFlash(serialNumber, stateObj.File);
 						RaiseFileReceived(fileType, stateObj.File);
 						RaiseLogFileReceived(stateObj.File);
