@@ -344,7 +344,7 @@ namespace VelleLia.AdsDiagnostics.Core
 
         /// <summary>
         /// The timer is paused during the call so a slow update or connect attempt never overlaps
-        /// the next tick; finally restarts it even on exceptions.
+        /// the next tick; finally restarts it even on exceptions, unless Stop ran meanwhile.
         /// </summary>
         private void OnUpdateTimeElapsed(object sender, ElapsedEventArgs e)
         {
@@ -358,7 +358,7 @@ namespace VelleLia.AdsDiagnostics.Core
             }
             finally
             {
-                _updateTimer.Enabled = true;
+                _updateTimer.Enabled = _started;
             }
         }
 
@@ -387,7 +387,7 @@ namespace VelleLia.AdsDiagnostics.Core
         }
 
         /// <summary>
-        /// Does nothing if Start was never called. Saves the session only if the disconnect handler
+        /// Does nothing if not started. Saves the session only if the disconnect handler
         /// has not already saved it, then stores the current local IP as preferred for the next
         /// Start.
         /// </summary>
@@ -396,6 +396,7 @@ namespace VelleLia.AdsDiagnostics.Core
             if (!_started)
                 return;
 
+            _started = false;
             _updateTimer.Enabled = false;
 
             if (!StateSaved && State != null)

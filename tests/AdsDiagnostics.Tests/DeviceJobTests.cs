@@ -255,6 +255,32 @@ namespace AdsDiagnostics.Tests
             Assert.False(Directory.Exists(PathSettings.GetSessionFolder(4321, AdsSessionFolder.Root)));
         }
 
+        [Fact]
+        public void StoppingWhileATickIsConnectingEndsThePollingAndStartingAgainResumesIt()
+        {
+            var entered = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            EventHandler<ConnectionStatusChangedEventArgs> slow = (s, e) => { if (e.IsConnected) { entered.Set(); release.Wait(); } };
+            DeviceCommunicator.Instance.ConnectionStatusChanged += slow;
+            DeviceCommunicator.Instance.Disconnect();
+            Assert.True(entered.Wait(TimeSpan.FromSeconds(20)));
+
+            // Stop stops the timer, then waits for the tick that holds the connection.
+            var stop = new Thread(_online.Application.Stop);
+            stop.Start();
+            Thread.Sleep(500);
+            DeviceCommunicator.Instance.ConnectionStatusChanged -= slow;
+            release.Set();
+            stop.Join();
+            Thread.Sleep(3000);
+            Assert.False(DeviceCommunicator.Instance.IsConnected);
+
+            var start = new Thread(_online.Application.Start);
+            start.Start();
+            start.Join();
+            WaitFor(() => ApplicationState.IsConnected, 20);
+        }
+
         internal static void WriteAlarmFile(string path, uint id, uint errorBits)
         {
             using (var w = new BinaryWriter(File.Create(path)))
