@@ -204,10 +204,31 @@ namespace AdsDiagnostics.Tests
             WaitFor(() => !DeviceUpdateState.IsUpdating, 20);
             WaitFor(() => ApplicationState.IsConnected, 20);
 
-            DeviceUpdateState.Reset();
-            DeviceUpdateState.IsUpdating = true;
-            DeviceCommunicator.Instance.SendRemoteUpdate("missing.bin");
-            WaitFor(() => !DeviceUpdateState.IsUpdating, 20);
+            // After a move to another local address, the device is told to read from that one.
+            ListenOn("127.0.0.2");
+            try
+            {
+                DeviceUpdateState.Reset();
+                DeviceUpdateState.IsUpdating = true;
+                DeviceCommunicator.Instance.SendRemoteUpdate("missing.bin");
+                Assert.Equal("127.0.0.2", DeviceValue("tftpServerIP"));
+                WaitFor(() => !DeviceUpdateState.IsUpdating, 20);
+            }
+            finally
+            {
+                ListenOn("127.0.0.1");
+            }
+        }
+
+        // As the settings screen changes the local address (the configured one, which is used): listen there, then connect again.
+        private static void ListenOn(string address)
+        {
+            Config.Instance.PreferredLocalIP = address;
+            var listen = new Thread(() => DeviceCommunicator.ListenForMessages(new IPEndPoint(IPAddress.Parse(address), TestEnvironment.TrapPort)));
+            listen.Start();
+            listen.Join();
+            DeviceCommunicator.Instance.Disconnect();
+            WaitFor(() => ApplicationState.IsConnected, 20);
         }
 
         [Fact]

@@ -453,14 +453,15 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
             if (_remoteUpdateSignals == null)
             {
                 _remoteUpdateSignals = new Dictionary<ISignal, object>();
-                // The TFTP server IP is stored only on first use; later calls change just the file
-                // name.
+                // The TFTP server IP is refreshed on every call, so the device reads the file from
+                // the current local address.
                 _remoteUpdateSignals.Add(ApplicationState.Device.RemoteUpdate.Filename, filename);
                 _remoteUpdateSignals.Add(ApplicationState.Device.CommunicationInterface.TftpServerIP, ApplicationState.LocalEndpoint.Address);
             }
             else
             {
                 _remoteUpdateSignals[ApplicationState.Device.RemoteUpdate.Filename] = filename;
+                _remoteUpdateSignals[ApplicationState.Device.CommunicationInterface.TftpServerIP] = ApplicationState.LocalEndpoint.Address;
             }
 
             if (CommunicationProvider.Communicator.SetValues(ApplicationState.Device, _remoteUpdateSignals))
