@@ -122,12 +122,15 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                     if(_sendFileRequestThread != null && _sendFileRequestThread.IsAlive)
                         _sendFileRequestThread.Interrupt();
 
-                    // Runs outside _fileLock, so it can race with RequestFiles or SendRequestQueue
-                    // on another thread. The counter reset means progress starts from zero on the
+                    // Taken under _fileLock, as RequestFiles and SendRequestQueue change the queue
+                    // on other threads. The counter reset means progress starts from zero on the
                     // next connection.
-                    _requestQueue.Clear();
-                    FileRequestState.NumberOfFilesToRequest = 0;
-                    FileRequestState.NumberOfFilesReceived = 0;
+                    lock (_fileLock)
+                    {
+                        _requestQueue.Clear();
+                        FileRequestState.NumberOfFilesToRequest = 0;
+                        FileRequestState.NumberOfFilesReceived = 0;
+                    }
                 }
 
                 // ConnectionStatusChanged subscribers run on the Dispatcher thread when one is
