@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using AdsDeviceStandIn;
+using Quavono.General.Events;
 using SnmpSharpNet;
 using VelleLia.AdsDiagnostics.Core;
 using VelleLia.AdsDiagnostics.Core.Communication;
@@ -188,6 +189,9 @@ namespace AdsDiagnostics.Tests
             DeviceCommunicator.Instance.AddEditedSignal(slot.Active, 0);
             Assert.True(DeviceCommunicator.Instance.SendEditedSignals());
             Assert.Equal("0", DeviceValue("recordingSlot1Active"));
+
+            // RecordingSlotViewModel arms a TimeEvent for a slot's start ahead, also one past the timer's longest interval.
+            new TimeEvent().AddTime(DateTime.Now.AddDays(30));
         }
 
         [Fact]

@@ -69,10 +69,14 @@ namespace Quavono.General.Events
             lock (_lock)
             {
                 _timer.Enabled = false;
-                TimeReached(this, new TimeEventArgs(_currentTarget));
-                // Every time taken out of the list is the earliest one. Since AddTime rejects past
-                // times and duplicates, each added time fires exactly once.
-                _times.Remove(_currentTarget);
+                // A target further ahead than the timer's longest interval is not reached yet.
+                if (_currentTarget <= DateTime.Now)
+                {
+                    TimeReached(this, new TimeEventArgs(_currentTarget));
+                    // Every time taken out of the list is the earliest one. Since AddTime rejects past
+                    // times and duplicates, each added time fires exactly once.
+                    _times.Remove(_currentTarget);
+                }
             }
             // This runs outside the first lock. RestartTimer takes the lock again and arms the
             // timer for the next earliest time, if there is one.
@@ -116,9 +120,9 @@ namespace Quavono.General.Events
                     _currentTarget = _times.Min();
 
                     // The timer's interval must be greater than zero, so a target that is already
-                    // due or just past is clamped to 1 ms. Intervals above Int32.MaxValue ms
-                    // (about 24.8 days) are rejected by Timer.
-                    _timer.Interval = Math.Max(1, (_currentTarget - DateTime.Now).TotalMilliseconds);
+                    // due or just past is clamped to 1 ms. Timer takes at most Int32.MaxValue ms
+                    // (about 24.8 days), so a target further ahead is armed again when that passes.
+                    _timer.Interval = Math.Min(Int32.MaxValue, Math.Max(1, (_currentTarget - DateTime.Now).TotalMilliseconds));
 
                     // When the list is empty the timer stays disabled, since OnTimerElapsed turned
                     // it off.
