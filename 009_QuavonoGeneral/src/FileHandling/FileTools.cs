@@ -74,7 +74,7 @@ namespace Quavono.General.FileHandling
 			// The old file is deleted because OpenOrCreate does not truncate. If this delete
 			// fails, the open below most likely fails as well and nothing is written.
 			if (file.Exists)
-				FileProvider.DeleteOrWait(file);
+				FileProvider.DeleteOrWait(file, TimeSpan.FromSeconds(1));
 
 			// If the file stays locked for more than a second, the object is dropped with no
 			// error, so a caller that needs to know should check the file afterwards.
