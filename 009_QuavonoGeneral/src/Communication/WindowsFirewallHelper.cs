@@ -144,10 +144,9 @@ namespace Quavono.General.Communication
                 {
                     var rule = firewallKey.GetValue(name).ToString();
                     var firewallRule = new FirewallRule(rule);
-                    // The protocol argument is never compared, so any active Allow rule with this
-                    // local port counts, whatever its protocol, direction or profile. Deny rules
-                    // are not checked.
-                    if (firewallRule.Port == port && firewallRule.IsActive && firewallRule.Action == RuleAction.Allow) //The port is open
+                    // Any active Allow rule with this local port and protocol counts, whatever its
+                    // direction or profile. Deny rules are not checked.
+                    if (firewallRule.Port == port && firewallRule.Protocol == protocol && firewallRule.IsActive && firewallRule.Action == RuleAction.Allow) //The port is open
                     {
                         return true;
                     }
@@ -158,9 +157,8 @@ namespace Quavono.General.Communication
     }
 
     /// <summary>
-    /// These values are compared with the rule's Protocol number. Note that the enum pairs UDP with
-    /// 6 and TCP with 17.
+    /// These values are compared with the rule's Protocol number (TCP is 6, UDP is 17).
     /// </summary>
-    public enum RuleProtocol { UDP = 6, TCP = 17 }
+    public enum RuleProtocol { UDP = 17, TCP = 6 }
     public enum RuleAction { Allow, Deny }
 }
