@@ -117,21 +117,18 @@ namespace VelleLia.Common.Communication.Accessories
 		#endregion
 		private static Thread _thread;
 
-		private static Action<IPAddress> _callback;
-
 		private static Dispatcher _uiThreadDispatcher = null;
 
 		/// <summary>
 		/// Captures the caller's dispatcher once, so the callback runs on that thread. Each call
-		/// replaces the shared thread and callback, so only the latest request is stoppable.
+		/// replaces the shared thread, so only the latest request is stoppable.
 		/// </summary>
 		public static void GetLocalIPAsync(Action<IPAddress> callback)
 		{
 			if (_uiThreadDispatcher == null)
 				_uiThreadDispatcher = Dispatcher.FromThread(Thread.CurrentThread);
 				
-			_callback = callback;
-			_thread = new Thread(Execute);
+			_thread = new Thread(() => Execute(callback));
 			_thread.Priority = ThreadPriority.BelowNormal;
 			_thread.Start();
 		}
@@ -145,16 +142,16 @@ namespace VelleLia.Common.Communication.Accessories
 			_thread.Interrupt();
 		}
 
-		private static void Execute()
+		private static void Execute(Action<IPAddress> callback)
 		{
 			IPAddress currentAddress = CommunicationHelper.GetLocalIP();
 
 			// Dispatcher.Invoke blocks this worker until the callback finishes on the dispatcher
 			// thread.
 			if (_uiThreadDispatcher != null)
-				_uiThreadDispatcher.Invoke(_callback, currentAddress);
+				_uiThreadDispatcher.Invoke(callback, currentAddress);
 			else
-				_callback(currentAddress);
+				callback(currentAddress);
 		}
 
 		#region CollectionUpdate
