@@ -15,20 +15,23 @@ namespace Quavono.Logging
 		private static Dictionary<string, ILogger> _loggers = new Dictionary<string, ILogger>();
         public static ILogger GetLogger(string name)
         {
-            // The dictionary is not locked, so two threads asking for a new name at the same
-            // moment can both try to add it.
-            if (!_loggers.ContainsKey(name))
+            // The dictionary is locked, so two threads asking for a new name at the same moment
+            // get the one logger added for it.
+            lock (_loggers)
             {
-                LoggerConfiguration conf = LoggerConfiguration.GetConfiguration(name);
+                if (!_loggers.ContainsKey(name))
+                {
+                    LoggerConfiguration conf = LoggerConfiguration.GetConfiguration(name);
 
-                if (!Directory.Exists(Path.GetDirectoryName(conf.FileName)))
-                    Directory.CreateDirectory(Path.GetDirectoryName(conf.FileName));
+                    if (!Directory.Exists(Path.GetDirectoryName(conf.FileName)))
+                        Directory.CreateDirectory(Path.GetDirectoryName(conf.FileName));
 
-                // The folder must exist before the logger is created, since the file is opened
-                // only on the first write and that open would fail without it.
-                _loggers.Add(name, new Logger(conf.FileName));
+                    // The folder must exist before the logger is created, since the file is opened
+                    // only on the first write and that open would fail without it.
+                    _loggers.Add(name, new Logger(conf.FileName));
+                }
+                return _loggers[name];
             }
-            return _loggers[name];
         }
 
         /// <summary>
