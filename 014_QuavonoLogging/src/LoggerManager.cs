@@ -118,6 +118,10 @@ namespace Quavono.Logging
                 // reach it between writes.
                 using (var sw = FileProvider.OpenTextFileForWritingOrWait(this._file, TimeSpan.FromSeconds(10)))
                 {
+                    // A log kept locked for longer than the time out loses this message.
+                    if (sw == null)
+                        return;
+
                     // Messages are appended to the end of the log.
                     sw.BaseStream.Seek(0, SeekOrigin.End);
                     sw.WriteLine(String.Format(_format, DateTime.Now, level, message));
