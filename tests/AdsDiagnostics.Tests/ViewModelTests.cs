@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using VelleLia.AdsDiagnostics.Core.Sessions;
 using VelleLia.AdsDiagnostics.States;
 using VelleLia.Common.Model;
+using VelleLia.Common.Model.Files.Parsing;
+using VelleLia.Common.Model.Files.Recordings.Data;
 using VelleLia.Common.VisualComponents.Accessories;
 using VelleLia.Common.VisualComponents.ViewModels;
+using VelleLia.Common.VisualComponents.ViewModels.Accessories;
 using VelleLia.Common.VisualComponents.ViewModels.DeviceSelection;
 using VelleLia.Common.VisualComponents.ViewModels.Settings;
 using Xunit;
@@ -119,6 +123,17 @@ namespace AdsDiagnostics.Tests
             Assert.Equal("New", entry.CustomerLabel);
         }
 
+        [Fact]
+        public void AChartIsClearedForNoParameterOrOneWithoutSamplesBeforeTheViewPassesItsAxis()
+        {
+            object builder = Activator.CreateInstance(Accessory("ChartBuilder"), true);
+            var build = builder.GetType().GetMethod("BuildChartData");
+            var file = new RecordingFile(new FileInfo("1234_10000.bin"));
+
+            Assert.Null(build.Invoke(builder, new object[] { file, null, null }));
+            Assert.Null(build.Invoke(builder, new object[] { file, new ParameterData(Parameter.Vibration), null }));
+        }
+
         /// <summary>
         /// A command runs only when it can, as a bound button runs it.
         /// </summary>
@@ -126,6 +141,14 @@ namespace AdsDiagnostics.Tests
         {
             Assert.True(command.CanExecute(null));
             command.Execute(null);
+        }
+
+        /// <summary>
+        /// An internal chart helper of the view models' library.
+        /// </summary>
+        private static Type Accessory(string name)
+        {
+            return typeof(RecordingFile).Assembly.GetType("VelleLia.Common.VisualComponents.ViewModels.Accessories." + name);
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
         public DataTable BuildChartData(RecordingFile selectedRecordingFile, ParameterData parameter, Axis2D chartAxis)
         {
-            if (null == parameter)
+            if (null == parameter || 0 == parameter.Samples.Count)
             {
                 this.currentDataIsFiltered = false;
                 this.currentDataEndTime = DateTime.MinValue;
@@ -38,7 +38,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                 this.currentDataPeriod = TimeSpan.Zero;
                 this.currentDataParameter = null;
                 this.currentDataTable = null;
-                chartAxis.Range.SetAuto();
+                if (null != chartAxis)
+                    chartAxis.Range.SetAuto();
                 return null;
             }
             else
