@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using VelleLia.AdsDiagnostics.Core.Sessions;
 using VelleLia.AdsDiagnostics.States;
 using VelleLia.Common.Model;
@@ -132,6 +134,19 @@ namespace AdsDiagnostics.Tests
 
             Assert.Null(build.Invoke(builder, new object[] { file, null, null }));
             Assert.Null(build.Invoke(builder, new object[] { file, new ParameterData(Parameter.Vibration), null }));
+        }
+
+        [Fact]
+        public void SamplesFromAStartAfterTheFirstSampleAreAggregatedIntoBucketsOfThatRange()
+        {
+            var time = new DateTime(2024, 1, 1);
+            var samples = Enumerable.Range(0, 100).ToDictionary(i => time.AddSeconds(i), i => new Sample(i + 1, i, i - 1));
+
+            var buckets = (IDictionary)Accessory("SampleAggregator").GetMethod("AggregateSamples")
+                .Invoke(null, new object[] { samples, 10, time.AddSeconds(50), time.AddSeconds(99), TimeSpan.FromSeconds(1) });
+
+            Assert.Equal(11, buckets.Count);
+            Assert.All(buckets.Keys.Cast<DateTime>(), t => Assert.True(t >= time.AddSeconds(50)));
         }
 
         /// <summary>

@@ -49,8 +49,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
         {
             Dictionary<DateTime, AggregatedSample> result = new Dictionary<DateTime, AggregatedSample>();
 
-            // Empty input yields an empty result before First() is reached.
-            if (0 == allSamples.Count)
+            // Input without a sample from startTime on yields an empty result before First() is
+            // reached.
+            if (!allSamples.Keys.Any(t => t >= startTime))
                 return result;
 
 
@@ -58,7 +59,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
             long rawTickAcceptable = 0;
             long count = 0;
 
-            Sample initialSample = allSamples.First().Value;
+            Sample initialSample = allSamples.First(p => p.Key >= startTime).Value;
 
             // The Mean fields start at zero because they accumulate sums that are divided by count
             // when the bucket is closed.
@@ -80,9 +81,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
             // interval that is 15 s.
             TimeSpan additionalTimeConstraintForNullAggregation = TimeSpan.FromTicks(expectedTimeSpan.Ticks * 3 / 2);
 
-            rawTick = allSamples.First().Key.Ticks / expectedTimeSpan.Ticks;
-            // Bucket index of the first sample; a new bucket starts whenever the scaled tick index
-            // moves past this value.
+            rawTick = allSamples.First(p => p.Key >= startTime).Key.Ticks / expectedTimeSpan.Ticks;
+            // Bucket index of the first sample in range; a new bucket starts whenever the scaled
+            // tick index moves past this value.
             rawTickAcceptable = (long)(rawTick * aggregateSampleCounter);
 
             Sample NanSampleLastSample = new Sample(double.NaN, double.NaN, double.NaN);
@@ -91,8 +92,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
             foreach (var sample in allSamples)
             {
-                // Samples before startTime are skipped but still advance rawTick, keeping bucket
-                // numbering tied to sample position.
+                // Samples before startTime are skipped and do not advance rawTick, so bucket
+                // numbering starts at the first sample in range.
                 if (sample.Key >= startTime)
                 {
                     if (sample.Key > endTime)
@@ -149,9 +150,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                     currentAggregatedSample.Max.Mean += sample.Value.Max;
 
                     count += 1;
+                    rawTick += 1;
                 }
-
-                rawTick += 1;
             }
 
             // Flushes the last open bucket; count is zero only when no sample fell inside the time
