@@ -359,7 +359,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                     // An unparsed recording is parsed in the background. Parameters and range are
                     // refreshed in OnSelectedRecordingParsed.
                     if (_selectedRecordingFile.Recording == null)
-                        AsyncDeviceFileParser.ParseRecording(_selectedRecordingFile.File, new FileParserCallback<Recording>(OnSelectedRecordingParsed), ApplicationState.UIThreadDispatcher);
+                        AsyncDeviceFileParser.ParseRecording(_selectedRecordingFile.File, recording => OnSelectedRecordingParsed(value, recording), ApplicationState.UIThreadDispatcher);
                     else
                     {
                         this.RefreshParameters();
@@ -385,12 +385,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         /// <summary>
         /// Called when the a selected recording file has been parsed.
         /// </summary>
+        /// <param name="file">The file that was parsed.</param>
         /// <param name="recording">The recording.</param>
-        private void OnSelectedRecordingParsed(Recording recording)
+        private void OnSelectedRecordingParsed(RecordingFile file, Recording recording)
         {
-            // The selection may have been cleared while parsing ran, so the result is stored only
-            // when a file is still selected.
-            if (_selectedRecordingFile != null)
+            // The selection may have been changed or cleared while parsing ran, so the result is
+            // stored only when the parsed file is still selected.
+            if (_selectedRecordingFile == file)
             {
                 _selectedRecordingFile.Recording = recording;
                 base.RaisePropertyChanged("SelectedRecordingFile");
