@@ -415,6 +415,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             string prevParameterName = SelectedParameter != null ? SelectedParameter.Name : string.Empty;
 
             this.Parameters.Clear();
+            // The previous parameter is selected again below only when the new recording lists it.
+            SelectedParameter = null;
             if (SelectedRecordingFile == null) return;
             if (this.SelectedRecordingFile.Recording == null) return;
             if (this.SelectedRecordingFile.Recording.Parameters == null) return;
