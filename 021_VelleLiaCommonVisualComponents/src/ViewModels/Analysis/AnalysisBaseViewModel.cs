@@ -274,7 +274,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             }
 
             VelleLia.Common.Model.Files.Parsing.Parameter? oldParameter = SelectedParameter != null ? (Common.Model.Files.Parsing.Parameter?)SelectedParameter.ParameterType : null;
-            bool startStopEqual = (SelectedParameter != null && SelectedParameter.StopTime.Equals(newMax));
+            bool startStopEqual = (SelectedParameter != null && 0 != SelectedParameter.Samples.Count && SelectedParameter.StopTime.Equals(newMax));
 
             RefreshAvailableFiles();
 
@@ -480,10 +480,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                 ParameterCaption = string.Empty;
             else
             {
-                // These log types show the unit instead of the recording period and stop time.
+                // These log types, and a parameter without samples (no stop time), show the unit
+                // instead of the recording period and stop time.
                 if (_selectedRecordingFile.FileType == FileType.LogError ||
                     _selectedRecordingFile.FileType == FileType.LogWarning ||
-                    _selectedRecordingFile.FileType == FileType.SystemErrorFile)
+                    _selectedRecordingFile.FileType == FileType.SystemErrorFile ||
+                    0 == _selectedParameter.Samples.Count)
                     ParameterCaption = string.Format("{0} ({1})", _selectedParameter.FriendlyName, _selectedParameter.Unit);
                 else
                 {
@@ -660,10 +662,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         private bool UpdateAxisScale()
         {
             // Until the axis has a DateTime range, for example before the first data arrives,
-            // nothing is bounded and the caller builds the data itself.
+            // nothing is bounded and the caller builds the data itself; so too for a parameter
+            // without samples, which has no range to bound to.
             if (_chartAxis == null ||
                (SelectedRecordingFile == null) ||
                (SelectedParameter == null) ||
+               (0 == SelectedParameter.Samples.Count) ||
                (!(_chartAxis.ActualRange.ActualMinValue is DateTime))) return false;
 
             #region Bound axis view with regards for total range
