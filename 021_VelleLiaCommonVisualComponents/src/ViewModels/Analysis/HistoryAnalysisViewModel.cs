@@ -95,8 +95,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 			{
 				if (null == _updateDataCommand)
 				{
-					// Created lazily; UpdateCommandStatus relies on this getter having run before
-					// any state event arrives.
+					// Created lazily; until then UpdateCommandStatus has no command to refresh.
 					_updateDataCommand = new DelegateCommand(UpdateData, CanUpdateData);
 				}
 
@@ -139,7 +138,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 
 		private void UpdateCommandStatus()
 		{
-			_updateDataCommand.RaiseCanExecuteChanged();
+			if (null != _updateDataCommand)
+				_updateDataCommand.RaiseCanExecuteChanged();
 		}
 
 		public string UpdateButtonText
