@@ -72,7 +72,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             // Both updates are invoked through the UI dispatcher. Once the start time has been
             // reached, the remove command and button are re-evaluated.
             ApplicationState.UIThreadDispatcher.Invoke(
-                new Action(_removeRecordingCommand.RaiseCanExecuteChanged));
+                new Action(RefreshCommands));
             ApplicationState.UIThreadDispatcher.Invoke(
                 new Action<string>(RaisePropertyChanged), "RemoveButtonVisibility");
         }
