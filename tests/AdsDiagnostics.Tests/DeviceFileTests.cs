@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using VelleLia.AdsDiagnostics.States;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.Paths;
 using VelleLia.Common.Model;
@@ -164,6 +165,19 @@ namespace AdsDiagnostics.Tests
             ParsingHelper.FinishedBuliding(luc);
 
             Assert.Equal(new[] { 9.0, 5.0, 5.0 }, new[] { luc.Max, luc.Mean, luc.Min });
+        }
+
+        [Fact]
+        public void AnAlarmFileWithoutSamplesGivesARecordingWhoseParametersHaveNoValues()
+        {
+            var file = Write("4711_30005.bin", w => { Header(w, "4711_30005.bin", 0, 1, AlarmSeconds, 1, 0); w.Write(Filler(80)); });
+
+            var displayDevice = ApplicationState.DisplayDevice;
+            ApplicationState.DisplayDevice = new Device();
+            var recording = DeviceFileParser.ParseRecording(file);
+            ApplicationState.DisplayDevice = displayDevice;
+
+            Assert.All(recording.Parameters.Values, p => Assert.Equal(new[] { double.NaN, double.NaN, double.NaN }, new[] { p.Max, p.Mean, p.Min }));
         }
 
         [Theory]

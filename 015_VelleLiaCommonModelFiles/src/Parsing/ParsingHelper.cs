@@ -64,6 +64,13 @@ namespace VelleLia.Common.Model.Files.Parsing
 		/// </summary>
 		public static void FinishedBuliding(ParameterData parameter)
 		{
+			// A parameter without samples, as in a file with no records, has no aggregated values.
+			if (parameter.Samples.Count == 0)
+			{
+				parameter.Max = parameter.Min = parameter.Mean = double.NaN;
+				return;
+			}
+
 			// NaN fields fall back in order Max, Mean, Min, so a sample with only a mean still
 			// counts towards the maximum.
 			parameter.Max = parameter.Samples.Max(x => double.IsNaN(x.Value.Max) ? (double.IsNaN(x.Value.Mean) ? x.Value.Min : x.Value.Mean) : x.Value.Max);
@@ -90,7 +97,7 @@ namespace VelleLia.Common.Model.Files.Parsing
 													   });
 
 			// Rebuilt in timestamp order, as samples can arrive out of order from several files.
-			// Max, Min and Average throw on an empty Samples, so at least one sample is required.
+			// Max, Min and Average throw on an empty Samples, which is why it returned early above.
 			parameter.Samples = parameter.Samples.OrderBy(kvp => kvp.Key)
 										 .ToDictionary(kvp => kvp.Key,
 													   kvp => kvp.Value);
