@@ -19,8 +19,9 @@ namespace AdsDiagnostics.Tests
 {
     /// <summary>
     /// Device files written in the binary layouts of device.md, read through the parser entry points
-    /// FileHandler, OnlineApplication and the recording list use. Parses that reach the 011 value
-    /// converters (WPF types) cannot run under Mono and are not covered here.
+    /// FileHandler, OnlineApplication and the recording list use. Parses that reach the value
+    /// converters of VelleLia.Common.Model.Conversion (WPF types) cannot run under Mono and are not
+    /// covered here.
     /// </summary>
     public class DeviceFileTests
     {
