@@ -29,7 +29,7 @@ namespace VelleLia.Common.Model.Files
             if (id == 100004) return FileType.SystemReport;
 
             /* General cases */
-            uint highest = (id / (uint)10000) * (uint)10000;
+            uint highest = (id / 10000) * 10000;
 
             return (FileType)highest;
         }
@@ -39,8 +39,7 @@ namespace VelleLia.Common.Model.Files
             // Expects "serial_id.ext" and takes the id part. A name without a separator, or with a
             // non-numeric id, throws.
             string id = fileName.Split(new char[] { SEPARATOR, '.' })[1];
-            int filenameID = int.Parse(id);
-            return filenameID;
+            return int.Parse(id);
         }
 
         public static int GetIDNoFromFileName(string fileName)

@@ -13,7 +13,7 @@ namespace VelleLia.Common.Model.Files.Parsing {
         private static readonly string SUPPLYVOLTAGE_NAME = Resources.SupplyVoltage;
         private static readonly string TEMPERATURE_NAME = Resources.Temperature;
         private static readonly string VIBRATION_NAME = Resources.Vibration;
-        private static readonly string SHAFT_SPEED = Resources.ShaftSpeed;
+        private static readonly string SHAFT_SPEED_NAME = Resources.ShaftSpeed;
 
         private static string[] _names;
 
@@ -28,7 +28,7 @@ namespace VelleLia.Common.Model.Files.Parsing {
             if( _names == null )
                 _names = new [] {
                     VIBRATION_NAME,
-                    SHAFT_SPEED,
+                    SHAFT_SPEED_NAME,
                     FREQUENCY_NAME,
                     LIGHTUNITCURRENT_NAME,
                     TEMPERATURE_NAME,
@@ -53,7 +53,7 @@ namespace VelleLia.Common.Model.Files.Parsing {
             case Parameter.Vibration:
                 return VIBRATION_NAME;
             case Parameter.ShaftSpeed:
-                return SHAFT_SPEED;
+                return SHAFT_SPEED_NAME;
             default:
                 throw new NotImplementedException("Failed to get name for Parameter." + parameter);
             }
@@ -104,7 +104,7 @@ namespace VelleLia.Common.Model.Files.Parsing {
             else if( parameterName.Equals(VIBRATION_NAME) ) {
                 return Parameter.Vibration;
             }
-            else if( parameterName.Equals(SHAFT_SPEED) ) {
+            else if( parameterName.Equals(SHAFT_SPEED_NAME) ) {
                 return Parameter.ShaftSpeed;
             }
             else

@@ -62,7 +62,7 @@ namespace VelleLia.Common.Model.Files.Parsing
 		/// Called when all files in the file list have been parsed. Calculates the aggregated data and stores it in <see cref="Max"/>,
 		/// <see cref="Min"/> and <see cref="Mean"/>.
 		/// </summary>
-		public static void FinishedBuliding(ParameterData parameter)
+		public static void FinishedBuilding(ParameterData parameter)
 		{
 			// A parameter without samples, as in a file with no records, has no aggregated values.
 			if (parameter.Samples.Count == 0)

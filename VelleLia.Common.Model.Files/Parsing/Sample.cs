@@ -75,9 +75,9 @@ namespace VelleLia.Common.Model.Files.Parsing
             if (!(obj is Sample))
                 return base.Equals(obj);
 
-            Sample a = obj as Sample;
+            Sample other = obj as Sample;
 
-            return Max.Equals(a.Max) && Mean.Equals(a.Mean) && Min.Equals(a.Min);
+            return Max.Equals(other.Max) && Mean.Equals(other.Mean) && Min.Equals(other.Min);
         }
 
         public override int GetHashCode()

@@ -11,14 +11,13 @@ namespace VelleLia.Common.Model.Files.Recordings {
         /// <param name="recording">Recording to be written</param>
         /// <param name="file">FileInfo that contains path to file to be written to</param>
         public static void WriteToFile(Recording recording, FileInfo file) {
-            var identificationNumber = 0u;
+            var serialNumber = 0u;
             var fileType = FileType.Unknown;
             // ReSharper disable once UnusedVariable
-            FileDefinitions.GetFileTypeFromFileName(file.Name, out identificationNumber, out fileType);
+            FileDefinitions.GetFileTypeFromFileName(file.Name, out serialNumber, out fileType);
             // The file is opened with FileMode.Create, so an existing file is truncated and any
             // earlier content is lost.
             using (var sw = new StreamWriter(file.Open(FileMode.Create, FileAccess.Write))) {
-                ParameterData parameterData;
                 // These four file kinds get mean-only columns, except Vibration (Max, Mean) and
                 // SupplyVoltage (Min, Max, Mean). All other kinds use Min, Max and Mean for every
                 // parameter except Vibration.
@@ -29,8 +28,7 @@ namespace VelleLia.Common.Model.Files.Recordings {
                     // Skip the first two column headers for this file type.
                     sw.Write(";;");
                     // Write parameter names
-                    foreach (var parameter in recording.Parameters.Values) {
-                        parameterData = parameter;
+                    foreach (var parameterData in recording.Parameters.Values) {
                         if (parameterData.DisplayInAnalysisView) {
                             // The semicolon count after each name must match the number of value
                             // columns written below for that parameter, or the headers drift out
@@ -47,8 +45,7 @@ namespace VelleLia.Common.Model.Files.Recordings {
                     // Write first column
                     sw.Write("Date (yyyy-mm-dd);Time");
                     // Write Min Mean and Max for all parameters
-                    foreach (var parameter in recording.Parameters.Values) {
-                        parameterData = parameter;
+                    foreach (var parameterData in recording.Parameters.Values) {
                         if (parameterData.DisplayInAnalysisView) {
                             if (parameterData.Name == "Vibration")
                                 sw.Write(";Max;Mean;");
@@ -71,8 +68,7 @@ namespace VelleLia.Common.Model.Files.Recordings {
                         // "FFF" drops trailing zero fractions, so 12:00:00.500 is written as
                         // "12:00:00.5" and a whole second gets no fraction at all.
                         sw.Write(timeStamp.ToString("HH:mm:ss.FFF"));
-                        foreach (var parameter in recording.Parameters.Values) {
-                            parameterData = parameter;
+                        foreach (var parameterData in recording.Parameters.Values) {
                             if (parameterData.DisplayInAnalysisView) {
                                 var sample = parameterData.Samples[timeStamp];
                                 if (parameterData.Name == "Vibration")
@@ -95,8 +91,7 @@ namespace VelleLia.Common.Model.Files.Recordings {
                     // Skip the first two column headers for this file type.
                     sw.Write(";;");
                     // Write parameter names
-                    foreach (var parameter in recording.Parameters.Values) {
-                        parameterData = parameter;
+                    foreach (var parameterData in recording.Parameters.Values) {
                         if (parameterData.DisplayInAnalysisView) {
                             // Without the mean-only branch, every parameter other than Vibration
                             // has three value columns and therefore needs four separators after
@@ -111,8 +106,7 @@ namespace VelleLia.Common.Model.Files.Recordings {
                     // Write first column
                     sw.Write("Date (yyyy-mm-dd);Time");
                     // Write Min Mean and Max for all parameters
-                    foreach (var parameter in recording.Parameters.Values) {
-                        parameterData = parameter;
+                    foreach (var parameterData in recording.Parameters.Values) {
                         if (parameterData.DisplayInAnalysisView) {
                             if (parameterData.Name == "Vibration")
                                 sw.Write(";Max;Mean;");
@@ -126,8 +120,7 @@ namespace VelleLia.Common.Model.Files.Recordings {
                     foreach (var timeStamp in firstParameter.Value.Samples.Keys) {
                         sw.Write(timeStamp.Date.ToString("yyyy-M-d") + ";");
                         sw.Write(timeStamp.ToString("HH:mm:ss.FFF"));
-                        foreach (var parameter in recording.Parameters.Values) {
-                            parameterData = parameter;
+                        foreach (var parameterData in recording.Parameters.Values) {
                             if (parameterData.DisplayInAnalysisView) {
                                 var sample = parameterData.Samples[timeStamp];
                                 if (parameterData.Name == "Vibration")

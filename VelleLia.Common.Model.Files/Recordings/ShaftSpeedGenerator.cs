@@ -12,20 +12,20 @@ namespace VelleLia.Common.Model.Files.Recordings {
         /// result is not added to the recording.
         /// </summary>
         public static ParameterData GenerateShaftSpeed(Recording recording) {
-            var tempFrequency = recording.Parameters.Where(p => p.Key == Parameter.Frequency).First().Value;
-            var tempShaftdata = new ParameterData(Parameter.ShaftSpeed);
-            tempShaftdata.Max = CalculationHelper.CalculateRPM(tempFrequency.Max, ApplicationState.DisplayDevice.LineCount);
-            tempShaftdata.Mean = CalculationHelper.CalculateRPM(tempFrequency.Mean, ApplicationState.DisplayDevice.LineCount);
-            tempShaftdata.Min = CalculationHelper.CalculateRPM(tempFrequency.Min, ApplicationState.DisplayDevice.LineCount);
-            foreach (var item in tempFrequency.Samples) {
+            var frequency = recording.Parameters.Where(p => p.Key == Parameter.Frequency).First().Value;
+            var shaftSpeed = new ParameterData(Parameter.ShaftSpeed);
+            shaftSpeed.Max = CalculationHelper.CalculateRPM(frequency.Max, ApplicationState.DisplayDevice.LineCount);
+            shaftSpeed.Mean = CalculationHelper.CalculateRPM(frequency.Mean, ApplicationState.DisplayDevice.LineCount);
+            shaftSpeed.Min = CalculationHelper.CalculateRPM(frequency.Min, ApplicationState.DisplayDevice.LineCount);
+            foreach (var item in frequency.Samples) {
                 // Keys are copied from the Frequency samples, so shaft speed ends up with exactly
                 // the same sample times.
-                tempShaftdata.Samples.Add(item.Key,
-                                          new Sample(CalculationHelper.CalculateRPM(item.Value.Max, ApplicationState.DisplayDevice.LineCount),
-                                                     CalculationHelper.CalculateRPM(item.Value.Mean, ApplicationState.DisplayDevice.LineCount),
-                                                     CalculationHelper.CalculateRPM(item.Value.Min, ApplicationState.DisplayDevice.LineCount)));
+                shaftSpeed.Samples.Add(item.Key,
+                                       new Sample(CalculationHelper.CalculateRPM(item.Value.Max, ApplicationState.DisplayDevice.LineCount),
+                                                  CalculationHelper.CalculateRPM(item.Value.Mean, ApplicationState.DisplayDevice.LineCount),
+                                                  CalculationHelper.CalculateRPM(item.Value.Min, ApplicationState.DisplayDevice.LineCount)));
             }
-            return tempShaftdata;
+            return shaftSpeed;
         }
     }
 }

@@ -163,7 +163,7 @@ namespace AdsDiagnostics.Tests
             var luc = new ParameterData(Parameter.LightUnitCurrent);
             ParsingHelper.SetSample(luc, AlarmTime, 9, 5, 0);
 
-            ParsingHelper.FinishedBuliding(luc);
+            ParsingHelper.FinishedBuilding(luc);
 
             Assert.Equal(new[] { 9.0, 5.0, 5.0 }, new[] { luc.Max, luc.Mean, luc.Min });
         }

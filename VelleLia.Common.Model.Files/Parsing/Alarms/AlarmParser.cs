@@ -45,8 +45,8 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
         {
             DateTime start = DateTime.Now;
             Debug.WriteLine("[" + DateTime.Now + "] Parsing " + file.Name);
-            uint alarmVer = 0;
-            uint warnVer = 4;
+            uint supportedMajorVersion = 0;
+            uint supportedMinorVersion = 4;
             ErrorRecording recording = new ErrorRecording();
             Alarm alarm = new Alarm();
             // Every parameter must exist before ReadSamples, which indexes the dictionary
@@ -63,10 +63,10 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                 recording.DeviceSerialNumber = binaryReader.ReadUInt32();
                 recording.IdentificationNumber = binaryReader.ReadUInt32();
                 alarm.IdentificationNumberFile = recording.IdentificationNumber;
-                uint majorVersion = binaryReader.ReadByte();
                 uint minorVersion = binaryReader.ReadByte();
-                // Only major version 4 with minor version 0 is accepted.
-                if (majorVersion == warnVer && minorVersion == alarmVer)
+                uint majorVersion = binaryReader.ReadByte();
+                // Only major version 0 with minor version 4 is accepted.
+                if (minorVersion == supportedMinorVersion && majorVersion == supportedMajorVersion)
                 {
                     recording.NoOfSamples = binaryReader.ReadUInt16();
                     uint fileStatus = binaryReader.ReadUInt16();
@@ -90,8 +90,8 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                     }
                     // Two 32-bit alarm bit masks. Each set bit later becomes one Alarm in the
                     // returned list.
-                    uint ErrorNrReg1MSB = binaryReader.ReadUInt32();
-                    uint ErrorNrReg1LSB = binaryReader.ReadUInt32();
+                    uint errorNrReg1Msb = binaryReader.ReadUInt32();
+                    uint errorNrReg1Lsb = binaryReader.ReadUInt32();
                     alarm.Frequency = binaryReader.ReadUInt32();
                     alarm.RotationDirection = CalculationHelper.CalculateRotationDirection(alarm.Frequency);
                     alarm.MeasuredResolution = binaryReader.ReadUInt16();
@@ -164,7 +164,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
 
                     foreach (ParameterData parameterData in recording.Parameters.Values)
                     {
-                        ParsingHelper.FinishedBuliding(parameterData);
+                        ParsingHelper.FinishedBuilding(parameterData);
                     }
 
                     // Start and stop come from the first and last vibration sample keys. With no
@@ -180,7 +180,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                     long bitReference = 1;
                     for (uint i = 0; i < 32; i++)
                     {
-                        if ((bitReference & ErrorNrReg1MSB) != 0)
+                        if ((bitReference & errorNrReg1Msb) != 0)
                         {
                             Alarm clone = alarm.Clone() as Alarm;
                             clone.ErrorCode = i;
@@ -192,7 +192,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
                     bitReference = 1;
                     for (uint i = 0; i < 32; i++)
                     {
-                        if ((bitReference & ErrorNrReg1LSB) != 0)
+                        if ((bitReference & errorNrReg1Lsb) != 0)
                         {
                             Alarm clone = alarm.Clone() as Alarm;
                             clone.ErrorCode = i + 32;
@@ -421,12 +421,12 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
 
         private void ReadLUCSample(ParameterData parameter, DateTime sampleTime, BinaryReader b)
         {
-            double LUCValue = FormatLightUnitCurrentValue(b.ReadUInt16());
-            if (LUCValue == -1)
+            double lucValue = FormatLightUnitCurrentValue(b.ReadUInt16());
+            if (lucValue == -1)
             {
-                LUCValue = Double.NaN;
+                lucValue = Double.NaN;
             }
-            ParsingHelper.SetSample(parameter, sampleTime, Double.NaN, LUCValue, Double.NaN);
+            ParsingHelper.SetSample(parameter, sampleTime, Double.NaN, lucValue, Double.NaN);
         }
 
         /// <summary>
@@ -487,7 +487,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
 
         protected virtual double FormatVibrationValue(short value)
         {
-            return VibrationConverter.VibrationToMpS((int)value);
+            return VibrationConverter.VibrationToMpS(value);
         }
 
         protected virtual double FormatSupplyVoltageValue(ushort value)

@@ -39,7 +39,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
             recording.Parameters.Add(Parameter.SupplyVoltage, new ParameterData(Parameter.SupplyVoltage));
 
             using (BinaryReader binaryReader = FileProvider.OpenBinaryFileForReadingOrWait(file)) {
-                uint devieID = binaryReader.ReadUInt32();
+                uint serialNumber = binaryReader.ReadUInt32();
 
                 alarm.IdentificationNumberFile = binaryReader.ReadUInt32();
 
@@ -57,15 +57,15 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                     alarm.EncoderStatus = binaryReader.ReadByte();
                     binaryReader.ReadBytes(3);
                     alarm.RingBufferSampleInterval = binaryReader.ReadUInt32();
-                    uint samepleTime = binaryReader.ReadUInt32();
+                    uint sampleTime = binaryReader.ReadUInt32();
 
                     // Int16.MaxValue in a timestamp field means no time is set, and
                     // DateTime.MinValue is stored instead.
-                    if (samepleTime == Int16.MaxValue) {
+                    if (sampleTime == Int16.MaxValue) {
                         alarm.Time = DateTime.MinValue;
                     }
                     else {
-                        alarm.Time = DefinedValues.START_DATE.AddSeconds(samepleTime).ToLocalTime();
+                        alarm.Time = DefinedValues.START_DATE.AddSeconds(sampleTime).ToLocalTime();
                     }
 
                     uint systemError = binaryReader.ReadUInt32();
@@ -92,15 +92,15 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                     // acknowledged files, so this branch decides how much of the file is
                     // consumed.
                     if (alarm.RecordingFileState == RecordingFileState.Acknowledged) {
-                        uint ack_samepleTime = binaryReader.ReadUInt32();
+                        uint ackSampleTime = binaryReader.ReadUInt32();
 
-                        if (ack_samepleTime == Int16.MaxValue) {
+                        if (ackSampleTime == Int16.MaxValue) {
                             alarm.AcknowledgeTime = DateTime.MinValue;
                         }
                         else {
                             // Unlike the alarm time, the acknowledge time is not converted to
                             // local time.
-                            alarm.AcknowledgeTime = DefinedValues.START_DATE.AddSeconds(ack_samepleTime);
+                            alarm.AcknowledgeTime = DefinedValues.START_DATE.AddSeconds(ackSampleTime);
                         }
 
                         byte[] signature = new byte[20];
@@ -122,7 +122,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                     }
 
                     recording.Alarm = alarms;
-                    recording.DeviceSerialNumber = devieID;
+                    recording.DeviceSerialNumber = serialNumber;
                     recording.IdentificationNumber = alarm.IdentificationNumberFile;
                     recording.FileName = file.Name;
                     recording.FileStatus = alarm.RecordingFileState;
@@ -148,7 +148,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
             Alarm alarm = new Alarm();
 
             using (BinaryReader binaryReader = FileProvider.OpenBinaryFileForReadingOrWait(file)) {
-                uint devieID = binaryReader.ReadUInt32();
+                uint serialNumber = binaryReader.ReadUInt32();
                 alarm.IdentificationNumberFile = binaryReader.ReadUInt32();
                 binaryReader.ReadUInt16();
                 binaryReader.ReadUInt16();
@@ -158,13 +158,13 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                 alarm.EncoderStatus = binaryReader.ReadByte();
                 binaryReader.ReadBytes(3);
                 alarm.RingBufferSampleInterval = binaryReader.ReadUInt32();
-                uint samepleTime = binaryReader.ReadUInt32();
+                uint sampleTime = binaryReader.ReadUInt32();
 
-                if (samepleTime == Int16.MaxValue) {
+                if (sampleTime == Int16.MaxValue) {
                     alarm.Time = DateTime.MinValue;
                 }
                 else {
-                    alarm.Time = DefinedValues.START_DATE.AddSeconds(samepleTime).ToLocalTime();
+                    alarm.Time = DefinedValues.START_DATE.AddSeconds(sampleTime).ToLocalTime();
                 }
 
                 uint systemError = binaryReader.ReadUInt32();
@@ -186,13 +186,13 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                 alarm.TimePowered = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
 
                 if (alarm.RecordingFileState == RecordingFileState.Acknowledged) {
-                    uint ack_samepleTime = binaryReader.ReadUInt32();
+                    uint ackSampleTime = binaryReader.ReadUInt32();
 
-                    if (ack_samepleTime == Int16.MaxValue) {
+                    if (ackSampleTime == Int16.MaxValue) {
                         alarm.AcknowledgeTime = DateTime.MinValue;
                     }
                     else {
-                        alarm.AcknowledgeTime = DefinedValues.START_DATE.AddSeconds(ack_samepleTime);
+                        alarm.AcknowledgeTime = DefinedValues.START_DATE.AddSeconds(ackSampleTime);
                     }
 
                     byte[] signature = new byte[20];

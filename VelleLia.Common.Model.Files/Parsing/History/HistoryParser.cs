@@ -58,7 +58,7 @@ namespace VelleLia.Common.Model.Files.Parsing.History {
                         // EndOfStreamException, which is caught below, and the samples read so far
                         // are kept.
                         for (int i = 0; i < recording.NoOfSamples; i++) {
-                            uint sampleTimeStamp = (uint)binaryReader.ReadUInt32();
+                            uint sampleTimeStamp = binaryReader.ReadUInt32();
                             // A zero timestamp marks an unused slot. Its payload is still skipped
                             // so the next record starts at the right offset.
                             if (sampleTimeStamp == 0) {
@@ -90,16 +90,15 @@ namespace VelleLia.Common.Model.Files.Parsing.History {
 
                     // Shaft speed is derived from the samples read above, so it must run after the
                     // loop and before trimming.
-                    ParameterData blt = ShaftSpeedGenerator.GenerateShaftSpeed(recording);
-                    recording.Parameters[Parameter.ShaftSpeed] = blt;
+                    ParameterData shaftSpeed = ShaftSpeedGenerator.GenerateShaftSpeed(recording);
+                    recording.Parameters[Parameter.ShaftSpeed] = shaftSpeed;
 
                     // The 24-hour trim is opt-in by config. It is measured from each parameter's
                     // own newest sample, not from the current clock. A sample exactly 24 hours
                     // older than the newest is dropped, since the comparison is strict.
                     if (Config.Instance.DiscardOldSamplesIn24hours) {
                         if (fileType == FileType.HistoryLast24Hours) {
-                            foreach (var param in recording.Parameters.Values) {
-                                var item = param;
+                            foreach (var item in recording.Parameters.Values) {
                                 if (!item.Samples.Any()) continue;
                                 var lastTimeStamp = item.Samples.Max(x => x.Key);
                                 item.Samples =
@@ -112,8 +111,7 @@ namespace VelleLia.Common.Model.Files.Parsing.History {
                     // Monthly files are always trimmed to a 744-hour window, which is 31 days of
                     // 24 hours, again counted from each parameter's newest sample.
                     if (fileType == FileType.HistoryLastMonth) {
-                        foreach (var param in recording.Parameters.Values) {
-                            var item = param;
+                        foreach (var item in recording.Parameters.Values) {
                             if (!item.Samples.Any()) continue;
                             var lastTimeStamp = item.Samples.Max(x => x.Key);
                             item.Samples =
@@ -123,11 +121,11 @@ namespace VelleLia.Common.Model.Files.Parsing.History {
                     }
 
 
-                    // FinishedBuliding runs after all trimming, so it only sees the samples that
+                    // FinishedBuilding runs after all trimming, so it only sees the samples that
                     // are kept.
                     recording.Parameters.Values
                         .ToList()
-                        .ForEach(item => ParsingHelper.FinishedBuliding(item));
+                        .ForEach(item => ParsingHelper.FinishedBuilding(item));
 
                     // Start and stop come from the Vibration series in dictionary order. If that
                     // series is empty they are default(DateTime).

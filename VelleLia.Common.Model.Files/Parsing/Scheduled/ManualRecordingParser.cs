@@ -47,10 +47,10 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
             {
                 recording.DeviceSerialNumber = b.ReadUInt32();
                 recording.IdentificationNumber = b.ReadUInt32();
-                uint RecordingFileVersionMajor = b.ReadByte(); // FileVersionMajor
-                uint RecordingFileVersionMinor = b.ReadByte(); // FileVersionMinor
+                uint recordingFileVersionMinor = b.ReadByte(); // FileVersionMinor
+                uint recordingFileVersionMajor = b.ReadByte(); // FileVersionMajor
 
-                if (RecordingFileVersionMajor == RECORDING_FILE_VERSION_MINOR && RecordingFileVersionMinor == RECORDING_FILE_VERSION_MAJOR)
+                if (recordingFileVersionMinor == RECORDING_FILE_VERSION_MINOR && recordingFileVersionMajor == RECORDING_FILE_VERSION_MAJOR)
                 {
                     // The header order is serial, id, two version bytes, sample count, a 20-byte
                     // name and the interval. It must match the file byte for byte.
@@ -68,13 +68,13 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
                     uint previousDateTimeInSeconds = 0;
                     uint idx = 0;
 
-                    uint tempDateTimeInSeconds;
+                    uint dateTimeInSeconds;
                     // Every record must be fully consumed, even an empty one, or every later read
                     // is misaligned.
                     for (uint i = 0; i < recording.NoOfSamples; ++i)
                     {
-                        tempDateTimeInSeconds = b.ReadUInt32();
-                        if (tempDateTimeInSeconds == 0) // A zero time means the measurement hasn't been made.
+                        dateTimeInSeconds = b.ReadUInt32();
+                        if (dateTimeInSeconds == 0) // A zero time means the measurement hasn't been made.
                         {
                             // This skips the same 28 bytes the four readers below take, so each
                             // record is 32 bytes including the timestamp.
@@ -84,13 +84,13 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
 
                         // The timestamp counts whole seconds from START_DATE and is shown in local
                         // time.
-                        DateTime sampleTime = DefinedValues.START_DATE.AddSeconds(tempDateTimeInSeconds).ToLocalTime();
+                        DateTime sampleTime = DefinedValues.START_DATE.AddSeconds(dateTimeInSeconds).ToLocalTime();
 
                         // Samples sharing a whole second are spread out so their dictionary keys
                         // stay unique; a repeated key would make Dictionary.Add throw. For
                         // example, with interval 50 the third sample in a second gets idx 2, so
                         // 2*50/10 = +10 ms.
-                        if (tempDateTimeInSeconds == previousDateTimeInSeconds)
+                        if (dateTimeInSeconds == previousDateTimeInSeconds)
                         {
                             idx++;
                             sampleTime = sampleTime.AddMilliseconds((double)idx * recording.SampleInterval / 10);
@@ -100,7 +100,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
                             idx = 0;
                         }
 
-                        previousDateTimeInSeconds = tempDateTimeInSeconds;
+                        previousDateTimeInSeconds = dateTimeInSeconds;
 
                         // The reader calls must stay in this order, because it is the field order
                         // within a record.
@@ -119,7 +119,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
 
                     foreach (ParameterData param in recording.Parameters.Values)
                     {
-                        ParsingHelper.FinishedBuliding(param);
+                        ParsingHelper.FinishedBuilding(param);
                     }
 
                     // If there are no vibration samples, StartTime and StopTime become
