@@ -44,7 +44,7 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     public DeviceState()
     {
       IPLatest = "0.0.0.0";
-      PortLatest = 161;
+      PortLatest = CommunicationConstants.DEFAULT_DEVICE_PORT;
     }
     /// <summary>
     /// Only label data and endpoint are copied here; the value groups stay null until
@@ -120,7 +120,7 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     {
       get
       {
-        if (PortLatest == 161)
+        if (PortLatest == CommunicationConstants.DEFAULT_DEVICE_PORT)
           return IPLatest;
         else
           return String.Format("{0}:{1}", IPLatest, PortLatest);

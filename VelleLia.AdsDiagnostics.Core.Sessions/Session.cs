@@ -31,10 +31,10 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     {
       if (File.Exists(PathSettings.GetSessionStateFile(serialNumber)))
       {
-        Session t = FileTools.DeserializeFile<Session>(PathSettings.GetSessionStateFile(serialNumber));
-        if (t != null)
+        Session session = FileTools.DeserializeFile<Session>(PathSettings.GetSessionStateFile(serialNumber));
+        if (session != null)
         {
-          return t;
+          return session;
         }
         else
         {

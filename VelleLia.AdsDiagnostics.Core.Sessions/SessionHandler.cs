@@ -15,10 +15,10 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     public static List<Session> ReadSessions()
     {
       DirectoryInfo sessionDir = new DirectoryInfo(PathSettings.GetFolder(AdsFolder.Sessions));
-      List<Session> sessionSerialNumbers = new List<Session>();
+      List<Session> sessions = new List<Session>();
       // A new install has no Sessions folder yet: there are no sessions to list.
       if (!sessionDir.Exists)
-        return sessionSerialNumbers;
+        return sessions;
 
       foreach (var d in sessionDir.EnumerateDirectories())
       {
@@ -29,11 +29,11 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
         {
           var s = GetSession(serial);
           if (s != null)
-            sessionSerialNumbers.Add(s);
+            sessions.Add(s);
         }
       }
 
-      return sessionSerialNumbers;
+      return sessions;
     }
     public static Session GetSession(uint serialNumber)
     {
