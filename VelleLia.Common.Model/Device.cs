@@ -4,6 +4,7 @@ namespace VelleLia.Common.Model
     using System.Collections.Generic;
     using System.Net;
 
+    using VelleLia.Common.Communication;
     using VelleLia.Common.Communication.Interfaces;
     using VelleLia.Common.Configuration;
     using VelleLia.Common.Model.SignalValues;
@@ -203,7 +204,7 @@ namespace VelleLia.Common.Model
             {
                 // Port 161, the standard SNMP port, is left out of the display string. Any other
                 // port shows as "address:port".
-                if (this.PortLatest == 161)
+                if (this.PortLatest == CommunicationConstants.DEFAULT_DEVICE_PORT)
                 {
                     return this.IPLatest;
                 }

@@ -192,7 +192,7 @@ namespace VelleLia.Common.Model
         private void UpdateRotationDirection()
         {
             // The raw frequency keeps its top bit, which tells the direction.
-            RotationDirection.Value = CalculationHelper.CalculateRotationDirection((uint)Frequency.Actual.Value);
+            RotationDirection.Value = CalculationHelper.CalculateRotationDirection(Frequency.Actual.Value);
         }
 
         private void UpdateShaftSpeed()

@@ -109,7 +109,7 @@ namespace VelleLia.Common.Model.Helpers
             }
         }
 
-        private static void GetSignals(object obj, List<string> signals)
+        private static void GetSignals(object obj, List<string> signalNames)
         {
             if (obj == null) return;
 
@@ -123,10 +123,10 @@ namespace VelleLia.Common.Model.Helpers
                         // SignalName always contains at least ".0", so every signal found here is
                         // added.
                         if (!string.IsNullOrEmpty((signal as Signal).SignalName)) {
-                            signals.Add((signal as Signal).SignalName);
+                            signalNames.Add((signal as Signal).SignalName);
                         }
                     } else if (signal is ValueGroupBase || signal is DeviceData)
-                        GetSignals(signal, signals);
+                        GetSignals(signal, signalNames);
                 }
             }
         }
