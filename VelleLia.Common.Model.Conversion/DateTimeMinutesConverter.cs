@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Model.SignalValues;
 
 namespace VelleLia.Common.Model.Conversion
@@ -15,7 +16,7 @@ namespace VelleLia.Common.Model.Conversion
 
 			var dateTime = (DateTime) value;
 			// DateTime.MinValue shows as "-"; the value is a placeholder for a missing reading.
-			if (dateTime == DateTime.MinValue || dateTime.ToString() == 32767.ToString())
+			if (dateTime == DateTime.MinValue || dateTime.ToString() == CommunicationConstants.ERROR_CODE.ToString())
 				return "-";
 
 			// Only dates after START_DATE are shown, converted to local time; earlier dates give

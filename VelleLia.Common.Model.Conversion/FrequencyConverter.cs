@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Model.Helpers;
 
 namespace VelleLia.Common.Model.Conversion
@@ -51,7 +52,7 @@ namespace VelleLia.Common.Model.Conversion
 		public static double FormatFrequencyValue(uint value)
 		{
 			// 32767 marks a missing reading and is shown as -1 rather than "-".
-			if (value == 32767)
+			if (value == CommunicationConstants.ERROR_CODE)
 				return -1;
 
 			return CalculationHelper.CalculateFrequency(value);

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using VelleLia.Common.Communication;
 
 namespace VelleLia.Common.Model.Conversion
 {
@@ -42,7 +43,7 @@ namespace VelleLia.Common.Model.Conversion
 
 		public static double FormatValue(ushort value)
 		{
-			if (value == 32767)
+			if (value == CommunicationConstants.ERROR_CODE)
 				return -1;
 
 			return value;

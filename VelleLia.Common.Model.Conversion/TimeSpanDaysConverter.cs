@@ -25,16 +25,16 @@ namespace VelleLia.Common.Model.Conversion
 			if (value == null)
 				return null;
 
-			var stringHours = value.ToString();
-			var hours = 0;
+			var stringDays = value.ToString();
+			var days = 0;
 
-			if (string.IsNullOrWhiteSpace(stringHours))
+			if (string.IsNullOrWhiteSpace(stringDays))
 				return null;
 
 			// Text that is not an integer is handed back unchanged; a value typed as days comes
 			// back as a TimeSpan.
-			if (int.TryParse(stringHours, out hours))
-				return TimeSpan.FromDays(hours);
+			if (int.TryParse(stringDays, out days))
+				return TimeSpan.FromDays(days);
 
 			return value;
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Communication.ValueConversion;
 
 namespace VelleLia.Common.Model.Conversion
@@ -17,7 +18,7 @@ namespace VelleLia.Common.Model.Conversion
 
 			// The raw count times 3.8 gives milli-g, and times G gives m/s²: 100 becomes
 			// 100*3.8/1000*9.8066, about 3.7, shown as "3.7".
-			return value.Equals(32767) ? "-" : VibrationToMpS((int) value).ToString("0.0");
+			return value.Equals(CommunicationConstants.ERROR_CODE) ? "-" : VibrationToMpS((int) value).ToString("0.0");
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
@@ -48,12 +49,10 @@ namespace VelleLia.Common.Model.Conversion
 
 		public static double VibrationToMpS(int value)
 		{
-			if (value == 32767)
+			if (value == CommunicationConstants.ERROR_CODE)
 				return -1;
 
-			var retVal = value*FACTOR/1000*G;
-
-			return retVal;
+			return value*FACTOR/1000*G;
 		}
 
 		/// <summary>
@@ -61,8 +60,7 @@ namespace VelleLia.Common.Model.Conversion
 		/// </summary>
 		public static double MpsToVibration(double value)
 		{
-			var retVal = value/G*1000/FACTOR;
-			return retVal;
+			return value/G*1000/FACTOR;
 		}
 	}
 }

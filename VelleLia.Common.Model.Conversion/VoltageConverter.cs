@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
+using VelleLia.Common.Communication;
 
 namespace VelleLia.Common.Model.Conversion
 {
@@ -52,7 +53,7 @@ namespace VelleLia.Common.Model.Conversion
 
 		public static double FormatValue(uint value)
 		{
-			if (value == 32767)
+			if (value == CommunicationConstants.ERROR_CODE)
 				return -1;
 
 			return value/FACTOR;
