@@ -55,7 +55,7 @@ namespace VelleLia.AdsDiagnostics.Core
             _messageHandler = new DeviceMessageHandler();
 
             _updateTimer = new Timer(UPDATE_FREQUENCY_MS);
-            _updateTimer.Elapsed += OnUpdateTimeElapsed;
+            _updateTimer.Elapsed += OnUpdateTimerElapsed;
 
             _fileRefreshTimer = new Timer(FILE_REFRESH_MS);
             _fileRefreshTimer.Elapsed += OnRefreshTimerElapsed;
@@ -129,9 +129,8 @@ namespace VelleLia.AdsDiagnostics.Core
             if (oldAlarmWithSameId.Count > 0)
             {
                 Alarm newAlarm = alarms.First();
-                foreach (Alarm a in oldAlarmWithSameId)
+                foreach (Alarm alarm in oldAlarmWithSameId)
                 {
-                    Alarm alarm = a;
                     // Acknowledgement data is copied only once the recording is acknowledged; other
                     // states change just the recording state.
                     if (newAlarm.RecordingFileState == RecordingFileState.Acknowledged)
@@ -302,11 +301,11 @@ namespace VelleLia.AdsDiagnostics.Core
         {
             ApplicationState.Alarms.Clear();
         
-            DateTime t1 = DateTime.Now;
+            DateTime startTime = DateTime.Now;
             if (newDevice != null)
                 ReadAlarms(newDevice.SerialNumber);
 
-            Debug.WriteLine("Finished reading alarms in: " + (DateTime.Now - t1));
+            Debug.WriteLine("Finished reading alarms in: " + (DateTime.Now - startTime));
 
             State?.Save(ApplicationState.Device);
         }
@@ -346,7 +345,7 @@ namespace VelleLia.AdsDiagnostics.Core
         /// The timer is paused during the call so a slow update or connect attempt never overlaps
         /// the next tick; finally restarts it even on exceptions, unless Stop ran meanwhile.
         /// </summary>
-        private void OnUpdateTimeElapsed(object sender, ElapsedEventArgs e)
+        private void OnUpdateTimerElapsed(object sender, ElapsedEventArgs e)
         {
             try
             {

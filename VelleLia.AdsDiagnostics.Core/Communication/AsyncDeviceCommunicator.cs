@@ -277,9 +277,9 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
         /// The signal reference is captured at queue time and refreshed later on a pool thread, so
         /// the caller may see it change after this call returns.
         /// </summary>
-        public static void UpdateSignal(ISignal signalValue, Callback callback = null, Dispatcher dispatcher = null)
+        public static void UpdateSignal(ISignal signal, Callback callback = null, Dispatcher dispatcher = null)
         {
-            var context = new ParameterThreadContext<ISignal>(callback, dispatcher, signalValue);
+            var context = new ParameterThreadContext<ISignal>(callback, dispatcher, signal);
             ThreadPool.QueueUserWorkItem(new WaitCallback(RefreshSignalCallback), context);
         }
 

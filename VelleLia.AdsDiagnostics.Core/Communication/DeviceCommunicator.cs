@@ -273,11 +273,11 @@ namespace VelleLia.AdsDiagnostics.Core.Communication
                 CommunicationProvider.Communicator.SetValue(ApplicationState.Device, ApplicationState.Device.AlarmAcknowledgement.Execute, DefinedValues.EXECUTE);
         }
 
-        public static string GetAlarmFileName(Device d, Alarm a)
+        public static string GetAlarmFileName(Device device, Alarm alarm)
         {
             // Produces serial number, separator, the alarm's IdentificationNumberFile, then
             // ".bin".
-            return $"{d.Data.SerialNumber.Value}{FileDefinitions.SEPARATOR}{a.IdentificationNumberFile}.bin";
+            return $"{device.Data.SerialNumber.Value}{FileDefinitions.SEPARATOR}{alarm.IdentificationNumberFile}.bin";
         }
 	    #endregion
 
