@@ -45,7 +45,7 @@ namespace VelleLia.AdsDiagnostics.States
         private static EventHandler<ValueChangedEventArgs<bool>> OnConnectionStatusChanged = (e, a) => { };
         private static EventHandler<ValueChangedEventArgs<IDetailedDeviceDescription>> OnDisplayDeviceChanged = (e, a) => { };
         private static EventHandler<ValueChangedEventArgs<Device>> OnDeviceChanged = (e, a) => { };
-        private static EventHandler<ValueChangedEventArgs<User>> OnLogInUserChanged = (e, a) => { };
+        private static EventHandler<ValueChangedEventArgs<User>> OnLoggedInUserChanged = (e, a) => { };
 
         /// <summary>
         /// When null, every event below is raised on the calling thread instead of being
@@ -94,8 +94,8 @@ namespace VelleLia.AdsDiagnostics.States
         /// </summary>
         public static event EventHandler<ValueChangedEventArgs<User>> LoggedInUserChanged
         {
-            add { OnLogInUserChanged += value; }
-            remove { OnLogInUserChanged -= value; }
+            add { OnLoggedInUserChanged += value; }
+            remove { OnLoggedInUserChanged -= value; }
         }
 
         #endregion Members
@@ -153,22 +153,22 @@ namespace VelleLia.AdsDiagnostics.States
                 // the event fires even for null over null.
                 if (_localEndpoint == null || !_localEndpoint.Equals(value))
                 {
-                    var oipend = _localEndpoint;
+                    var oldEndpoint = _localEndpoint;
 
                     // Once an endpoint exists and a preferred address is configured, the given
                     // address is ignored: the configured address is used with the new port, the
                     // one just listened on. Example: new port 48898 with a configured address
                     // gives that address on 48898.
-                    if (Config.Instance.SetComputerIP && oipend != null)
+                    if (Config.Instance.SetComputerIP && oldEndpoint != null)
                         _localEndpoint = new IPEndPoint(IPAddress.Parse(Config.Instance.PreferredLocalIP), value.Port);
                     else
                         _localEndpoint = value;
 
                     // Invoke is synchronous, so handlers have finished before the setter returns.
                     if (UIThreadDispatcher != null)
-                        UIThreadDispatcher.Invoke(OnLocalEndpointChanged, null, new ValueChangedEventArgs<IPEndPoint>(_localEndpoint, oipend));
+                        UIThreadDispatcher.Invoke(OnLocalEndpointChanged, null, new ValueChangedEventArgs<IPEndPoint>(_localEndpoint, oldEndpoint));
                     else
-                        OnLocalEndpointChanged(null, new ValueChangedEventArgs<IPEndPoint>(_localEndpoint, oipend));
+                        OnLocalEndpointChanged(null, new ValueChangedEventArgs<IPEndPoint>(_localEndpoint, oldEndpoint));
                 }
             }
         }
@@ -184,7 +184,7 @@ namespace VelleLia.AdsDiagnostics.States
                 // Reference comparison; an equal but distinct instance still counts as a change.
                 if (_displayDevice != value)
                 {
-                    var oddev = _displayDevice;
+                    var oldDisplayDevice = _displayDevice;
                     _displayDevice = value;
                     // A display device that is a Device also becomes the current Device, raising
                     // DeviceChanged before DisplayDeviceChanged. A display device that is not a
@@ -193,7 +193,7 @@ namespace VelleLia.AdsDiagnostics.States
                     {
                         Device = value as Device;
                     }
-                    RaiseDisplayDeviceChanged(_displayDevice, oddev);
+                    RaiseDisplayDeviceChanged(_displayDevice, oldDisplayDevice);
                 }
             }
         }
@@ -226,12 +226,12 @@ namespace VelleLia.AdsDiagnostics.States
                 // null is assigned.
                 if (_device != value)
                 {
-                    var odev = _device;
+                    var oldDevice = _device;
                     _device = value;
                     if (UIThreadDispatcher != null)
-                        UIThreadDispatcher.Invoke(OnDeviceChanged, null, new ValueChangedEventArgs<Device>(_device, odev));
+                        UIThreadDispatcher.Invoke(OnDeviceChanged, null, new ValueChangedEventArgs<Device>(_device, oldDevice));
                     else
-                        OnDeviceChanged(null, new ValueChangedEventArgs<Device>(_device, odev));
+                        OnDeviceChanged(null, new ValueChangedEventArgs<Device>(_device, oldDevice));
                 }
             }
         }
@@ -249,12 +249,12 @@ namespace VelleLia.AdsDiagnostics.States
                 // with the old user.
                 if (_loggedInUser != value)
                 {
-                    var ologged = _loggedInUser;
+                    var oldUser = _loggedInUser;
                     _loggedInUser = value;
                     if (UIThreadDispatcher != null)
-                        UIThreadDispatcher.Invoke(OnLogInUserChanged, null, new ValueChangedEventArgs<User>(_loggedInUser, ologged));
+                        UIThreadDispatcher.Invoke(OnLoggedInUserChanged, null, new ValueChangedEventArgs<User>(_loggedInUser, oldUser));
                     else
-                        OnLogInUserChanged(null, new ValueChangedEventArgs<User>(_loggedInUser, ologged));
+                        OnLoggedInUserChanged(null, new ValueChangedEventArgs<User>(_loggedInUser, oldUser));
                 }
             }
         }

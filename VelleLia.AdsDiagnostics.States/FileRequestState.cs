@@ -13,11 +13,11 @@ namespace VelleLia.AdsDiagnostics.States
         private static int _numberOfFilesToRequest = 0;
         private static int _numberOfFilesReceived = 0;
 
-        private static string _CurrentRequest;
+        private static string _currentRequest;
         public static string CurrentRequest
         {
-            get => _CurrentRequest;
-            set => _CurrentRequest = value;
+            get => _currentRequest;
+            set => _currentRequest = value;
         }
 
         private static EventHandler _requestingFilesChanged = (e, a) => { };
