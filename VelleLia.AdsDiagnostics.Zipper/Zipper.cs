@@ -8,9 +8,9 @@ namespace VelleLia.AdsDiagnostics.Zipper
 {
     public static class Zipper
     {
-        public static void CreateErrorReportZip(uint SerialNumber)
+        public static void CreateErrorReportZip(uint serialNumber)
         {
-            string fileName = string.Format("AdsOnlineErrorReport_{0}_SN{1}", DateTime.Now, SerialNumber);
+            string fileName = string.Format("AdsOnlineErrorReport_{0}_SN{1}", DateTime.Now, serialNumber);
             fileName = fileName.Replace(":", "");
             fileName = fileName.Replace(" ", "");
             // Strips separators that DateTime.Now's culture-dependent format inserts, since ':'
@@ -21,7 +21,7 @@ namespace VelleLia.AdsDiagnostics.Zipper
             // Disposing the ZipFile releases the added entries whether or not anything is saved.
             using (var zip = new ZipFile())
             {
-                zip.AddDirectory(PathSettings.GetSessionFolder(SerialNumber, AdsSessionFolder.Log));
+                zip.AddDirectory(PathSettings.GetSessionFolder(serialNumber, AdsSessionFolder.Log));
                 // The Logs folder exists only once something has been logged.
                 string logs = PathSettings.GetFolder(AdsFolder.Logs);
                 if (System.IO.Directory.Exists(logs))
