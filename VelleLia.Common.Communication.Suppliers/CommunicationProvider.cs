@@ -6,16 +6,16 @@ namespace VelleLia.Common.Communication.Suppliers
 {
     public static class CommunicationProvider
     {
-        private static ICommunicator GetCommunicator(CommunicatorType communicator = CommunicatorType.SNMP)
+        private static ICommunicator GetCommunicator(CommunicatorType communicatorType = CommunicatorType.SNMP)
         {
-            switch (communicator) {
+            switch (communicatorType) {
                 case CommunicatorType.SNMP:
                     return SnmpCommunicator.Instance;
             }
 
             // Reached for any value not matched above, including integers cast to
             // CommunicatorType.
-            throw new NotImplementedException("Unknown communicator type: " + communicator);
+            throw new NotImplementedException("Unknown communicator type: " + communicatorType);
         }
 
         public static ICommunicator Communicator
