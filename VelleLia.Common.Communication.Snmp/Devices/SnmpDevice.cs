@@ -26,7 +26,7 @@ namespace VelleLia.Common.Communication.Snmp.Devices
             m_agent = simpleSnmp;
             // The endpoint is fixed at construction from the agent's peer address and port; later
             // changes to m_agent are not reflected here.
-            IPEndPoint = new IPEndPoint((IPAddress)m_agent.PeerIP, m_agent.PeerPort);
+            IPEndPoint = new IPEndPoint(m_agent.PeerIP, m_agent.PeerPort);
         }
 
         public IPEndPoint IPEndPoint { get; private set; }
