@@ -21,13 +21,13 @@ namespace VelleLia.Common.Communication.Snmp.Mib
         {
 
         }
-        public MibDefinition(string nodeName, int OID)
+        public MibDefinition(string nodeName, int index)
         {
             this.Name = nodeName;
-            this.Index = OID;
+            this.Index = index;
         }
-        public MibDefinition(string nodeName, int OID, MibDefinition parent)
-            : this(nodeName, OID)
+        public MibDefinition(string nodeName, int index, MibDefinition parent)
+            : this(nodeName, index)
         {
             this.Parent = parent;
         }
@@ -35,16 +35,16 @@ namespace VelleLia.Common.Communication.Snmp.Mib
         static public MibDefinition FromLines(List<string> lines, List<MibDefinition> previousDefinitions)
         {
             MibDefinition result = new MibDefinition();
-            bool inImportentLine = false;
+            bool inImportsBlock = false;
             // Skips lines until an object header, but never ends inside an IMPORTS block even if a
             // header keyword appears there.
-            while (!IsMibDefinition(lines[0]) || inImportentLine || lines[0].Contains(Imports))
+            while (!IsMibDefinition(lines[0]) || inImportsBlock || lines[0].Contains(Imports))
             {
 
                 if (lines[0].Contains(Imports))
-                    inImportentLine = true;
-                if (inImportentLine && lines[0].Contains(";"))
-                    inImportentLine = false;
+                    inImportsBlock = true;
+                if (inImportsBlock && lines[0].Contains(";"))
+                    inImportsBlock = false;
                 // Consumes lines from the shared list, so the caller's next call resumes after
                 // this definition.
                 lines.RemoveAt(0);

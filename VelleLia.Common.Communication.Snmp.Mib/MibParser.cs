@@ -70,11 +70,11 @@ namespace VelleLia.Common.Communication.Snmp.Mib
         /// Returns the dotted identifier of the first definition whose name matches exactly and
         /// case-sensitively, or an empty string when none does.
         /// </summary>
-        public string GetOid(string p)
+        public string GetOid(string name)
         {
             foreach (MibDefinition d in this.MibDefinitions)
             {
-                if (string.Compare(d.Name, p) == 0)
+                if (string.Compare(d.Name, name) == 0)
                 {
                     return d.Signal;
                 }
