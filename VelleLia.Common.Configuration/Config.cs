@@ -214,14 +214,14 @@ namespace VelleLia.Common.Configuration
             if (obj == null) return;
 
             var properties = obj.GetType().GetProperties();
-            foreach (PropertyInfo sc in properties)
+            foreach (PropertyInfo property in properties)
             {
                 // Indexed properties would throw here, since no index arguments are passed.
-                var v = sc.GetValue(obj, null);
+                var propertyValue = property.GetValue(obj, null);
 
-                if (v is SignalConfiguration)
+                if (propertyValue is SignalConfiguration)
                 {
-                    var sigCfg = (SignalConfiguration) v;
+                    var sigCfg = (SignalConfiguration) propertyValue;
 
                     //Assign the signal
                     for (int i = 0; i < mibDefinitions.Count; i++)
@@ -241,10 +241,10 @@ namespace VelleLia.Common.Configuration
                         }
                     }
                 }
-                else if (v is List<AlarmDescription> || v is List<SystemErrorDescription>)
+                else if (propertyValue is List<AlarmDescription> || propertyValue is List<SystemErrorDescription>)
                     continue; //Ignore
                 //Assign signals to children
-                else if (v != null) AssignSignals(v, mibDefinitions);
+                else if (propertyValue != null) AssignSignals(propertyValue, mibDefinitions);
             }
         }
 
