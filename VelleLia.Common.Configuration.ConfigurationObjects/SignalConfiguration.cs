@@ -43,7 +43,7 @@ namespace VelleLia.Common.Configuration.ConfigurationObjects
         /// Name of the type used by MibLib to identify
         /// the exact data type of the signal.
         /// </summary>
-        string dataType;
+        string signalType;
         /// <summary>
         /// Specifies if this signal will be updated in a
         /// routine after login in all circumstances.
@@ -57,7 +57,7 @@ namespace VelleLia.Common.Configuration.ConfigurationObjects
         /// Data type used for interpreting the configured signal and compare
         /// the signal with the configured boundaries if any available.
         /// </summary>
-        ISignalDataType dt;
+        ISignalDataType dataType;
         /// <summary>
         /// Upper bound for the value which can be passed.
         /// </summary>
@@ -110,8 +110,8 @@ namespace VelleLia.Common.Configuration.ConfigurationObjects
         [DefaultValue("")]
         public string SignalType
         {
-            get { return dataType; }
-            set { dataType = value; }
+            get { return signalType; }
+            set { signalType = value; }
         }
 
         /// <summary>
@@ -146,8 +146,8 @@ namespace VelleLia.Common.Configuration.ConfigurationObjects
         [XmlIgnore()]
         public ISignalDataType DataType
         {
-            get { return dt; }
-            set { dt = value; }
+            get { return dataType; }
+            set { dataType = value; }
         }
 
         /// <summary>
