@@ -147,8 +147,7 @@ namespace VelleLia.Common.Configuration.Paths
         {
             // The session folder is not created here. Callers writing the state file must make
             // sure the folder exists first.
-            string path = Path.Combine(GetSessionFolder(serialNumber, AdsSessionFolder.Root), SESSION_STATE_FILE);
-            return path;
+            return Path.Combine(GetSessionFolder(serialNumber, AdsSessionFolder.Root), SESSION_STATE_FILE);
         }
         /// <summary>
         /// Gets a full path to the provided file name in the image folder.
@@ -410,8 +409,7 @@ namespace VelleLia.Common.Configuration.Paths
             // The log goes directly into Logs under the data root, so on older Windows it sits
             // under the install folder. That folder must be writable by the user running the
             // program.
-            string path = Path.Combine(GetFolder(AdsFolder.Logs), LOG_FILE);
-            return path;
+            return Path.Combine(GetFolder(AdsFolder.Logs), LOG_FILE);
         }
         /// <summary>
         /// Gets the full path to the English ADS PDF Help file.
