@@ -41,17 +41,17 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
             return string.Format("Min: ({0}), Max: ({1}), Mean: ({2})", this.Min, this.Max, this.Mean);
         }
 
-        public override bool Equals(object b)
+        public override bool Equals(object obj)
         {
             // Non-AggregatedSample arguments fall back to reference equality.
-            if(!(b is AggregatedSample))
-                return base.Equals(b);
+            if(!(obj is AggregatedSample))
+                return base.Equals(obj);
 
-            AggregatedSample bb = b as AggregatedSample;
+            AggregatedSample other = obj as AggregatedSample;
 
-            if (this.Max.Equals(bb.Max)
-                && this.Mean.Equals(bb.Mean)
-                && this.Min.Equals(bb.Min))
+            if (this.Max.Equals(other.Max)
+                && this.Mean.Equals(other.Mean)
+                && this.Min.Equals(other.Min))
                 return true;
 
             return false;

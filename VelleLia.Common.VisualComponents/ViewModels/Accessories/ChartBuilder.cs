@@ -80,17 +80,17 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                 }
 
                 // extend selection one sample period in each direction (capped to epoch limits) to avoid problems with small number of samples being aggregated to stack columns
-                var start2 = start - currentDataPeriod;
-                if (start2 < parameter.StartTime)
-                    start2 = parameter.StartTime;
-                var stop2 = stop + currentDataPeriod;
-                if (stop2 > parameter.StopTime)
-                    stop2 = parameter.StopTime;
+                var extendedStart = start - currentDataPeriod;
+                if (extendedStart < parameter.StartTime)
+                    extendedStart = parameter.StartTime;
+                var extendedStop = stop + currentDataPeriod;
+                if (extendedStop > parameter.StopTime)
+                    extendedStop = parameter.StopTime;
                 // The cached table is reused only when it already spans the padded range (or
                 // reaches the parameter's own start/stop), belongs to the same parameter object by
                 // reference, and was not built with the reduced point budget; a filtered table is
                 // always rebuilt because its resolution depends on the range it was made for.
-                if ((start2 >= this.currentDataStartTime || this.currentDataStartTime == parameter.StartTime) && (stop2 <= this.currentDataEndTime || this.currentDataEndTime == parameter.StopTime) && object.ReferenceEquals(this.currentDataParameter, parameter) && !this.currentDataIsFiltered)
+                if ((extendedStart >= this.currentDataStartTime || this.currentDataStartTime == parameter.StartTime) && (extendedStop <= this.currentDataEndTime || this.currentDataEndTime == parameter.StopTime) && object.ReferenceEquals(this.currentDataParameter, parameter) && !this.currentDataIsFiltered)
                 {
                     Debug.WriteLine("[" + DateTime.Now + "] BuildChartData had enough data. Done in " + (DateTime.Now - before));
                     return currentDataTable;
@@ -178,9 +178,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                     double gridSize = 0;
                     double max = double.MinValue;
                     double min = double.MaxValue;
-                    foreach (var item in dict)
+                    foreach (var aSample in dict)
                     {
-                        var aSample = item;
                         var tmpMax = Math.Max(max, aSample.Value.Max.Max);
                         var tmpMin = Math.Min(min, aSample.Value.Min.Min);
                         max = double.IsNaN(tmpMax) ? max : tmpMax;
@@ -194,15 +193,14 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
                     // Starting one period before the first sample places the first transition rows
                     // before any aggregated column.
-                    DateTime lastTime2 = parameter.Samples.First().Key - currentDataPeriod;
+                    DateTime lastColumnTime = parameter.Samples.First().Key - currentDataPeriod;
                     // Moving the start one period earlier, plus 1 ms, keeps the interval just
                     // before the visible range in the loop, so the left edge gets a full column.
                     currentDataStartTime = currentDataStartTime - currentDataPeriod + minStep;
                     Sign[] renderedSign = new Sign[] { Sign.Undefined, Sign.Undefined, Sign.Undefined, Sign.Undefined };
 
-                    foreach (var item in dict)
+                    foreach (var aSample in dict)
                     {
-                        var aSample = item;
                         if (aSample.Key < currentDataStartTime)
                             continue;
                         if (aSample.Key > currentDataEndTime)
@@ -237,7 +235,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                         double prev = double.IsNaN(renderValue[0]) ? double.NaN : 0;
                         double prevTmp = prev;
 
-                        double value2;
+                        double stepValue;
                         double anchor;
                         // Negative series are stacked from the highest value down to the lowest,
                         // so each delta is the additional depth below the slot above it.
@@ -248,12 +246,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                             // new one starts.
                             if ((Sign.Negative == sign[k]) && (Sign.NonNegative == renderedSign[k]))
                             {
-                                AddRow(data, lastTime2 + minStep, negSeries[k], 0);
+                                AddRow(data, lastColumnTime + minStep, negSeries[k], 0);
                             }
                             else if ((Sign.Negative == sign[k]) && (Sign.NonNegative == sign[3]))
                             {
                                 // something happened in time interval "Space"
-                                AddRow(data, lastTime2 + minStep, negSeries[1], double.NaN);	// only in "SemiTransparent_n"
+                                AddRow(data, lastColumnTime + minStep, negSeries[1], double.NaN);	// only in "SemiTransparent_n"
                             }
 
                             var delta = renderValue[k] - prevTmp;
@@ -269,7 +267,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
                             if (Sign.Negative == sign[k])
                             {
-                                value2 = delta;
+                                stepValue = delta;
                                 anchor = delta;
                             }
                             else if (
@@ -277,18 +275,18 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                             {
                                 // A slot that was negative and is now non-negative gets a zero
                                 // value and no anchor, which ends the negative band.
-                                value2 = 0;
+                                stepValue = 0;
                                 anchor = double.NaN;
                             }
                             else
                             {
-                                value2 = double.NaN;
+                                stepValue = double.NaN;
                                 anchor = double.NaN;
                             }
                             // Each interval writes two rows per series: a step value 2 ms after
                             // the previous column, and an anchor at this interval's own time.
                             // Together they form a rectangular column instead of a slope.
-                            AddRow(data, lastTime2 + minStep + minStep, negSeries[k], value2);
+                            AddRow(data, lastColumnTime + minStep + minStep, negSeries[k], stepValue);
                             AddRow(data, aSample.Key, negSeries[k], anchor);
                         }
 
@@ -301,13 +299,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                         {
                             if ((Sign.NonNegative == sign[k]) && (Sign.Negative == renderedSign[k]))
                             {
-                                AddRow(data, lastTime2 + minStep, posSeries[k], 0);
+                                AddRow(data, lastColumnTime + minStep, posSeries[k], 0);
                             }
                             else if ((Sign.NonNegative == sign[k]) && ((Sign.Negative == sign[0])) ||
                                 ((Sign.NonNegative == sign[k]) && (Sign.Negative == renderedSign[0])))
                             {
                                 // something happened in time interval "Space"
-                                AddRow(data, lastTime2 + minStep, posSeries[2], double.NaN);	// only in "SemiTransparent_p"
+                                AddRow(data, lastColumnTime + minStep, posSeries[2], double.NaN);	// only in "SemiTransparent_p"
                             }
 
 
@@ -317,17 +315,17 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
                             if (Sign.NonNegative == sign[k])
                             {
-                                value2 = delta;
+                                stepValue = delta;
                                 anchor = delta;
                             }
                             else if ((Sign.NonNegative == renderedSign[k]) && (Sign.Negative == sign[k]))
                             {
-                                value2 = 0;
+                                stepValue = 0;
                                 anchor = double.NaN;
                             }
                             else
                             {
-                                value2 = double.NaN;
+                                stepValue = double.NaN;
                                 anchor = double.NaN;
                             }
 
@@ -338,12 +336,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                                 // SemiTransparentP. The header rows above use the same
                                 // substitution, so SemiTransparentP never receives rows for this
                                 // parameter.
-                                AddRow(data, lastTime2 + minStep + minStep, posSeries[4], value2);
+                                AddRow(data, lastColumnTime + minStep + minStep, posSeries[4], stepValue);
                                 AddRow(data, aSample.Key, posSeries[4], anchor);
                             }
                             else
                             {
-                                AddRow(data, lastTime2 + minStep + minStep, posSeries[k], value2);
+                                AddRow(data, lastColumnTime + minStep + minStep, posSeries[k], stepValue);
                                 AddRow(data, aSample.Key, posSeries[k], anchor);
                             }
                         }
@@ -351,7 +349,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                         // sign changes.
                         renderedSign = sign;
 
-                        lastTime2 = aSample.Key;
+                        lastColumnTime = aSample.Key;
                     }
                     Debug.WriteLine("[" + DateTime.Now + "] ChartBuilder built " + data.Rows.Count + " rows in " + (DateTime.Now - before));
                     return data;

@@ -1,4 +1,5 @@
 using System.Net;
+using VelleLia.Common.Communication;
 
 namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 {
@@ -11,12 +12,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
     /// </summary>
     public static string FormatEndPoint(string ip, int port)
     {
-      return (port != 161) ? string.Format(ENDPOINT_FORMAT_STRING, ip, port) : ip;
+      return (port != CommunicationConstants.DEFAULT_DEVICE_PORT) ? string.Format(ENDPOINT_FORMAT_STRING, ip, port) : ip;
     }
 
     public static string FormatEndPoint(IPEndPoint endPoint)
     {
-      return (endPoint.Port != 161) ? string.Format(ENDPOINT_FORMAT_STRING, endPoint.Address.ToString(), endPoint.Port) : endPoint.Address.ToString();
+      return (endPoint.Port != CommunicationConstants.DEFAULT_DEVICE_PORT) ? string.Format(ENDPOINT_FORMAT_STRING, endPoint.Address.ToString(), endPoint.Port) : endPoint.Address.ToString();
     }
   }
 }

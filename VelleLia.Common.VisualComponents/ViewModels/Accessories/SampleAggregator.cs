@@ -56,7 +56,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
 
             long rawTick = 0;
-            long rawTickAcceptable = 0;
+            long currentBucket = 0;
             long count = 0;
 
             Sample initialSample = allSamples.First(p => p.Key >= startTime).Value;
@@ -75,7 +75,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
             // Fraction of source slots that map to one output slot, e.g. length 500 over 2000
             // expected slots gives 0.25, so four samples share a bucket.
-            double aggregateSampleCounter = (double)length / (double)expectedMaxLength;
+            double aggregationRatio = (double)length / (double)expectedMaxLength;
 
             // A gap longer than 1.5 expected intervals counts as missing data; with a 10 s
             // interval that is 15 s.
@@ -84,11 +84,11 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
             rawTick = allSamples.First(p => p.Key >= startTime).Key.Ticks / expectedTimeSpan.Ticks;
             // Bucket index of the first sample in range; a new bucket starts whenever the scaled
             // tick index moves past this value.
-            rawTickAcceptable = (long)(rawTick * aggregateSampleCounter);
+            currentBucket = (long)(rawTick * aggregationRatio);
 
-            Sample NanSampleLastSample = new Sample(double.NaN, double.NaN, double.NaN);
-            AggregatedSample NanSample =
-                new AggregatedSample(NanSampleLastSample, NanSampleLastSample, NanSampleLastSample);
+            Sample nanSample = new Sample(double.NaN, double.NaN, double.NaN);
+            AggregatedSample nanAggregatedSample =
+                new AggregatedSample(nanSample, nanSample, nanSample);
 
             foreach (var sample in allSamples)
             {
@@ -105,14 +105,14 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
 
                     // Crossing into a new bucket closes the current one; it is stored under the
                     // time of the last sample it contained.
-                    if (rawTickAcceptable != (long)(rawTick * aggregateSampleCounter))
+                    if (currentBucket != (long)(rawTick * aggregationRatio))
                     {
                         currentAggregatedSample.Min.Mean /= count;
                         currentAggregatedSample.Mean.Mean /= count;
                         currentAggregatedSample.Max.Mean /= count;
 
                         AggregateOne(result, timeOfPreviousSample, currentAggregatedSample);
-                        rawTickAcceptable += 1;
+                        currentBucket += 1;
 
                         currentAggregatedSample = new AggregatedSample(
                             new Sample(sample.Value.Max, 0, sample.Value.Max),
@@ -127,12 +127,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                     if (timeOfPreviousSample != DateTime.MinValue &&
                         timeOfPreviousSample + additionalTimeConstraintForNullAggregation < sample.Key)
                     {
-                        AggregateOne(result, timeOfPreviousSample + expectedTimeSpan, NanSample);
+                        AggregateOne(result, timeOfPreviousSample + expectedTimeSpan, nanAggregatedSample);
                         // A second NaN point just before the resuming sample is added only when
                         // the gap is wide enough to hold both.
                         if (timeOfPreviousSample + additionalTimeConstraintForNullAggregation <
                             sample.Key - expectedTimeSpan)
-                            AggregateOne(result, sample.Key - expectedTimeSpan, NanSample);
+                            AggregateOne(result, sample.Key - expectedTimeSpan, nanAggregatedSample);
                     }
 
                     timeOfPreviousSample = sample.Key;
@@ -163,7 +163,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                 currentAggregatedSample.Max.Mean /= count;
 
                 AggregateOne(result, timeOfPreviousSample, currentAggregatedSample);
-                rawTickAcceptable += 1;
+                currentBucket += 1;
             }
 
             return result;
@@ -227,10 +227,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                 }
             }
 
-            string tupeString = (MinMeanMaxEnum.MaxValue == type) ? "Max" : "Min";
+            string seriesName = (MinMeanMaxEnum.MaxValue == type) ? "Max" : "Min";
             // Return values.
             foreach (var item in aggregatedSamples)
-                ChartBuilder.AddRow(dt, item.Key, tupeString, item.Value);
+                ChartBuilder.AddRow(dt, item.Key, seriesName, item.Value);
         }
 
         private static Dictionary<DateTime, double> FilterSamples(Dictionary<DateTime, Sample> allSamples,
@@ -246,12 +246,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                 lastValue = firstSample.Value.Max;
             else
                 lastValue = firstSample.Value.Min;
-            bool isFirstTempValue = true;
+            bool lastWasTurningPoint = true;
             DateTime lastDateTime = firstSample.Key;
             // The first sample is always kept as the series start.
             result.Add(lastDateTime, lastValue);
 
-            double LastDiff = 0.0;
+            double lastDiff = 0.0;
             foreach (var it in allSamples)
             {
                 double value = 0.0;
@@ -263,18 +263,18 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Accessories
                 double diff = value - lastValue;
                 // A turning point is where the slope changes sign, or switches between flat and
                 // changing.
-                bool isTurningPoint = LastDiff < 0.0 && diff > 0.0 || LastDiff > 0.0 && diff < 0.0 ||
-                                      0 == diff && 0 != LastDiff || 0 != diff && 0 == LastDiff;
+                bool isTurningPoint = lastDiff < 0.0 && diff > 0.0 || lastDiff > 0.0 && diff < 0.0 ||
+                                      0 == diff && 0 != lastDiff || 0 != diff && 0 == lastDiff;
                 // At degree 1 a turning point directly after another turning point is dropped,
                 // thinning out noise.
-                if (isTurningPoint && (!isFirstTempValue || 0 == filterDegree))
+                if (isTurningPoint && (!lastWasTurningPoint || 0 == filterDegree))
                 {
                     result[lastDateTime] = lastValue;
                 }
 
-                isFirstTempValue = isTurningPoint;
+                lastWasTurningPoint = isTurningPoint;
 
-                LastDiff = diff;
+                lastDiff = diff;
                 lastValue = value;
                 lastDateTime = it.Key;
             }

@@ -262,19 +262,19 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         public virtual void FileReceived(FileInfo file)
         {
             // Save old chart range.
-            object newMax = null;
-            object newMin = null;
+            object savedMax = null;
+            object savedMin = null;
             // The visible range is saved before refreshing, because re-parsing resets the axis. A
             // MaxValue equal to the parameter's stop time means the view was following the end of
             // the recording.
             if (_chartAxis != null && _chartAxis.Range != null)
             {
-                newMax = _chartAxis.Range.MaxValue;
-                newMin = _chartAxis.Range.MinValue;
+                savedMax = _chartAxis.Range.MaxValue;
+                savedMin = _chartAxis.Range.MinValue;
             }
 
             VelleLia.Common.Model.Files.Parsing.Parameter? oldParameter = SelectedParameter != null ? (Common.Model.Files.Parsing.Parameter?)SelectedParameter.ParameterType : null;
-            bool startStopEqual = (SelectedParameter != null && 0 != SelectedParameter.Samples.Count && SelectedParameter.StopTime.Equals(newMax));
+            bool endedAtStopTime = (SelectedParameter != null && 0 != SelectedParameter.Samples.Count && SelectedParameter.StopTime.Equals(savedMax));
 
             RefreshAvailableFiles();
 
@@ -319,16 +319,16 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             }
 
             // Restore old chart range.
-            if (newMax != null && newMax is DateTime && null != SelectedParameter)
+            if (savedMax != null && savedMax is DateTime && null != SelectedParameter)
             {
                 // When the view ended at the old stop time, it follows the new stop time, so
                 // freshly received data stays visible.
-                if (startStopEqual) 
-                    newMax = SelectedParameter.StopTime;
+                if (endedAtStopTime) 
+                    savedMax = SelectedParameter.StopTime;
                   
                 // Raising AxisRangeChanged lets the restored range be bounded and the data be
                 // rebuilt.
-                SetRange((DateTime)newMin, (DateTime)newMax);
+                SetRange((DateTime)savedMin, (DateTime)savedMax);
                 AxisRangeChanged(null);
             }
         }

@@ -38,7 +38,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
 
         private ObservableCollection<RecordingSlotViewModel> _recordingSlots;
 
-        private RecordingSlotValueGroup _rsvg = null;
+        private RecordingSlotValueGroup _scheduledSlot = null;
         Encoding enc = new UTF8Encoding();
         private DelegateCommand _scheduleRecordingCommand;
         private DateTime _startTime;
@@ -46,7 +46,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         private string _name;
         private uint _samplingInterval;
 
-        private bool FirstActive;
+        private bool _isFirstActivation;
         private bool _isExpandedCheck;
         private string _scheduledRecordingsHeader;
 
@@ -74,7 +74,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                 ScheduledRecordingsHeader = VelleLia.AdsDiagnostics.Language.Properties.Resources.HideScheduledRecordings;
 
                 _isExpandedCheck = true;
-                FirstActive = true;
+                _isFirstActivation = true;
             }
         }
 
@@ -376,25 +376,25 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         /// </summary>
         private void OnRecordingScheduleUpdated()
         {
-            _rsvg = null;
+            _scheduledSlot = null;
             if (ApplicationState.Device.Recording.Slot1.Active.Value != 1)
-                _rsvg = ApplicationState.Device.Recording.Slot1;
+                _scheduledSlot = ApplicationState.Device.Recording.Slot1;
             else if (ApplicationState.Device.Recording.Slot2.Active.Value != 1)
-                _rsvg = ApplicationState.Device.Recording.Slot2;
+                _scheduledSlot = ApplicationState.Device.Recording.Slot2;
             else if (ApplicationState.Device.Recording.Slot3.Active.Value != 1)
-                _rsvg = ApplicationState.Device.Recording.Slot3;
+                _scheduledSlot = ApplicationState.Device.Recording.Slot3;
             else if (ApplicationState.Device.Recording.Slot4.Active.Value != 1)
-                _rsvg = ApplicationState.Device.Recording.Slot4;
+                _scheduledSlot = ApplicationState.Device.Recording.Slot4;
             else if (ApplicationState.Device.Recording.Slot5.Active.Value != 1)
-                _rsvg = ApplicationState.Device.Recording.Slot5;
+                _scheduledSlot = ApplicationState.Device.Recording.Slot5;
             else
                 return;
 
             // Times are sent in UTC.
-            AsyncDeviceCommunicator.AddEditedSignal(_rsvg.StartTime, StartTime.ToUniversalTime());
-            AsyncDeviceCommunicator.AddEditedSignal(_rsvg.StopTime, StopTime.ToUniversalTime());
-            AsyncDeviceCommunicator.AddEditedSignal(_rsvg.SamplingInterval, SamplingInterval);
-            AsyncDeviceCommunicator.AddEditedSignal(_rsvg.Name, Name);
+            AsyncDeviceCommunicator.AddEditedSignal(_scheduledSlot.StartTime, StartTime.ToUniversalTime());
+            AsyncDeviceCommunicator.AddEditedSignal(_scheduledSlot.StopTime, StopTime.ToUniversalTime());
+            AsyncDeviceCommunicator.AddEditedSignal(_scheduledSlot.SamplingInterval, SamplingInterval);
+            AsyncDeviceCommunicator.AddEditedSignal(_scheduledSlot.Name, Name);
 
             AsyncDeviceCommunicator.SendEditedSignals(OnNewScheduledRecordingSent, ApplicationState.UIThreadDispatcher);
         }
@@ -409,7 +409,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                 ErrorHandler.HandleError("Schedule recording", "Failed to send recording data to the encoder", true, true, false);
             else
             {
-                AsyncDeviceCommunicator.AddEditedSignal(_rsvg.Active, 1);
+                AsyncDeviceCommunicator.AddEditedSignal(_scheduledSlot.Active, 1);
 
                 AsyncDeviceCommunicator.SendEditedSignals();
             }
@@ -454,7 +454,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
         /// </summary>
         public void Activate(object sender)
         {
-            if (FirstActive)
+            if (_isFirstActivation)
             {
                 if (sender is TabControl)
                 {
@@ -464,7 +464,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                        
                         if (selectedTab.Header.ToString() == "Recordings")
                         {
-                            FirstActive = false;
+                            _isFirstActivation = false;
                             StartTime = DateTime.Now;
                             StopTime = StartTime.AddHours(1);
                         }
