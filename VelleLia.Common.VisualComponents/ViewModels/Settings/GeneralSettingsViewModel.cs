@@ -16,6 +16,7 @@ using VelleLia.AdsDiagnostics.Core.Communication;
 using VelleLia.AdsDiagnostics.Core.Sessions;
 using VelleLia.AdsDiagnostics.States;
 using VelleLia.Common.VisualComponents.ViewModels.Accessories;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Communication.Accessories;
 using VelleLia.Common.Configuration;
 using VelleLia.Common.Configuration.Paths;
@@ -333,9 +334,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 short port = 0;
                 if (value != null && value.Contains(':'))
                 {
-                    var s = value.Split(':');
-                    ip = s[0];
-                    if (!short.TryParse(s[1], out port))
+                    var parts = value.Split(':');
+                    ip = parts[0];
+                    if (!short.TryParse(parts[1], out port))
                     {
                         AddError("DeviceIP", "Not a valid port number!");
                     }
@@ -344,7 +345,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
                 {
                     ip = value;
                     // Without an explicit port, 161 is used.
-                    port = 161;
+                    port = CommunicationConstants.DEFAULT_DEVICE_PORT;
                 }
 
                 // IPAddress.TryParse accepts forms like "10.1", so four dotted parts are also
@@ -404,9 +405,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
             }
         }
 
-        private bool IpHasThreeDots(string IP)
+        private bool IpHasThreeDots(string ip)
         {
-            string[] ipNumbers = IP.Split('.');
+            string[] ipNumbers = ip.Split('.');
             if (ipNumbers.Length == 4)
             {
                 if (ipNumbers[3] == "") return false;
@@ -507,10 +508,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
         {
             // Port fields are shown only when a connection error points to a port or address
             // problem.
-            bool t = ConnectionErrorState.HasError(ConnectionError.SnmpPortUnavailable) ||
+            bool hasPortError = ConnectionErrorState.HasError(ConnectionError.SnmpPortUnavailable) ||
                 ConnectionErrorState.HasError(ConnectionError.SnmpTrapPortUnavailable) ||
                 ConnectionErrorState.HasError(ConnectionError.TFTPPortUnavailable);
-            if(t)
+            if(hasPortError)
                 PortVisibility = Visibility.Visible;
             else
                 PortVisibility = Visibility.Collapsed;

@@ -33,10 +33,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
         /// Offline values are not subscribed to enabled changes; their visibility is fixed at
         /// construction.
         /// </summary>
-        public AlarmLevelSignalValueViewModel(OfflineValue<T> v)
-            : base(v.Value)
+        public AlarmLevelSignalValueViewModel(OfflineValue<T> offlineValue)
+            : base(offlineValue.Value)
         {
-            offlineIsVisible = v.IsVisible;
+            offlineIsVisible = offlineValue.IsVisible;
         }
 
         private void OnEnabledChanged(object sender, EventArgs e)

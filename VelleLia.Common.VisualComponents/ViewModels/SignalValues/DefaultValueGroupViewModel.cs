@@ -12,7 +12,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
         {
         }
 
-        public DefaultValueGroupViewModel(OfflineValueGroup<T> v) : base(v)
+        public DefaultValueGroupViewModel(OfflineValueGroup<T> offlineValueGroup) : base(offlineValueGroup)
         {
         }
     }

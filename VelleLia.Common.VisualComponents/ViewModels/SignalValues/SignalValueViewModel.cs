@@ -38,10 +38,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels.SignalValues
         /// <summary>
         /// Konstruktor som utgår från given enhet
         /// </summary>
-        public SignalValueViewModel(string Unit)
+        public SignalValueViewModel(string unit)
         {
             _signalValue = new SignalValue<T>();
-            _signalValue.Unit = Unit;
+            _signalValue.Unit = unit;
         }
 
         /// <summary>
