@@ -210,12 +210,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 foreach (Alarm alarm in e.OldItems)
                 {
                     // View models are matched to the removed model by reference.
-                    AlarmViewModel newAlarm = Alarms.Where(ea => ea.Alarm == alarm).FirstOrDefault();
+                    AlarmViewModel removedAlarm = Alarms.Where(ea => ea.Alarm == alarm).FirstOrDefault();
 
-                    if(newAlarm != null)
+                    if(removedAlarm != null)
                     {
-                        newAlarm.Alarm.RecordingFileStateChanged -= OnAcknowledgedChanged;
-                        Alarms.Remove(newAlarm);
+                        removedAlarm.Alarm.RecordingFileStateChanged -= OnAcknowledgedChanged;
+                        Alarms.Remove(removedAlarm);
                     }
                 }
             }
@@ -285,7 +285,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                     {
                         if (!alarm.IsAcknowledged)
                         {
-                            if ((int)FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == 20000
+                            if (FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == FileType.LogWarning
                              && alarm.Alarm.RecordingFileState == RecordingFileState.NotAcknowledged)
                             {
                                 AsyncDeviceCommunicator.AcknowledgeAlarm(alarm.Alarm, "Auto", null, null);
@@ -298,7 +298,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                     {
                         if (!alarm.IsAcknowledged)
                         {
-                            if ((int)FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == 60000
+                            if (FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == FileType.SystemErrorFile
                              && alarm.Alarm.RecordingFileState == RecordingFileState.NotAcknowledged)
                             {
                                 AsyncDeviceCommunicator.AcknowledgeAlarm(alarm.Alarm, "Auto", null, null);
@@ -320,7 +320,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 if (result.Contains(alarm.Alarm.IdentificationNumberFile))
                     continue;
 
-                if (!alarm.IsAcknowledged && (int)FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == 20000)
+                if (!alarm.IsAcknowledged && FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == FileType.LogWarning)
                     result.Add(alarm.Alarm.IdentificationNumberFile);
             }
 
@@ -336,7 +336,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 if (result.Contains(alarm.Alarm.IdentificationNumberFile))
                     continue;
 
-                if (!alarm.IsAcknowledged && (int)FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == 60000)
+                if (!alarm.IsAcknowledged && FileDefinitions.GetFileTypeFromID(alarm.Alarm.IdentificationNumberFile) == FileType.SystemErrorFile)
                     result.Add(alarm.Alarm.IdentificationNumberFile);
             }
 

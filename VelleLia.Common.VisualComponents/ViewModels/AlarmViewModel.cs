@@ -155,10 +155,10 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             // DateTime.Compare gives a positive result only once the current time is past the
             // limit. The timeout is therefore seen at the first check after two minutes. With a
             // 30000 ms interval, that is between 2:00 and 2:30 after the acknowledge was sent.
-            _testIfTuneOut = DateTime.Compare(_currentTime, _acknowledgeLimitTime);
+            _testIfTimeOut = DateTime.Compare(_currentTime, _acknowledgeLimitTime);
 
             // check if set ack has been tuned out
-            if (_testIfTuneOut > 0)
+            if (_testIfTimeOut > 0)
             {
                 _timer.Stop();
                 // IsAcking needs both the flag and the AckingList entry, so clearing the flag
@@ -176,9 +176,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         /// <summary>
         /// Links to user changed event and updates the ack alarm status if its changed.
         /// </summary>
-        public AlarmViewModel(Alarm a)
+        public AlarmViewModel(Alarm alarm)
         {
-            Alarm = a;
+            Alarm = alarm;
             Alarm.RecordingFileStateChanged += OnRecordingFileStateChanged;
             ApplicationState.ConnectionStatusChanged += OnConnectionStatusChanged;
             ApplicationState.LoggedInUserChanged += OnLoggedInUserChanged;
@@ -191,9 +191,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
              // Without a display device ShaftSpeed stays 0. The RPM needs that device's line
              // count, while the direction depends only on the frequency.
              if (ApplicationState.DisplayDevice != null)
-                 ShaftSpeed = (int)CalculationHelper.CalculateRPM(a.Frequency, ApplicationState.DisplayDevice.LineCount);
+                 ShaftSpeed = (int)CalculationHelper.CalculateRPM(alarm.Frequency, ApplicationState.DisplayDevice.LineCount);
 
-             RotationDirection = CalculationHelper.CalculateRotationDirection(a.Frequency);
+             RotationDirection = CalculationHelper.CalculateRotationDirection(alarm.Frequency);
         }
 
         private void OnLoggedInUserChanged(object sender, ValueChangedEventArgs<User> e)
@@ -224,7 +224,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         private const int _timeCheckInterval = 30000; 
         private DelegateCommand _acknowledgeAlarmCommand;
         private DateTime _acknowledgeLimitTime;
-        private int _testIfTuneOut;
+        private int _testIfTimeOut;
         private DateTime _currentTime;
         private System.Timers.Timer _timer;
         private bool  _acknowledgeInProgress  = false;

@@ -9,19 +9,19 @@ namespace VelleLia.Common.VisualComponents.ViewModels
     /// </summary>
     public class DeviceEditedEventArgs<T> : EventArgs
     {
-        private SignalValue<T> _s;
+        private SignalValue<T> _signal;
         private T _newValue;
 
-        public DeviceEditedEventArgs(SignalValue<T> s, T newValue)
+        public DeviceEditedEventArgs(SignalValue<T> signal, T newValue)
         {
-            this.Signal = s;
+            this.Signal = signal;
             this.NewValue = newValue;
         }
 
         public SignalValue<T> Signal
         {
-            get { return _s; }
-            private set { _s = value; }
+            get { return _signal; }
+            private set { _signal = value; }
         }
         public T NewValue
         {

@@ -34,8 +34,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                var path = PathSettings.GetFile(AdsFile.GeneralHelp);
-                return path;
+                return PathSettings.GetFile(AdsFile.GeneralHelp);
             }
         }
 
@@ -43,8 +42,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                string destinationPath = PathSettings.GetFile(AdsFile.ConnectionHelp);
-                return destinationPath;
+                return PathSettings.GetFile(AdsFile.ConnectionHelp);
             }
         }
 
@@ -52,8 +50,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                string destinationPath = PathSettings.GetFile(AdsFile.ContactHelp);
-                return destinationPath;
+                return PathSettings.GetFile(AdsFile.ContactHelp);
             }
         }
 
@@ -107,7 +104,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         }
 
         private static readonly TimeSpan GENERATE_REPORT_REQUEST_TIMEOUT = TimeSpan.FromSeconds(5);
-        private void OnReportCompleteCheck(object state, ElapsedEventArgs e)
+        private void OnReportCompleteCheck(object sender, ElapsedEventArgs e)
         {
             // System.Timers.Timer repeats by default. Stopping here keeps only one signal read in
             // flight, and the timer is restarted only after that read returns.
@@ -189,9 +186,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             RegistryKey browserKey = Registry.ClassesRoot.OpenSubKey(urlAssociation, false);
             // Takes the text between the first pair of double quotes. For example, "C:\B\b.exe" --
             // "%1" splits to C:\B\b.exe at index 1.
-            string browserPath = ((string)browserKey.GetValue(null, null)).Split('"')[1];
-
-            return browserPath;
+            return ((string)browserKey.GetValue(null, null)).Split('"')[1];
         }
 
         private DelegateCommand _openLinkCommand;
@@ -242,7 +237,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
         }
 
-        public void OpenPdfEn(object url)
+        public void OpenPdfEn(object notUsed)
         {
             try
             {
@@ -268,7 +263,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
         }
 
-        public void OpenPdfDe(object url)
+        public void OpenPdfDe(object notUsed)
         {
             try
             {
@@ -285,21 +280,21 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             return true;
         }
 
-        private DelegateCommand _zippidyCommand;
+        private DelegateCommand _saveErrorReportCommand;
 
-        public ICommand ZippidyCommand
+        public ICommand SaveErrorReportCommand
         {
             get
             {
-                if (_zippidyCommand == null)
+                if (_saveErrorReportCommand == null)
                 {
-                    _zippidyCommand = new DelegateCommand(Zippidy, CanZippidy);
+                    _saveErrorReportCommand = new DelegateCommand(SaveErrorReport, CanSaveErrorReport);
                 }
-                return _zippidyCommand;
+                return _saveErrorReportCommand;
             }
         }
 
-        public void Zippidy(object url)
+        public void SaveErrorReport(object notUsed)
         {
             try
             {
@@ -311,7 +306,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             }
         }
 
-        public bool CanZippidy()
+        public bool CanSaveErrorReport()
         {
             // Returns false while a report is in progress, so the command reports itself as
             // disabled.

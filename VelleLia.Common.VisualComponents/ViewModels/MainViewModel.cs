@@ -14,7 +14,6 @@ using System.Diagnostics;
 
 namespace VelleLia.Common.VisualComponents.ViewModels
 {
-    // PATH: .\ViewModels\MainViewModel.cs
     public class MainViewModel : ViewModelBase
     {
         #region Instance fields
@@ -24,8 +23,8 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         private String _timeString;
         private Boolean _isExpandedCheck;
         private String _deviceListExpanderHeader;
-        private string ExpanderExpandedHeader;
-        private string ExpanderNotExpandedHeader;
+        private string _expanderExpandedHeader;
+        private string _expanderNotExpandedHeader;
 
         #endregion
 
@@ -64,9 +63,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 // Both header texts must be stored before the expander state is used. The backing
                 // fields are set directly so no change notifications fire during construction. The
                 // list starts expanded, so the header shows the hide text.
-                ExpanderExpandedHeader = Resources.HideDeviceList;
-                ExpanderNotExpandedHeader = Resources.ShowDeviceList;
-                _deviceListExpanderHeader = ExpanderExpandedHeader;
+                _expanderExpandedHeader = Resources.HideDeviceList;
+                _expanderNotExpandedHeader = Resources.ShowDeviceList;
+                _deviceListExpanderHeader = _expanderExpandedHeader;
                 _isExpandedCheck = true;
             }
         }
@@ -392,9 +391,9 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 _isExpandedCheck = value;
 
                 if (_isExpandedCheck)
-                    DeviceListExpanderHeader = ExpanderExpandedHeader;
+                    DeviceListExpanderHeader = _expanderExpandedHeader;
                 else
-                    DeviceListExpanderHeader = ExpanderNotExpandedHeader;
+                    DeviceListExpanderHeader = _expanderNotExpandedHeader;
 
                 RaisePropertyChanged("IsExpandedCheck");
                 RaisePropertyChanged("MainRegionMinWidth");
@@ -427,9 +426,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             get
             {
                 // Reserves 145 px of the window height; a 900 px high window gives 755.
-                double height = Application.Current.MainWindow.ActualHeight -(double)145;
-
-                return height;
+                return Application.Current.MainWindow.ActualHeight - 145;
             }
             
         }
@@ -438,7 +435,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             get 
             { 
                 // Leaves a 15 px margin; a 1280 px wide window gives 1265.
-                return Application.Current.MainWindow.ActualWidth - (double)15; 
+                return Application.Current.MainWindow.ActualWidth - 15; 
             }
         }
 
@@ -474,7 +471,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             get
             {
-                return Application.Current.MainWindow.ActualWidth - (double)15;
+                return Application.Current.MainWindow.ActualWidth - 15;
             }
         }
         #endregion

@@ -14,7 +14,6 @@ using VelleLia.Common.VisualComponents.ViewModels.DeviceSelection;
 
 namespace VelleLia.Common.VisualComponents.ViewModels
 {
-    // PATH: .\ViewModels\SessionSelectionViewModel.cs
     public class SessionSelectionViewModel : ViewModelBase, IDeviceSelector
     {
         #region Instance fields
@@ -98,8 +97,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
                 // when nothing is displayed or no entry has that serial number.
                 if(ApplicationState.DisplayDevice != null)
                 {
-                    var returner = AvailableDevices.Where(a => a.SerialNumber == ApplicationState.DisplayDevice.SerialNumber).FirstOrDefault();
-                    return returner;
+                    return AvailableDevices.Where(a => a.SerialNumber == ApplicationState.DisplayDevice.SerialNumber).FirstOrDefault();
                 }
                 return null;
             }
