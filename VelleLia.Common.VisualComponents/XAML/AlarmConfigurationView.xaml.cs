@@ -31,7 +31,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnParameterChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((d as AlarmConfigurationView)._tbParameterName as TextBlock).Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._tbParameterName.Text = (string)e.NewValue;
         }
 
         public static DependencyProperty UnitProperty = DependencyProperty.Register("Unit", typeof(string), typeof(AlarmConfigurationView), new UIPropertyMetadata(OnUnitChanged));
@@ -43,7 +43,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnUnitChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((d as AlarmConfigurationView)._tbUnit as TextBlock).Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._tbUnit.Text = (string)e.NewValue;
         }
 
         public static DependencyProperty CustomerAlarmLevelLowProperty = DependencyProperty.Register("CustomerAlarmLevelLow", typeof(string), typeof(AlarmConfigurationView), new UIPropertyMetadata(OnCustomerAlarmLevelLowChanged));
@@ -55,8 +55,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnCustomerAlarmLevelLowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TextBlock tb = (d as AlarmConfigurationView)._tbCustomerAlarmLevelLow as TextBlock;
-            tb.Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._tbCustomerAlarmLevelLow.Text = (string)e.NewValue;
         }
 
         /// <summary>
@@ -72,7 +71,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnCustomerAlarmLevelLowEditChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((d as AlarmConfigurationView)._txtCustomerAlarmLevelLow as TextBox).Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._txtCustomerAlarmLevelLow.Text = (string)e.NewValue;
         }
 
         /// <summary>
@@ -110,8 +109,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnCustomerAlarmLevelHighChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            TextBlock tb = (d as AlarmConfigurationView)._tbCustomerAlarmLevelHigh as TextBlock;
-            tb.Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._tbCustomerAlarmLevelHigh.Text = (string)e.NewValue;
         }
 
         public static DependencyProperty CustomerAlarmLevelHighEditProperty = DependencyProperty.Register("CustomerAlarmLevelHighEdit", typeof(string), typeof(AlarmConfigurationView), new UIPropertyMetadata(OnCustomerAlarmLevelHighEditChanged));
@@ -123,7 +121,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnCustomerAlarmLevelHighEditChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((d as AlarmConfigurationView)._txtCustomerAlarmLevelHigh as TextBox).Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._txtCustomerAlarmLevelHigh.Text = (string)e.NewValue;
         }
 
         public static DependencyProperty CustomerAlarmLevelHighConfiguredProperty = DependencyProperty.Register("CustomerAlarmLevelHighConfigured", typeof(bool), typeof(AlarmConfigurationView), new UIPropertyMetadata(true, OnCustomerAlarmLevelHighConfiguredChanged));
@@ -156,7 +154,7 @@ namespace VelleLia.Common.VisualComponents.XAML
 
         private static void OnManufacturerAlarmLevelLowChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((d as AlarmConfigurationView)._tbManufacturerAlarmLevelLow as TextBlock).Text = (string)e.NewValue;
+            (d as AlarmConfigurationView)._tbManufacturerAlarmLevelLow.Text = (string)e.NewValue;
 
         }
 
@@ -207,14 +205,14 @@ namespace VelleLia.Common.VisualComponents.XAML
         /// <summary>
         /// Starts false, so a new view shows the read-only text blocks.
         /// </summary>
-        public static DependencyProperty EditModeProperty = DependencyProperty.Register("EditMode", typeof(bool), typeof(AlarmConfigurationView), new UIPropertyMetadata(false, OnEditmodeChanged));
+        public static DependencyProperty EditModeProperty = DependencyProperty.Register("EditMode", typeof(bool), typeof(AlarmConfigurationView), new UIPropertyMetadata(false, OnEditModeChanged));
         public bool EditMode
         {
             get { return (bool)GetValue(EditModeProperty); }
             set { SetValue(EditModeProperty, value); }
         }
 
-        private static void OnEditmodeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnEditModeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // d is always an AlarmConfigurationView because every property here is registered with
             // this owner type. The as casts are therefore not expected to yield null.

@@ -4,7 +4,6 @@ using Quavono.MvvmLibrary.Behaviors.WpfWebBrowsers;
 
 namespace VelleLia.Common.VisualComponents.XAML
 {
-    // PATH: .\xaml\HelpViews\HelpViewGeneral.xaml.cs
     /// <summary>
     /// This class handles the general view content designed in the xml
     /// </summary>

@@ -2,7 +2,6 @@ using System.Windows.Controls;
 
 namespace VelleLia.Common.VisualComponents.XAML.AnalysisViews
 {
-    // PATH: .\xaml\AnalysisViews\RecordingSlotsView.xaml.cs
     /// <summary>
     /// Interaction logic for RecordingSlotsView.xaml
     /// </summary>
