@@ -16,15 +16,13 @@ namespace Quavono.General.Communication
             {
                 // A rule value is a '|'-separated list of Key=Value fields. Only the first
                 // occurrence of each key is kept.
-                var splitted = registryValue.Split('|');
-
-                foreach (var vp in splitted)
+                foreach (var field in registryValue.Split('|'))
                 {
-                    if (vp.Contains("="))
+                    if (field.Contains("="))
                     {
                         // A value that itself contains '=' is cut at the second '=', because only
                         // index 1 is read.
-                        var valuePair = vp.Split('=');
+                        var valuePair = field.Split('=');
 
                         if (!_values.ContainsKey(valuePair[0]))
                             _values.Add(valuePair[0], valuePair[1]);
