@@ -61,10 +61,8 @@ namespace Quavono.MvvmLibrary.Controls
         /// </summary>
         private static void OnSourcePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            WpfWebBrowser browser = d as WpfWebBrowser;
-
             // A null new value is passed straight to the inner browser's Source.
-            browser._webBrowser.Source = (Uri)e.NewValue;
+            (d as WpfWebBrowser)._webBrowser.Source = (Uri)e.NewValue;
         }        
     }
 }
