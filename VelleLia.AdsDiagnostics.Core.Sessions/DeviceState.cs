@@ -56,16 +56,16 @@ namespace VelleLia.AdsDiagnostics.Core.Sessions
     }
 
     /// <summary>
-    /// The casts to DefaultValueGroup throw InvalidCastException if the device data holds another
-    /// group type, before any later field is updated.
+    /// The extended groups are taken as their DefaultValueGroup base; a null group throws in the
+    /// OfflineValueGroup constructor, before any later field is updated.
     /// </summary>
     internal void UpdateFromDevice(Device device)
     {
       UpdateElectronicLabel(device);
-      this.Vibration = new OfflineValueGroup<int>((DefaultValueGroup<int>)device.Data.Vibration);
-      this.Frequency = new OfflineValueGroup<uint>((DefaultValueGroup<uint>)device.Data.Frequency);
-      this.OperatingTemperature = new OfflineValueGroup<int>((DefaultValueGroup<int>)device.Data.OperatingTemperature);
-      this.MeasuredSupplyVoltage = new OfflineValueGroup<uint>((DefaultValueGroup<uint>)device.Data.MeasuredSupplyVoltage);
+      this.Vibration = new OfflineValueGroup<int>(device.Data.Vibration);
+      this.Frequency = new OfflineValueGroup<uint>(device.Data.Frequency);
+      this.OperatingTemperature = new OfflineValueGroup<int>(device.Data.OperatingTemperature);
+      this.MeasuredSupplyVoltage = new OfflineValueGroup<uint>(device.Data.MeasuredSupplyVoltage);
       this.Revolutions = new OfflineRevolutions(device.Data.Revolutions);
       this.TimePowered = new OfflineTimeSpan(device.Data.TimePowered);
       this.TimeInMotion = new OfflineTimeSpan(device.Data.TimeInMotion);
