@@ -420,7 +420,7 @@ namespace VelleLia.AdsDiagnostics.Core
 			// The device ID is shifted up by 40000 before use, so renamed copies are numbered from
 			// that offset upward and do not collide with the IDs the device assigns.
 			uint id = (uint)FileDefinitions.GetIDNoFromFileName(name);
-			id += 40000;
+			id += (uint)FileType.ManualRecording;
 
 			FileInfo target = FileDefinitions.GetFileInfoFromFileName(name);
 
