@@ -14,14 +14,14 @@ namespace VelleLia.Common.Communication
 			Data = data;
 		}
 
-		ISignal _Data;
+		ISignal _data;
 		/// <summary>
 		/// The updated data signal.
 		/// </summary>
 		public ISignal Data
 		{
-			get { return _Data; }
-			private set { _Data = value; }
+			get { return _data; }
+			private set { _data = value; }
 		}
 	}
 }
