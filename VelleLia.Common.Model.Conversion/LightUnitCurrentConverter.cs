@@ -12,7 +12,7 @@ namespace VelleLia.Common.Model.Conversion
 			if (value == null)
 				return null;
 			// 32767 marks a missing reading and shows as "-".
-			if (value.ToString() == "32767")
+			if (value.ToString() == CommunicationConstants.ERROR_CODE.ToString())
 				return "-";
 
 			try

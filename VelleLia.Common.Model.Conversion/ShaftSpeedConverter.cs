@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 using VelleLia.AdsDiagnostics.States;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Model.Helpers;
 
 namespace VelleLia.Common.Model.Conversion
@@ -16,7 +17,7 @@ namespace VelleLia.Common.Model.Conversion
 			try
 			{
 				// 32767 marks a missing reading and shows as "-".
-				if (value.ToString() == "32767")
+				if (value.ToString() == CommunicationConstants.ERROR_CODE.ToString())
 					return "-";
 
 				// RPM depends on the line count of the device currently shown, so the same raw

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Model.SignalValues;
 
 namespace VelleLia.Common.Model.Conversion
@@ -16,7 +17,7 @@ namespace VelleLia.Common.Model.Conversion
 				return value;
 
 			// 32767 marks a missing reading and shows as "-".
-			if (value.ToString() == "32767")
+			if (value.ToString() == CommunicationConstants.ERROR_CODE.ToString())
 				return "-";
 
 			try
