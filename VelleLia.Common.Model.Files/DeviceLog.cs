@@ -27,7 +27,7 @@ namespace VelleLia.Common.Model.Files
 		/// </summary>
 		public static string GetFileName(uint serialNumber)
 		{
-			return $"{serialNumber}{FileDefinitions.SEPARATOR}{(uint) FileType.LogfileFlash}.bin";
+			return $"{serialNumber}{FileDefinitions.SEPARATOR}{(uint) FileType.LogfileFlash}{FileDefinitions.SUFFIX}";
 		}
 	}
 }

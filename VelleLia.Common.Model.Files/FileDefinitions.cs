@@ -29,9 +29,7 @@ namespace VelleLia.Common.Model.Files
             if (id == 100004) return FileType.SystemReport;
 
             /* General cases */
-            uint highest = (id / 10000) * 10000;
-
-            return (FileType)highest;
+            return (FileType)((id / 10000) * 10000);
         }
 
         public static int GetIDFromFileName(string fileName)

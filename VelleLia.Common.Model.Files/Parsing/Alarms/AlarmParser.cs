@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using VelleLia.AdsDiagnostics.Language.Properties;
+using VelleLia.Common.Communication;
 using VelleLia.Common.Communication.ValueConversion;
 using VelleLia.Common.ErrorHandling;
 using VelleLia.Common.Model.Conversion;
@@ -373,7 +374,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms
             double temperatureValue = FormatTemperatureValue(b.ReadInt16());
             // 0x7FFF marks a missing temperature. The comparison holds because the base formatter
             // returns the raw value unchanged.
-            if (temperatureValue == 0x7FFF)
+            if (temperatureValue == CommunicationConstants.ERROR_CODE)
             {
                 temperatureValue = Double.NaN;
             }

@@ -80,10 +80,10 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                     binaryReader.ReadUInt16();
                     binaryReader.ReadUInt16();
 
-                    alarm.OperatingTemperature = (int)binaryReader.ReadInt16();
-                    alarm.VibrationAmplitude = (int)binaryReader.ReadInt16();
-                    alarm.LightUnitCurrent = (uint)binaryReader.ReadUInt16();
-                    alarm.SupplyVoltage = (uint)binaryReader.ReadUInt16();
+                    alarm.OperatingTemperature = binaryReader.ReadInt16();
+                    alarm.VibrationAmplitude = binaryReader.ReadInt16();
+                    alarm.LightUnitCurrent = binaryReader.ReadUInt16();
+                    alarm.SupplyVoltage = binaryReader.ReadUInt16();
                     alarm.NumberOfRevolutions = binaryReader.ReadUInt64();
                     alarm.TimeInMotion = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
                     alarm.TimePowered = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
@@ -177,10 +177,10 @@ namespace VelleLia.Common.Model.Files.Parsing.Alarms {
                 binaryReader.ReadUInt16();
                 binaryReader.ReadUInt16();
 
-                alarm.OperatingTemperature = (int)binaryReader.ReadInt16();
-                alarm.VibrationAmplitude = (int)binaryReader.ReadInt16();
-                alarm.LightUnitCurrent = (uint)binaryReader.ReadUInt16();
-                alarm.SupplyVoltage = (uint)binaryReader.ReadUInt16();
+                alarm.OperatingTemperature = binaryReader.ReadInt16();
+                alarm.VibrationAmplitude = binaryReader.ReadInt16();
+                alarm.LightUnitCurrent = binaryReader.ReadUInt16();
+                alarm.SupplyVoltage = binaryReader.ReadUInt16();
                 alarm.NumberOfRevolutions = binaryReader.ReadUInt64();
                 alarm.TimeInMotion = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));
                 alarm.TimePowered = (ValueConverter.UIntToTimeSpan(binaryReader.ReadUInt32()));

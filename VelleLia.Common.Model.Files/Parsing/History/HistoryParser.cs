@@ -170,7 +170,7 @@ namespace VelleLia.Common.Model.Files.Parsing.History {
         /// compares against the raw value.
         /// </summary>
         protected virtual double FormatTemperatureValue(short value) {
-            return (double)value;
+            return value;
         }
 
         protected virtual double FormatVibrationValue(short value) {

@@ -7,6 +7,7 @@ using Quavono.General.FileHandling;
 
 using VelleLia.AdsDiagnostics.States;
 
+using VelleLia.Common.Communication;
 using VelleLia.Common.ErrorHandling;
 using VelleLia.Common.Model.Conversion;
 using VelleLia.Common.Model.Files.Recordings;
@@ -186,7 +187,7 @@ namespace VelleLia.Common.Model.Files.Parsing.Scheduled
 
             // 32767 is the Int16 maximum and marks a missing value. If any of the three is
             // missing, all three become NaN.
-            if (max == 32767 || min == 32767 || mean == 32767)
+            if (max == CommunicationConstants.ERROR_CODE || min == CommunicationConstants.ERROR_CODE || mean == CommunicationConstants.ERROR_CODE)
             {
                 max = double.NaN;
                 min = double.NaN;
