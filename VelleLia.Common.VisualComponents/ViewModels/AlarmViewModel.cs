@@ -157,7 +157,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
             // 30000 ms interval, that is between 2:00 and 2:30 after the acknowledge was sent.
             _testIfTimeOut = DateTime.Compare(_currentTime, _acknowledgeLimitTime);
 
-            // check if set ack has been tuned out
+            // check if set ack has timed out
             if (_testIfTimeOut > 0)
             {
                 _timer.Stop();

@@ -81,7 +81,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels
         {
             // Writing 1 starts report generation on the device. Completion is detected by polling
             // this signal until it reads DefinedValues.WAIT.
-            AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.SystemReportExecute, 1);
+            AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.SystemReportExecute, VelleLia.Common.Model.SignalValues.DefinedValues.EXECUTE);
             AsyncDeviceCommunicator.SendEditedSignals(OnReportSignalSent);
         }
 

@@ -185,12 +185,12 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
             DirectoryInfo directory = new DirectoryInfo(PathSettings.GetSessionFolder(_serialNumber, _folder));
             // The folder exists only once a file of this kind has arrived.
             if (!directory.Exists) return;
-            bool systemLogReached = false;
+            bool lifetimeFileAdded = false;
             FileType fileType;
-            uint fileId;
+            uint serialNumber;
             foreach (FileInfo file in directory.GetFiles())
             {
-                FileDefinitions.GetFileTypeFromFileName(file.Name, out fileId, out fileType);
+                FileDefinitions.GetFileTypeFromFileName(file.Name, out serialNumber, out fileType);
                 if (fileType == FileType.Unknown)
                     continue;
 
@@ -204,13 +204,13 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Analysis
                     else if (fileType == FileType.HistoryLifetime)
                     { 
                         RecordingFiles.Add(new RecordingFile(file));
-                        systemLogReached = true;
+                        lifetimeFileAdded = true;
                     }
                     else if (fileType == FileType.HistoryLastMonth)
                     {
                         // Insert before the lifetime file, which was added at the end in
                         // this pass.
-                        if(systemLogReached)
+                        if(lifetimeFileAdded)
                             RecordingFiles.Insert(RecordingFiles.Count - 1, new RecordingFile(file));
                         else
                             RecordingFiles.Add(new RecordingFile(file));

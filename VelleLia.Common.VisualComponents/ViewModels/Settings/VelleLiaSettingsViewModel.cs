@@ -97,7 +97,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 		private void OnWritingEnabled()
 		{
 			// Writing 1 to the reset parameter starts the factory reset.
-			AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.Reset, 1);
+			AsyncDeviceCommunicator.AddEditedSignal(ApplicationState.Device.ManufacturerParameters.Reset, VelleLia.Common.Model.SignalValues.DefinedValues.EXECUTE);
 			AsyncDeviceCommunicator.SendEditedSignals(OnResetSignalSent);
 		}
 
@@ -146,7 +146,7 @@ namespace VelleLia.Common.VisualComponents.ViewModels.Settings
 		private void OnResetSignalUpdated()
 		{
 			// The device clears the reset parameter to 0 when the reset has finished.
-			if (ApplicationState.Device.ManufacturerParameters.Reset.Value == 0)
+			if (ApplicationState.Device.ManufacturerParameters.Reset.Value == VelleLia.Common.Model.SignalValues.DefinedValues.WAIT)
 			{
 				// Clear the current session
 				SessionHandler.DeleteSession(ApplicationState.DisplayDevice.SerialNumber);

@@ -55,7 +55,7 @@ namespace VelleLia.Common.VisualComponents.XAML.Controls
         private void OnSelectedDateChanged(object sender, SelectionChangedEventArgs e)
         {
             UpdateSelectedDateTime();
-            ReleaseCalenderMousecaptureTomfoolery();
+            ReleaseCalendarMousecapture();
         }
 
         private void OnTimeSelectionChanged(object sender, RoutedEventArgs e)
@@ -156,7 +156,7 @@ namespace VelleLia.Common.VisualComponents.XAML.Controls
             }
         }
 
-        private void ReleaseCalenderMousecaptureTomfoolery()
+        private void ReleaseCalendarMousecapture()
         {
             if (_datePicker.IsMouseCaptured)
                 _datePicker.ReleaseMouseCapture();

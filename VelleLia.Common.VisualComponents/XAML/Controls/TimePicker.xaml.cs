@@ -129,7 +129,6 @@ namespace VelleLia.Common.VisualComponents.XAML.Controls
             if (textBox == null) return;
 
             int value = 0;
-            System.DateTime newTime;
             if (textBox == _txtHours)
             {
                 if (!int.TryParse(textBox.Text, out value))
@@ -138,8 +137,7 @@ namespace VelleLia.Common.VisualComponents.XAML.Controls
                 {
                     // Date and seconds are kept and only the hour is replaced, e.g. 14:05:30 with
                     // "9" becomes 09:05:30.
-                    newTime = new System.DateTime(Time.Year, Time.Month, Time.Day, value, Time.Minute, Time.Second);
-                    Time = newTime;
+                    Time = new System.DateTime(Time.Year, Time.Month, Time.Day, value, Time.Minute, Time.Second);
                 }
                 else
                     textBox.Text = Time.Hour.ToString();
@@ -150,8 +148,7 @@ namespace VelleLia.Common.VisualComponents.XAML.Controls
                     textBox.Text = Time.Minute.ToString();
                 else if (value >= 0 && value <= 59)
                 {
-                    newTime = new System.DateTime(Time.Year, Time.Month, Time.Day, Time.Hour, value, Time.Second);
-                    Time = newTime;
+                    Time = new System.DateTime(Time.Year, Time.Month, Time.Day, Time.Hour, value, Time.Second);
                 }
                 else
                     textBox.Text = Time.Minute.ToString();
